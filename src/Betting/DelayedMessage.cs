@@ -1,0 +1,17 @@
+using System;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+
+namespace Betting
+{
+    class DelayedMessage
+    {
+        public static DialogResult ShowDelayed(Form owner, uint seconds, string text, string caption, MessageBoxButtons buttons = MessageBoxButtons.OK, 
+            MessageBoxIcon icon = MessageBoxIcon.None)
+        {
+            Form form = new Form { Owner = owner, Size = new System.Drawing.Size(0, 0), StartPosition = FormStartPosition.CenterParent };
+            Task.Delay(TimeSpan.FromSeconds(seconds)).ContinueWith(delegate (Task task) { form.Close(); }, TaskScheduler.FromCurrentSynchronizationContext());
+            return MessageBox.Show(form, text, caption, buttons, icon);
+        }
+    }
+}

@@ -1,0 +1,218 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Betting
+{
+    partial class Session
+    {
+        public string Title = "";
+        public string Subtitle = "";
+        public string Source = "";
+        public string Origin = "";
+        public string Target = "";
+        public const int TimedBit = 0x10000;
+        public const int LockBit = 0x20000;
+        public uint[,] Grid = new uint[2, 3];
+        private int gridCount = 0;
+        public string Content = "";
+        public BetSlot phase = BetSlot.Value0;
+        public int SelectedIndex;
+        public int StartOffset;
+        public int EndOffset;
+        private long timerStart;
+        private uint timerDuration = 0;
+        public Snapshot Snapshot = new Snapshot();
+
+        public static bool IsTimed(uint value) => (value & TimedBit) == TimedBit;
+        public static bool IsLocked(uint value) => (value & LockBit) == LockBit;
+        public static int GetLowWord(uint value) => (int)(value & 0xFFFF);
+
+        public uint RemainingTime
+        {
+            get
+            {
+                if (phase == BetSlot.Value5)
+                {
+                    uint elapsed = (uint)(Environment.TickCount64 - timerStart);
+                    if (elapsed <= timerDuration)
+                    {
+                        return timerDuration - elapsed;
+                    }
+                }
+                return 0;
+            }
+            private set
+            {
+                if (phase == BetSlot.Value5)
+                {
+                    timerDuration = value;
+                    timerStart = Environment.TickCount64;
+                }
+            }
+        }
+
+        public string DisplayText => Content.Replace("T", "");
+
+        public List<string> SplitGroups
+        {
+            get
+            {
+                List<string> groups = new();
+                string current = "";
+                string content = Content;
+                for (int i = 0; i < content.Length; i++)
+                {
+                    char symbol = content[i];
+                    if (symbol == 'B' || symbol == 'P')
+                    {
+                        if (current != string.Empty && current[current.Length - 1] != symbol)
+                        {
+                            groups.Add(current);
+                            current = "";
+                        }
+                        current += symbol.ToString();
+                    }
+                }
+                if (current != string.Empty)
+                {
+                    groups.Add(current);
+                }
+                return groups;
+            }
+        }
+
+        public void Reset()
+        {
+            Title = "";
+            Subtitle = "";
+            Source = "";
+            Origin = "";
+            Target = "";
+            Content = "";
+            phase = BetSlot.Value0;
+            ClearGrid();
+            SelectedIndex = 0;
+            StartOffset = 0;
+            EndOffset = 0;
+        }
+
+        public void Bind(BetModes modes)
+        {
+            if (modes == null)
+            {
+                return;
+            }
+
+            modes.A(ApplyFull);
+            modes.A(Activate);
+            modes.A(ChangePhase);
+            modes.A(SetText);
+            modes.A(SetProgress);
+            modes.A(ApplyResult);
+            modes.A(CopyValues);
+            modes.B(SetSecondary);
+        }
+
+        void ClearGrid()
+        {
+            gridCount = 0;
+            for (int row = 0; row < Grid.GetLength(0); row++)
+            {
+                for (int column = 0; column < Grid.GetLength(1); column++)
+                {
+                    Grid[row, column] = 0;
+                }
+            }
+        }
+
+        public void ApplyFull(object sender, string source, bool flag, string subtitle, BetSlot slot, string origin, string target, List<uint>[] grid, uint index, uint duration)
+        {
+            Source = source;
+            Subtitle = subtitle;
+            phase = slot;
+            Origin = origin;
+            Target = target;
+            SelectedIndex = GetLowWord(index);
+            for (int row = 0; row < Grid.GetLength(0); row++)
+            {
+                for (int column = 0; column < Grid.GetLength(1); column++)
+                {
+                    if (row < grid.Count() && column < grid[row].Count)
+                    {
+                        Grid[row, column] = grid[row][column];
+                    }
+                    else
+                    {
+                        Grid[row, column] = 0;
+                    }
+                }
+            }
+            RemainingTime = duration;
+        }
+
+        public void Activate(object sender, string source, string origin, string target)
+        {
+            if (Source != source)
+            {
+                Source = source;
+            }
+            Origin = origin;
+            Target = target;
+            phase = BetSlot.Value4;
+            ClearGrid();
+            Snapshot.Clear();
+            StartOffset = Content.Length + 1;
+            EndOffset = DisplayText.Length + 1;
+        }
+
+        public void ChangePhase(object sender, string source, BetSlot slot, string origin, string target, uint duration)
+        {
+            phase = slot;
+            if (slot == BetSlot.Value5)
+            {
+                if (origin != string.Empty)
+                {
+                    Origin = origin;
+                }
+                if (target != string.Empty)
+                {
+                    Target = target;
+                }
+                RemainingTime = duration;
+            }
+        }
+
+        public void SetText(object sender, string source, string content)
+        {
+            Content = content;
+            if (content == string.Empty)
+            {
+                ClearGrid();
+            }
+        }
+
+        public void SetProgress(object sender, string source, string origin, string target, uint index)
+        {
+            phase = BetSlot.Value11;
+            SelectedIndex = GetLowWord(index);
+        }
+
+        public void CopyValues(object sender, string source, string text, Snapshot snapshot)
+        {
+            Snapshot.Low = snapshot.Low;
+            Snapshot.High = snapshot.High;
+            for (int i = 0; i < 3; i++)
+            {
+                Snapshot.Readings[i].Value = snapshot.Readings[i].Value;
+                Snapshot.Readings[i].Lower = snapshot.Readings[i].Lower;
+                Snapshot.Readings[i].Upper = snapshot.Readings[i].Upper;
+            }
+        }
+
+        public void SetSecondary(object sender, string source, string subtitle)
+        {
+            Subtitle = subtitle;
+        }
+    }
+}
