@@ -466,7 +466,7 @@ namespace Betting
 		/// Any URL ending in /ws counts as the game socket. A URL of exactly "/ws" fails the length
 		/// test, and title is always empty.
 		/// </summary>
-		protected override bool IsSocketUrl(string url, out string title)
+		protected override bool TryParseLobbySocketId(string url, out string title)
 		{
 			title = "";
 			if (url.Length > 3)
@@ -485,7 +485,7 @@ namespace Betting
 		/// "...JSESSIONID=abc&amp;tableId=t7&amp;lang=ko" yields "t7", while the reverse order
 		/// doesn't match.
 		/// </summary>
-		protected override bool TryExtractTableId(string url, out string id)
+		protected override bool TryParseBaccaratSocketId(string url, out string id)
 		{
 			id = "";
 			Match m = Regex.Match(url, "JSESSIONID=[^&]+&tableId=([^&]+)");
@@ -594,7 +594,7 @@ namespace Betting
 		/// <summary>
 		/// Each JSON frame is one table message. Malformed frames are ignored.
 		/// </summary>
-		protected override void OnJsonFrame(object? sender, IWebSocketFrame frame)
+		protected override void OnLobbySocketFrame(object? sender, IWebSocketFrame frame)
 		{
 			try
 			{
@@ -611,7 +611,7 @@ namespace Betting
 		/// Routes by root element name. Names not listed are ignored, and the three bet-state names
 		/// share one handler.
 		/// </summary>
-		protected override void OnXmlFrame(object? sender, IWebSocketFrame frame)
+		protected override void OnBaccaratSocketFrame(object? sender, IWebSocketFrame frame)
 		{
 			try
 			{

@@ -1,6 +1,6 @@
 /*
  * Edits an impulse rule made of a pattern string, a base index and a step-mode flag. The base is
- * shown one-based while the rule stores it zero-based. ValidateInput writes the base and flag back
+ * shown one-based while the rule stores it zero-based. ApplySettings writes the base and flag back
  * only after the pattern and base both parse.
  */
 using GarriTro.Config.Rule;
@@ -37,7 +37,7 @@ internal class ImpulseControl : RuleEditorBase<ImpulseRule>
         }
     }
 
-    public override bool ValidateInput(bool ignoreError)
+    public override bool ApplySettings(bool ignoreError)
     {
         if (!currentRule!.SetPattern(PatternTextBox.Text, out int errorpos))
         {

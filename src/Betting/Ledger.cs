@@ -158,12 +158,12 @@ namespace Betting
         public static string GetFilePath(string name)
         {
             string path = FolderPath;
-            // A backslash is added only when the folder is not empty and does not already end in a
-            // separator. For example, "Money" and "x" give "Money\x.mny", while an empty
-            // FolderPath gives "x.mny".
+            // The system's separator is added only when the folder is not empty and does not
+            // already end in a separator. For example, "Money" and "x" give "Money/x.mny" ("Money\x.mny"
+            // on Windows), while an empty FolderPath gives "x.mny".
             if (path != string.Empty && !path.EndsWith("\\") && !path.EndsWith("/"))
             {
-                path += "\\";
+                path += Path.DirectorySeparatorChar;
             }
             path += name;
             path += "." + FileExtension;

@@ -1,6 +1,6 @@
 /*
  * Edits a pattern rule as text, one "pattern-target" line per element, and keeps named copies as
- * .txt files in a Rule folder. Setting Rule fills the box, and ValidateInput parses it back,
+ * .txt files in a Rule folder. Setting Rule fills the box, and ApplySettings parses it back,
  * highlighting the failing line. Choosing a name loads that file's raw text. Save writes the
  * validated elements, and Delete removes the file and relists the folder. File errors are
  * swallowed.
@@ -53,7 +53,7 @@ internal class PatternControl : RuleEditorBase<PatternRule>
     /// instead. With ignoreError true, a failure changes neither selection nor focus. On success
     /// the typed name becomes the rule's FileName.
     /// </summary>
-    public override bool ValidateInput(bool ignoreError)
+    public override bool ApplySettings(bool ignoreError)
     {
         if (currentRule!.SetElements(ChartInputTextBox.Text, out int index))
         {
@@ -96,8 +96,7 @@ internal class PatternControl : RuleEditorBase<PatternRule>
                 if (folder is null)
                     return null;
 
-                folder += "\\Rule";
-                return folder;
+                return Path.Combine(folder, "Rule");
             }
             catch
             {
@@ -117,7 +116,7 @@ internal class PatternControl : RuleEditorBase<PatternRule>
             return;
         }
 
-        if (ValidateInput(false))
+        if (ApplySettings(false))
         {
             if (currentRule!.Elements is null)
                 return;
@@ -246,7 +245,7 @@ internal class PatternControl : RuleEditorBase<PatternRule>
     }
 
     /// <summary>
-    /// Gives base names of top-level .txt files, so "Rule\abc.txt" becomes "abc", or null if
+    /// Gives base names of top-level .txt files, so "Rule/abc.txt" becomes "abc", or null if
     /// listing fails.
     /// </summary>
     public static string[]? RuleFileNames

@@ -29,8 +29,8 @@ namespace Betting
         public int ResultCode;
 
         /// <summary>
-        /// Amount at risk: 0 in the cleared state. In BetModes.A modes the stake counts once for
-        /// each of a, B and b that is set, so a stake of 100 with two flags gives 200; otherwise it
+        /// Amount at risk: 0 in the cleared state. For a side bet (BetModes.IsSideBet) the stake counts once
+        /// for each of IsTie, IsPlayerPair and IsBankerPair that is set, so a stake of 100 with two flags gives 200; otherwise it
         /// is the plain stake.
         /// </summary>
         public ulong GetPotentialPayout()
@@ -38,13 +38,13 @@ namespace Betting
             if (State == PayoutLevel.Value0)
                 return 0;
             ulong total = 0;
-            if (BetModes.A(Mode))
+            if (BetModes.IsSideBet(Mode))
             {
-                if (BetModes.a(Mode))
+                if (BetModes.IsTie(Mode))
                     total += Stake;
-                if (BetModes.B(Mode))
+                if (BetModes.IsPlayerPair(Mode))
                     total += Stake;
-                if (BetModes.b(Mode))
+                if (BetModes.IsBankerPair(Mode))
                     total += Stake;
             }
             else
@@ -122,17 +122,17 @@ namespace Betting
             if (betLabel == BetLabel && State == PayoutLevel.Value3)
             {
                 ulong potential = GetPotentialPayout();
-                // Side-bet payouts: a pays 8 times the stake on outcome 84, and B and b pay 11
-                // times when Session.IsTimed or Session.IsLocked holds. With a and B on a stake of
+                // Side-bet payouts: a tie pays 8 times the stake on outcome 84, and the pairs pay 11
+                // times when Session.IsTimed or Session.IsLocked holds. With tie and player pair on a stake of
                 // 100 and outcome 84, a payout of 800 against 200 at risk gives 87.
-                if (BetModes.A(Mode))
+                if (BetModes.IsSideBet(Mode))
                 {
                     Payout = 0;
-                    if (BetModes.a(Mode))
+                    if (BetModes.IsTie(Mode))
                         Payout = Payout + (ulong)(Stake * (outcome == 84 ? 8d : 0d));
-                    if (BetModes.B(Mode))
+                    if (BetModes.IsPlayerPair(Mode))
                         Payout = Payout + (ulong)(Stake * (Session.IsTimed(result) ? 11d : 0d));
-                    if (BetModes.b(Mode))
+                    if (BetModes.IsBankerPair(Mode))
                         Payout = Payout + (ulong)(Stake * (Session.IsLocked(result) ? 11d : 0d));
                 }
                 else if (Mode == outcome)

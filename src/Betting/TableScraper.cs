@@ -2,15 +2,14 @@
  * Drives a live baccarat table page through Playwright and turns the table's socket traffic into
  * calls on the BetModes base. Page work first finds which frame holds the game:
  * DetectProviderAsync looks for the provider's author meta tag, and GetGameFrame goes one or two
- * iframes deep depending on the mode that B() returns. Every click helper then scopes its
+ * iframes deep depending on the mode that SiteKind() returns. Every click helper then scopes its
  * selectors to that frame. Socket frames arrive as JSON with a type and args. They are dispatched
  * by type to parsers that map strings to enum values, result codes, card numbers and history
- * strings. The parsers hand these to the overloads of A.
+ * strings. The parsers hand these to the BetModes raisers.
  */
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -29,11 +28,7 @@ internal class TableScraper : BetModes
     /// <summary>
     /// Returns a fixed label, the same on every call.
     /// </summary>
-    [SpecialName]
-    public override string DisplayName()
-    {
-        return "에볼루션";
-    }
+    public override string ProviderName => "에볼루션";
 
     /// <summary>
     /// Returns true once the page's first iframe has loaded a document whose URL matches http or
@@ -102,13 +97,13 @@ internal class TableScraper : BetModes
 
         IFrameLocator? result = null;
 
-        var mode = B();
+        var mode = SiteKind();
         if (mode == PayoutKind.Value2 || mode == PayoutKind.Value3)
         {
             result = popup.FrameLocator("iframe");
 
             // Value3 needs a second FrameLocator hop, so the game is addressed two iframes deep.
-            if (B() == PayoutKind.Value3)
+            if (SiteKind() == PayoutKind.Value3)
                 result = result.FrameLocator("iframe");
         }
 
@@ -120,7 +115,7 @@ internal class TableScraper : BetModes
     /// more bet spots. The chip is clicked once; clickCount only repeats the bet-spot clicks. Any
     /// timeout or missing element returns false, and spots already clicked stay clicked.
     /// </summary>
-    public override async Task<bool> ClickChipAsync(IPage? popup, int outcome, uint chipValue, int clickCount = 1)
+    public override async Task<bool> PlaceBetAsync(IPage? popup, int outcome, uint chipValue, int clickCount = 1)
     {
         try
         {
@@ -133,7 +128,7 @@ internal class TableScraper : BetModes
             var stackSelector = "div[data-role=\"chip-stack\"]";
             var chipSelector = $"div[data-role=\"chip\"][data-value=\"{chipValue}\"]";
 
-            if (B() == PayoutKind.Value1)
+            if (SiteKind() == PayoutKind.Value1)
                 locator = popup.Locator(stackSelector).Locator(chipSelector);
             else if (frame != null)
                 locator = frame.Locator(stackSelector).Locator(chipSelector);
@@ -150,17 +145,17 @@ internal class TableScraper : BetModes
 
             var spots = new List<string>();
 
-            // When BetModes.A(outcome) holds, outcome is read as side-bet flags, and each of a, B
-            // and b can add one spot, so a single call may place Tie and both pairs. Otherwise it
+            // When BetModes.IsSideBet(outcome) holds, outcome is read as side-bet flags, and each of IsTie, IsPlayerPair
+            // and IsBankerPair can add one spot, so a single call may place Tie and both pairs. Otherwise it
             // is a main bet: 66, the same code ParseResolvedResult uses for Banker, picks Banker,
             // and any other value picks Player.
-            if (BetModes.A(outcome))
+            if (BetModes.IsSideBet(outcome))
             {
-                if (BetModes.a(outcome))
+                if (BetModes.IsTie(outcome))
                     spots.Add("Tie");
-                if (BetModes.B(outcome))
+                if (BetModes.IsPlayerPair(outcome))
                     spots.Add("PlayerPair");
-                if (BetModes.b(outcome))
+                if (BetModes.IsBankerPair(outcome))
                     spots.Add("BankerPair");
             }
             else
@@ -200,7 +195,7 @@ internal class TableScraper : BetModes
     /// Opens the games menu and selects the baccarat category. It returns false when there is no
     /// game frame, even in Value1 mode where the locators are built on the popup.
     /// </summary>
-    public override async Task<bool> OpenCategoryAsync(IPage? popup)
+    public override async Task<bool> OpenBaccaratAsync(IPage? popup)
     {
         try
         {
@@ -212,7 +207,7 @@ internal class TableScraper : BetModes
                 return false;
 
             ILocator gamesButton;
-            if (B() == PayoutKind.Value1)
+            if (SiteKind() == PayoutKind.Value1)
                 gamesButton = popup.Locator("button[data-role=games-button]");
             else
                 gamesButton = frame.Locator("button[data-role=games-button]");
@@ -224,7 +219,7 @@ internal class TableScraper : BetModes
 
             ILocator category;
             // Either category id is accepted, and Nth(0) keeps the locator strict when both exist.
-            if (B() == PayoutKind.Value1)
+            if (SiteKind() == PayoutKind.Value1)
                 category = popup.Locator("#category-navigator-baccarat_sicbo").Or(popup.Locator("#category-navigator-baccarat")).Nth(0);
             else
                 category = frame.Locator("#category-navigator-baccarat_sicbo").Or(frame.Locator("#category-navigator-baccarat")).Nth(0);
@@ -247,7 +242,7 @@ internal class TableScraper : BetModes
     /// there is nothing to address, and that counts as success. A button that is not enabled within
     /// 10 seconds, or a failed click, returns false.
     /// </summary>
-    public override async Task<bool> CloseDialogAsync(IPage? popup)
+    public override async Task<bool> ClickNavIconAsync(IPage? popup)
     {
         try
         {
@@ -259,7 +254,7 @@ internal class TableScraper : BetModes
             ILocator? closeButton = null;
             string selector = "button[data-role=\"close-button\"]";
 
-            if (B() == PayoutKind.Value1)
+            if (SiteKind() == PayoutKind.Value1)
                 closeButton = popup.Locator(selector);
             else if (frame != null)
                 closeButton = frame.Locator(selector);
@@ -286,7 +281,7 @@ internal class TableScraper : BetModes
     /// Clicks the first table tile whose id starts with bet. If no tile matches, it scrolls the
     /// lobby list to load more entries before giving up.
     /// </summary>
-    public override async Task<bool> ClickBetSpotAsync(IPage? popup, string bet, string id, BetLevel tableType)
+    public override async Task<bool> ClickTableAsync(IPage? popup, string bet, string id, BetLevel tableType)
     {
         try
         {
@@ -302,7 +297,7 @@ internal class TableScraper : BetModes
             // suffixes.
             var selector = "div[id^='" + bet + "']";
 
-            if (B() == PayoutKind.Value1)
+            if (SiteKind() == PayoutKind.Value1)
                 locator = popup.Locator(selector);
             else
                 locator = frame.Locator(selector);
@@ -312,7 +307,7 @@ internal class TableScraper : BetModes
                 var scrollSelector = "div[class^='customScroll-']";
                 ILocator scroll;
 
-                if (B() == PayoutKind.Value1)
+                if (SiteKind() == PayoutKind.Value1)
                     scroll = popup.Locator(scrollSelector);
                 else
                     scroll = frame.Locator(scrollSelector);
@@ -456,14 +451,14 @@ internal class TableScraper : BetModes
                 continue;
 
             var bl = ci.GetProperty("bl");
-            // Limits pass through BetModes.A and are then cast to uint, so fractional limits are
+            // Limits pass through BetModes.ReadNumber and are then cast to uint, so fractional limits are
             // truncated.
-            var min = BetModes.A(bl.GetProperty("min"));
-            var max = BetModes.A(bl.GetProperty("max"));
+            var min = BetModes.ReadNumber(bl.GetProperty("min"));
+            var max = BetModes.ReadNumber(bl.GetProperty("max"));
             var published = ci.GetProperty("published").GetBoolean();
 
             if (published)
-                A(tableId ?? "", seatCount ?? "", name ?? "", type, (uint)min, (uint)max, false, published, position++);
+                RegisterTable(tableId ?? "", seatCount ?? "", name ?? "", type, (uint)min, (uint)max, false, published, position++);
         }
     }
 
@@ -479,7 +474,7 @@ internal class TableScraper : BetModes
             var tableId = tableHistory.Name;
             var history = ParseHistoryResults(tableHistory.Value.GetProperty("results"));
 
-            A(tableId, history, false);
+            SetHistory(tableId, history, false);
         }
     }
 
@@ -494,7 +489,7 @@ internal class TableScraper : BetModes
             var tableId = tableHistory.Name;
             var history = ParseHistoryResults(tableHistory.Value.GetProperty("results"));
 
-            A(tableId, history, false);
+            SetHistory(tableId, history, false);
         }
     }
 
@@ -518,7 +513,7 @@ internal class TableScraper : BetModes
             if (tableHistory.Value.TryGetProperty("tableStatus", out var tableStatus))
                 state = tableStatus.GetString();
 
-            A(tableId, ToTableStatus(state ?? ""), dealerName ?? "");
+            UpdateTableStatus(tableId, ToTableStatus(state ?? ""), dealerName ?? "");
         }
     }
 
@@ -535,7 +530,7 @@ internal class TableScraper : BetModes
             if (tableHistory.Value.TryGetProperty("tableStatus", out var tableStatus))
                 state = tableStatus.GetString();
 
-            A(tableId, ToTableStatus(state ?? ""), dealerName ?? "");
+            UpdateTableStatus(tableId, ToTableStatus(state ?? ""), dealerName ?? "");
         }
     }
 
@@ -637,7 +632,7 @@ internal class TableScraper : BetModes
 
             if (args.TryGetProperty("balance", out var balanceProp))
             {
-                balance = BetModes.A(balanceProp);
+                balance = BetModes.ReadNumber(balanceProp);
             }
 
             // The balances fallback is tried only when balance was absent or negative. An object
@@ -648,19 +643,19 @@ internal class TableScraper : BetModes
                 switch (balancesProp.ValueKind)
                 {
                     case JsonValueKind.Object:
-                        balance = BetModes.A(balancesProp.GetProperty("combined"));
+                        balance = BetModes.ReadNumber(balancesProp.GetProperty("combined"));
                         break;
 
                     case JsonValueKind.Array:
                         if (balancesProp.GetArrayLength() > 0)
-                            balance = BetModes.A(balancesProp[0].GetProperty("amount"));
+                            balance = BetModes.ReadNumber(balancesProp[0].GetProperty("amount"));
                         break;
                 }
             }
 
             // The cast to ulong truncates, so 1234.9 is reported as 1234.
             if (balance >= 0)
-                A((ulong)balance);
+                UpdateBalance((ulong)balance);
         }
         catch (Exception)
         {
@@ -696,7 +691,7 @@ internal class TableScraper : BetModes
 
             var remainingTime = currentGame.GetProperty("timeRemaining").GetUInt32();
 
-            A(tableId ?? "", active, dealerName ?? "", state, gameId ?? "", gameNo ?? "", cards, history, remainingTime);
+            SetTableState(tableId ?? "", active, dealerName ?? "", state, gameId ?? "", gameNo ?? "", cards, history, remainingTime);
         }
         catch (Exception)
         {
@@ -712,7 +707,7 @@ internal class TableScraper : BetModes
             var gameId = args.GetProperty("gameId").GetString();
             var gameNo = args.GetProperty("gameNumber").GetString();
 
-            A(tableId ?? "", gameId ?? "", gameNo ?? "");
+            StartRound(tableId ?? "", gameId ?? "", gameNo ?? "");
         }
         catch (Exception)
         {
@@ -757,7 +752,7 @@ internal class TableScraper : BetModes
         var tableId = args.GetProperty("tableId").GetString();
         var history = decodeHistory(args.GetProperty("history").GetString());
 
-        A(tableId ?? "", history);
+        UpdateBeadPlate(tableId ?? "", history);
     }
 
     /// <summary>
@@ -781,7 +776,7 @@ internal class TableScraper : BetModes
             if (state == BetSlot.Value5 && remainingTime == 0)
                 state = BetSlot.Value6;
 
-            A(tableId ?? "", state, gameId ?? "", gameNo ?? "", remainingTime);
+            UpdateRoundStatus(tableId ?? "", state, gameId ?? "", gameNo ?? "", remainingTime);
         }
         catch (Exception)
         {
@@ -803,7 +798,7 @@ internal class TableScraper : BetModes
 
             var result = ParseResolvedResult(args);
 
-            A(tableId ?? "", gameId ?? "", gameNo ?? "", result);
+            SetRoundResult(tableId ?? "", gameId ?? "", gameNo ?? "", result);
         }
         catch (Exception)
         {
@@ -831,7 +826,7 @@ internal class TableScraper : BetModes
                 card = ParseCard(cardName ?? "");
             }
 
-            A(tableId ?? "", gameId ?? "", reversed, card);
+            AddCard(tableId ?? "", gameId ?? "", reversed, card);
         }
         catch (Exception)
         {
@@ -854,7 +849,7 @@ internal class TableScraper : BetModes
 
             var reversed = args.GetProperty("spot").GetString() == "Banker";
 
-            A(tableId ?? "", gameId ?? "", reversed, card);
+            AddCard(tableId ?? "", gameId ?? "", reversed, card);
         }
         catch (Exception)
         {
@@ -894,7 +889,7 @@ internal class TableScraper : BetModes
                         for (int index = 0; index < betTypes.Length; ++index)
                         {
                             if (arr.TryGetProperty(betTypes[index], out var el))
-                                bets[index] = (ulong)BetModes.A(el.GetProperty("amount"));
+                                bets[index] = (ulong)BetModes.ReadNumber(el.GetProperty("amount"));
                             else
                                 bets[index] = 0;
                         }
@@ -913,7 +908,7 @@ internal class TableScraper : BetModes
                         {
                             if (arr.TryGetProperty(betTypes[index], out var el))
                             {
-                                bets[index] = (ulong)BetModes.A(el.GetProperty("amount"));
+                                bets[index] = (ulong)BetModes.ReadNumber(el.GetProperty("amount"));
 
                                 if (error == 1)
                                     uint.TryParse(el.GetProperty("error").GetString(), out error);
@@ -926,9 +921,9 @@ internal class TableScraper : BetModes
 
                 ulong total = 0;
                 if (state.TryGetProperty("totalAmount", out var totalAmount))
-                    total = (ulong)BetModes.A(totalAmount);
+                    total = (ulong)BetModes.ReadNumber(totalAmount);
 
-                A(tableId ?? "", gameId ?? "", error, bets, total);
+                UpdateBets(tableId ?? "", gameId ?? "", error, bets, total);
 
                 // The state object can carry a balance or balances field, so the balance is
                 // refreshed from it after the bets are reported.
@@ -973,7 +968,7 @@ internal class TableScraper : BetModes
                 }
             }
 
-            A(tableId ?? "", gameId ?? "", bs);
+            UpdateBetStats(tableId ?? "", gameId ?? "", bs);
         }
         catch (Exception)
         {
@@ -1207,7 +1202,7 @@ internal class TableScraper : BetModes
     }
 
     /// <summary>
-    /// Chip denominations offered for this table, in ascending order. ClickChipAsync matches them
+    /// Chip denominations offered for this table, in ascending order. PlaceBetAsync matches them
     /// against each chip's data-value.
     /// </summary>
     readonly List<uint> chipValues = new List<uint>() {
@@ -1218,9 +1213,5 @@ internal class TableScraper : BetModes
     /// Returns the field itself rather than a copy, so changes made by a caller affect every later
     /// call.
     /// </summary>
-    [SpecialName]
-    protected override List<uint> ChipValues()
-    {
-        return chipValues;
-    }
+    protected override List<uint> GetChipValues => chipValues;
 }

@@ -33,7 +33,7 @@ namespace Rounds
             ImpulseRule rule = GetRule() as ImpulseRule;
             if (rule == null || rule.Pattern == null)
                 return 0;
-            List<string> groups = tableInfo?.SplitGroups();
+            List<string> groups = tableInfo?.SplitGroups;
             if (groups == null)
                 return 0;
             if (rule.Pattern.Length <= 0 || rule.BaseIndex >= groups.Count)

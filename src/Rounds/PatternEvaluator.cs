@@ -14,7 +14,7 @@ namespace Rounds
             PatternRule rule = GetRule() as PatternRule;
             if (rule == null || rule.Elements == null)
                 return 0;
-            string history = tableInfo?.DisplayText();
+            string history = tableInfo?.DisplayText;
             if (history == null)
                 return 0;
             PatternElement best = null;

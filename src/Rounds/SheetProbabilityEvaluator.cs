@@ -40,12 +40,12 @@ namespace Rounds
         /// </summary>
         public override bool IsApplicable(TimedRecord record)
         {
-            if (record == null || record.Label() == string.Empty)
+            if (record == null || record.Label == string.Empty)
                 return false;
             SheetProbabilityRule rule = GetRule() as SheetProbabilityRule;
             if (rule == null)
                 return false;
-            return ComputeSheetRates(record.Label(), rule.Sheet, out _).Item1 > 0.5;
+            return ComputeSheetRates(record.Label, rule.Sheet, out _).Item1 > 0.5;
         }
 
         public override int Evaluate(Session tableInfo, BetSession session, ref string message)

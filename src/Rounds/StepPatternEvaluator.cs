@@ -15,7 +15,7 @@ namespace Rounds
             StepPatternRule rule = GetRule() as StepPatternRule;
             if (rule == null || rule.Elements == null)
                 return 0;
-            string history = tableInfo?.DisplayText();
+            string history = tableInfo?.DisplayText;
             if (history == null)
                 return 0;
             // No step for the level, or a step without elements, gives no bet.

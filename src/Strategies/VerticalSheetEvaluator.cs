@@ -45,7 +45,7 @@ namespace Strategies
                 return 0;
 
             int baseIndex = (cycle - rule.Interval) * rule.Sheet + position;
-            string history = rule.IsTieNeeded() ? tableInfo.Content : tableInfo.DisplayText();
+            string history = rule.IsTieNeeded() ? tableInfo.Content : tableInfo.DisplayText;
             if (baseIndex < 0 || baseIndex >= history.Length)
                 return 0;
             int target = history[baseIndex];

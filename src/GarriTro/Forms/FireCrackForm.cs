@@ -53,7 +53,7 @@ namespace GarriTro.Forms
 
         void LoadResources()
         {
-            foreach (string path in Directory.GetFiles("images\\fireworks", "*.png"))
+            foreach (string path in Directory.GetFiles(Path.Combine("images", "fireworks"), "*.png"))
             {
                 Image image = Image.FromFile(path);
                 if (image != null)
