@@ -12,7 +12,6 @@ using System.Net.WebSockets;
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
-using System.Text.Unicode;
 using System.Xml.Linq;
 
 var builder = WebApplication.CreateBuilder(args);
@@ -133,7 +132,7 @@ static class Casino
     public static readonly List<Client> P1Lobby = new(), P2Lobby = new();
     public static readonly string[] SpotNames = { "Player", "Banker", "Tie", "PlayerPair", "BankerPair" };
 
-    static readonly JsonSerializerOptions JsonOptions = new() { Encoder = JavaScriptEncoder.Create(UnicodeRanges.All) };
+    static readonly JsonSerializerOptions JsonOptions = new() { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
     public static void Setup()
     {
