@@ -545,22 +545,22 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
         StopButton.Click += StopButton_Click;
         LevelDownButton.Location = new Point(15, 334);
         LevelDownButton.Name = "LevelDownButton";
-        LevelDownButton.Size = new Size(85, 28);
+        LevelDownButton.Size = new Size(85, 34);
         LevelDownButton.Text = "단계 -";
         LevelDownButton.Click += LevelDownButton_Click;
         LevelUpButton.Location = new Point(105, 334);
         LevelUpButton.Name = "LevelUpButton";
-        LevelUpButton.Size = new Size(85, 28);
+        LevelUpButton.Size = new Size(85, 34);
         LevelUpButton.Text = "단계 +";
         LevelUpButton.Click += LevelUpButton_Click;
         StepDownButton.Location = new Point(200, 334);
         StepDownButton.Name = "StepDownButton";
-        StepDownButton.Size = new Size(85, 28);
+        StepDownButton.Size = new Size(85, 34);
         StepDownButton.Text = "스텝 -";
         StepDownButton.Click += StepDownButton_Click;
         StepUpButton.Location = new Point(290, 334);
         StepUpButton.Name = "StepUpButton";
-        StepUpButton.Size = new Size(85, 28);
+        StepUpButton.Size = new Size(85, 34);
         StepUpButton.Text = "스텝 +";
         StepUpButton.Click += StepUpButton_Click;
         //
@@ -596,7 +596,7 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
         Label[] labels = { TableLabel, HistoryLabel, BalanceLabel, BetLabel, MessageLabel, TotalsLabel, StatusLabel };
         for (int i = 0; i < labels.Length; i++)
         {
-            labels[i].Location = new Point(15, 375 + i * 28);
+            labels[i].Location = new Point(15, 380 + i * 28);
             labels[i].Size = new Size(965, 24);
             labels[i].AutoEllipsis = true;
         }
@@ -615,7 +615,7 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
         //
         AutoScaleDimensions = new SizeF(8F, 20F);
         AutoScaleMode = AutoScaleMode.Font;
-        ClientSize = new Size(1000, 580);
+        ClientSize = new Size(1000, 590);
         Controls.AddRange(new Control[] { RuleTypeComboBox, MoneyTypeComboBox, MoneyFileButton, MoneyFileLabel, RealCheckBox, EditorPanel, StartButton, StopButton,
             LevelDownButton, LevelUpButton, StepDownButton, StepUpButton, SiteComboBox, OpenButton, LobbyButton, TableListView });
         Controls.AddRange(labels);
