@@ -10,7 +10,15 @@ namespace Betting
             MessageBoxIcon icon = MessageBoxIcon.None)
         {
             Form form = new Form { Owner = owner, Size = new System.Drawing.Size(0, 0), StartPosition = FormStartPosition.CenterParent };
-            Task.Delay(TimeSpan.FromSeconds(seconds)).ContinueWith(delegate (Task task) { form.Close(); }, TaskScheduler.FromCurrentSynchronizationContext());
+            int opened = Application.OpenForms.Count;
+            Task.Delay(TimeSpan.FromSeconds(seconds)).ContinueWith(delegate (Task task)
+            {
+                form.Close();
+                // Mono does not tie its message box to the owner, so the forms opened since, the
+                // message box among them, are closed as well.
+                for (int i = Application.OpenForms.Count - 1; i >= opened; i--)
+                    Application.OpenForms[i].Close();
+            }, TaskScheduler.FromCurrentSynchronizationContext());
             return MessageBox.Show(form, text, caption, buttons, icon);
         }
     }
