@@ -211,14 +211,20 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
             candidate = new BaccaratScraper();
             kind = await BaccaratScraper.DetectLayoutAsync(opened);
         }
-        if (kind == PayoutKind.Value0 || !candidate.AttachPage(opened, kind))
+        if (kind == PayoutKind.Value0)
             return false;
-        OnUiThread(() => Attach(candidate, opened));
+        Attach(candidate, opened);
+        if (!candidate.AttachPage(opened, kind))
+            return false;
+        // The page had loaded before its kind could be told, so it loads again for the reader to
+        // see its requests and sockets from the start.
+        await opened.ReloadAsync();
         return true;
     }
 
     /// <summary>
-    /// Gives the reader a fresh Session and table list and subscribes this window's handlers.
+    /// Gives the reader a fresh Session and table list, bound before any frame can arrive, and
+    /// subscribes this window's handlers.
     /// </summary>
     internal void Attach(BetModes modes, IPage? opened)
     {
@@ -236,8 +242,11 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
         modes.A((object sender, string table, string gameId, string gameNo, uint result) => OnUiThread(() => OnRoundResult(sender, gameId, result)));
         modes.A((object sender, string table, string gameId, uint error, ulong[] bets, ulong total) => OnUiThread(() => OnBets(sender, gameId, error, total)));
         modes.A((object sender, ulong amount) => OnUiThread(() => ForReader(sender, () => balance = amount)));
-        StatusLabel.Text = modes.ProviderName;
-        RefreshTables();
+        OnUiThread(() =>
+        {
+            StatusLabel.Text = modes.ProviderName;
+            RefreshTables();
+        });
     }
 
     private void OnUiThread(Action action)
