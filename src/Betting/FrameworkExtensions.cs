@@ -21,10 +21,10 @@ internal static class FrameworkExtensions
         public static long TickCount64 => Stopwatch.GetTimestamp() / (Stopwatch.Frequency / 1000);
 
         /// <summary>
-        /// The program's own file; under Mono the process is the mono binary, so the entry
-        /// assembly is asked first.
+        /// The program's own file. Under Mono the process is the mono binary, so this is the entry
+        /// assembly, or, in a host without one, a file in the application's folder.
         /// </summary>
-        public static string? ProcessPath => Assembly.GetEntryAssembly()?.Location ?? Process.GetCurrentProcess().MainModule?.FileName;
+        public static string? ProcessPath => Assembly.GetEntryAssembly()?.Location ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, AppDomain.CurrentDomain.FriendlyName);
     }
 
     extension(Array)

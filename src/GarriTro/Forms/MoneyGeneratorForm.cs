@@ -139,8 +139,8 @@ namespace GarriTro.Forms
 			if (StartMoneyComboBox.Text != string.Empty)
 			{
 				var match = Regex.Match(StartMoneyComboBox.Text, @"^\s*([\d,]+)\s*");
-				if (match.Success)
-					ulong.TryParse(match.Groups[1].Value, NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out startMoney);
+				if (match.Success && !ulong.TryParse(match.Groups[1].Value, NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out startMoney))
+					startMoney = ulong.MaxValue;
 			}
 			if (startMoney == ulong.MaxValue)
 			{
@@ -152,7 +152,8 @@ namespace GarriTro.Forms
 			double moneyRate = -1;
 			if (MoneyRateComboBox.Text != string.Empty)
 			{
-				double.TryParse(MoneyRateComboBox.Text, out moneyRate);
+				if (!double.TryParse(MoneyRateComboBox.Text, out moneyRate))
+					moneyRate = -1;
 			}
 			if (moneyRate < 0)
 			{

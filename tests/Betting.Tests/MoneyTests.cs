@@ -1,0 +1,69 @@
+/*
+ * Money files: a ledger created, filled, saved, listed and loaded from a Money folder, and the
+ * generator's table for its default choices and its refusal of an empty field.
+ */
+using System.Reflection;
+using GarriTro.Forms;
+
+namespace Betting.Tests;
+
+[Collection("Program state")]
+public class MoneyTests
+{
+    [Fact]
+    public void LedgerIsCreatedFilledSavedListedAndLoaded()
+    {
+        var names = Ledger.Names.ToList();
+        string oldFolder = Ledger.FolderPath;
+        string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "Money");
+        try
+        {
+            Ledger.ScanFolder(folder);
+            Assert.True(Directory.Exists(folder));
+            Assert.Empty(Ledger.Names);
+
+            var ledger = Ledger.Create("x")!;
+            Assert.True(File.Exists(Path.Combine(folder, "x.mny")));
+            ledger.SetCell(0, 0, 1000);
+            ledger.SetCell(2, 1, 5000);
+            Assert.Equal(3, ledger.RowCount);
+            ledger.SetCell(2, 1, 0);
+            Assert.Equal(2, ledger.RowCount);
+            Ledger.Save(ledger);
+
+            Ledger.ScanFolder(folder);
+            Assert.Equal(new[] { "x" }, Ledger.Names);
+            var loaded = Ledger.Load("x")!;
+            Assert.Equal("x", loaded.Name);
+            Assert.Equal(new[] { new ulong[] { 1000 }, new ulong[0] }, loaded.Cells!.Select(r => r.ToArray()));
+        }
+        finally
+        {
+            Ledger.FolderPath = oldFolder;
+            Ledger.Names.Clear();
+            Ledger.Names.AddRange(names);
+            Directory.Delete(Path.GetDirectoryName(folder)!, true);
+        }
+    }
+
+    [Fact]
+    public void GeneratorGivesTheDefaultTableAndRefusesAnEmptyField()
+    {
+        var tables = new List<(int Column, ulong[] Values)>();
+        UiThread.Run(async () =>
+        {
+            using var form = new MoneyGeneratorForm();
+            form.MoneyGenerated += (sender, column, values) => tables.Add((column, values));
+            var click = typeof(MoneyGeneratorForm).GetMethod("GenerateButton_Click", BindingFlags.Instance | BindingFlags.NonPublic)!;
+            var args = new object[] { form, EventArgs.Empty };
+            click.Invoke(form, args);
+            form.Controls.Find("StartMoneyComboBox", true).Single().Text = "";
+            click.Invoke(form, args);
+            await Task.CompletedTask;
+        }, TimeSpan.FromSeconds(20));
+
+        var table = Assert.Single(tables);
+        Assert.Equal(0, table.Column);
+        Assert.Equal(new ulong[] { 1_000, 2_000, 4_000, 8_000, 16_000, 32_000, 64_000, 128_000, 256_000, 512_000 }, table.Values);
+    }
+}
