@@ -1041,7 +1041,7 @@ namespace Betting
 				string? ipage = child.Attributes["table"]?.Value;
 				string? place = child.Attributes["place"]?.Value;
 				int card = ParseCard(child.Attributes["sc"]?.Value ?? "");
-				AddCard(ipage ?? "", "", place == "player", (uint)card);
+				AddCard(ipage ?? "", "", place != "player", (uint)card);
 			}
 			catch
 			{

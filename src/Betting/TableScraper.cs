@@ -1036,7 +1036,7 @@ internal class TableScraper : BetModes
             for (int b = 0; b < handKeys.Length; b++)
             {
                 var hand = gameData.GetProperty(handKeys[b]);
-                var cards = gameData.GetProperty("cards");
+                var cards = hand.GetProperty("cards");
 
                 foreach (var card in cards.EnumerateArray())
                     alwaysLeftRight[b].Add((uint)card.GetUInt32());

@@ -468,9 +468,8 @@ sealed class Table
             var left = r.Phase == "BetsOpen" ? (uint)Math.Max(0, (r.BetsEnd - DateTime.UtcNow).TotalMilliseconds) : 0u;
             var gameData = new Dictionary<string, object>
             {
-                ["playerHand"] = new { cards = r.Hand(false).Select(c => c.Evo), score = r.Score(false) },
-                ["bankerHand"] = new { cards = r.Hand(true).Select(c => c.Evo), score = r.Score(true) },
-                ["cards"] = r.Dealt.Select(d => d.C.Code),
+                ["playerHand"] = new { cards = r.Hand(false).Select(c => c.Code), score = r.Score(false) },
+                ["bankerHand"] = new { cards = r.Hand(true).Select(c => c.Code), score = r.Score(true) },
             };
             if (r.Phase == "Finished")
                 gameData["result"] = EvoResult(r);

@@ -1,6 +1,6 @@
 /*
  * Money files: a ledger created, filled, saved, listed and loaded from a Money folder, and the
- * generator's table for its default choices and its refusal of an empty field.
+ * generator's table for its default choices and its refusal of a rate it cannot read.
  */
 using System.Reflection;
 using GarriTro.Forms;
@@ -47,7 +47,7 @@ public class MoneyTests
     }
 
     [Fact]
-    public void GeneratorGivesTheDefaultTableAndRefusesAnEmptyField()
+    public void GeneratorGivesTheDefaultTableAndRefusesAnUnreadableField()
     {
         var tables = new List<(int Column, ulong[] Values)>();
         UiThread.Run(async () =>
@@ -57,7 +57,7 @@ public class MoneyTests
             var click = typeof(MoneyGeneratorForm).GetMethod("GenerateButton_Click", BindingFlags.Instance | BindingFlags.NonPublic)!;
             var args = new object[] { form, EventArgs.Empty };
             click.Invoke(form, args);
-            form.Controls.Find("StartMoneyComboBox", true).Single().Text = "";
+            form.Controls.Find("MoneyRateComboBox", true).Single().Text = "abc";
             click.Invoke(form, args);
             await Task.CompletedTask;
         }, TimeSpan.FromSeconds(20));

@@ -6,6 +6,7 @@ using GarriTro.Config;
 
 namespace Betting.Tests;
 
+[Collection("Program state")]
 public class SettingsTests
 {
     [Fact]
