@@ -388,7 +388,7 @@ sealed class Table
                 }
                 await Task.Delay(Casino.PauseMs);
                 List<string> result;
-                string lobby;
+                List<string> lobby;
                 lock (Casino.Gate)
                 {
                     Resolve(r);
@@ -407,11 +407,11 @@ sealed class Table
                             PpStatistic(),
                         };
                     lobby = Provider == 1
-                        ? Casino.Json(new { type = "lobby.historyUpdated", args = new Dictionary<string, object> { [Id] = new { results = EvoResults() } } })
-                        : PpSnapshot();
+                        ? new() { Casino.Json(new { type = "lobby.historyUpdated", args = new Dictionary<string, object> { [Id] = new { results = EvoResults() } } }) }
+                        : PpUpdate(r);
                 }
                 await Send(result);
-                await Casino.Broadcast(Provider == 1 ? Casino.P1Lobby : Casino.P2Lobby, new() { lobby });
+                await Casino.Broadcast(Provider == 1 ? Casino.P1Lobby : Casino.P2Lobby, lobby);
                 await Task.Delay(Casino.PauseMs);
             }
         }
@@ -623,8 +623,8 @@ sealed class Table
 
     /// <summary>
     /// The table's lobby entry. gameResult lists every round of the shoe (the reader uses it below
-    /// 20 rounds); statistics holds the road as columns of one streak each, at most six cells of
-    /// "P0n"/"B0n" where n counts the ties after that cell.
+    /// 20 rounds); statistics holds the road as columns of one streak each, six cells of "P0n"/"B0n"
+    /// (n counts the ties after that cell) then "" up to six, as the reader reads every column.
     /// </summary>
     public string PpSnapshot()
     {
@@ -641,13 +641,28 @@ sealed class Table
                 columns.Add(new());
             columns[^1].Add((r.Winner, 0));
         }
-        var road = columns.Select(c => c.Select(x => $"{x.W}0{Math.Min(x.Ties, 9)}"));
+        var road = columns.Select(c => c.Select(x => $"{x.W}0{Math.Min(x.Ties, 9)}").Concat(Enumerable.Repeat("", 6 - c.Count)));
         return Casino.Json(new
         {
             tableId = OpId, tableName = EnName, tableType = "BACCARAT", tableSubtype = "speedbaccarat", tableOpen = true,
             tableLimits = new { minBet = 1000, maxBet = 5_000_000 },
-            gameResult = history.Select(r => new { winner = r.Winner switch { 'P' => "PLAYER_WIN", 'B' => "BANKER_WIN", _ => "TIE" } }),
+            gameResult = history.Select(PpResult),
             statistics = Casino.Json(road),
         });
     }
+
+    /// <summary>
+    /// The lobby update after a round: its result, appended by the reader; the first round of a
+    /// shoe is preceded by an empty road, which clears the table's history.
+    /// </summary>
+    List<string> PpUpdate(Round r)
+    {
+        var update = new List<string>();
+        if (history.Count == 1)
+            update.Add(Casino.Json(new { tableId = OpId, statistics = "[]" }));
+        update.Add(Casino.Json(new { tableId = OpId, gameResult = new[] { PpResult(r) } }));
+        return update;
+    }
+
+    static object PpResult(Round r) => new { winner = r.Winner switch { 'P' => "PLAYER_WIN", 'B' => "BANKER_WIN", _ => "TIE" } };
 }

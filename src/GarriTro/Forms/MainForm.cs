@@ -396,11 +396,12 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
     }
 
     /// <summary>
-    /// The provider's answer to a real bet: accepted prices it at the accepted total.
+    /// The provider's answer to a real bet, sent again after each chip: accepted prices it at the
+    /// accepted total so far.
     /// </summary>
     private void OnBets(object sender, string gameId, uint error, ulong total)
     {
-        if (sender != reader || !config.IsReal || betSession.Payout.State != PayoutLevel.Value1)
+        if (sender != reader || !config.IsReal || betSession.Payout.State is not (PayoutLevel.Value1 or PayoutLevel.Value3))
             return;
         if (gameId != string.Empty && gameId != betGameId)
             return;
