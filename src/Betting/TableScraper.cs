@@ -145,10 +145,10 @@ internal class TableScraper : BetModes
 
             var spots = new List<string>();
 
-            // When BetModes.IsSideBet(outcome) holds, outcome is read as side-bet flags, and each of IsTie, IsPlayerPair
-            // and IsBankerPair can add one spot, so a single call may place Tie and both pairs. Otherwise it
-            // is a main bet: 66, the same code ParseResolvedResult uses for Banker, picks Banker,
-            // and any other value picks Player.
+            // When BetModes.IsSideBet(outcome) holds, outcome is read as side-bet flags, and each of
+            // IsTie, IsPlayerPair and IsBankerPair can add one spot, so a single call may place Tie
+            // and both pairs. Otherwise it is a main bet: 66, the same code ParseResolvedResult uses
+            // for Banker, picks Banker, and any other value picks Player.
             if (BetModes.IsSideBet(outcome))
             {
                 if (BetModes.IsTie(outcome))
@@ -451,8 +451,8 @@ internal class TableScraper : BetModes
                 continue;
 
             var bl = ci.GetProperty("bl");
-            // Limits pass through BetModes.ReadNumber and are then cast to uint, so fractional limits are
-            // truncated.
+            // Limits pass through BetModes.ReadNumber and are then cast to uint, so fractional limits
+            // are truncated.
             var min = BetModes.ReadNumber(bl.GetProperty("min"));
             var max = BetModes.ReadNumber(bl.GetProperty("max"));
             var published = ci.GetProperty("published").GetBoolean();
