@@ -5,7 +5,6 @@
  */
 using System.Reflection;
 using GarriTro;
-using GarriTro.Config;
 using GarriTro.Forms;
 using Microsoft.Playwright;
 
@@ -27,12 +26,7 @@ public class MainFormLiveTests : IClassFixture<CasinoSiteFixture>
     [Fact]
     public void OpensTheSiteListsThePopupsTablesEntersOneAndBetsThere()
     {
-        string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-        Directory.CreateDirectory(folder);
-        AppConfig.Load(Path.Combine(folder, "config.xml"));
-        AppSetting.Load(Path.Combine(folder, "setting.xml"));
-        Ledger.ScanFolder(Path.Combine(folder, "Money"));
-        var config = AppConfig.Instance!.MainConfig;
+        var config = MainFormTests.LoadSettings();
         config.RuleType = RuleType.Pattern;
         config.PatternRule.SetElements("B-P\nP-P", out _); // always Player
         config.MoneyType = MoneyType.Martine;

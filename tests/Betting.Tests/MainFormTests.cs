@@ -22,7 +22,7 @@ public class MainFormTests
     /// <summary>
     /// Fresh settings in a temporary folder, with the money folder there too.
     /// </summary>
-    static MainConfig LoadSettings()
+    internal static MainConfig LoadSettings()
     {
         string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         Directory.CreateDirectory(folder);
