@@ -39,15 +39,11 @@ namespace MaterialSkin
         public ColorScheme(Primary primary, Primary darkPrimary, Primary lightPrimary, Accent accent, TextShade textShade)
         {
             PrimaryColor = ToColor((int)primary);
-            DarkPrimaryColor = ToColor((int)darkPrimary);
-            LightPrimaryColor = ToColor((int)lightPrimary);
             AccentColor = ToColor((int)accent);
             TextColor = ToColor((int)textShade);
         }
 
         public Color PrimaryColor { get; }
-        public Color DarkPrimaryColor { get; }
-        public Color LightPrimaryColor { get; }
         public Color AccentColor { get; }
         /// <summary>Text colour on primary- or accent-coloured surfaces.</summary>
         public Color TextColor { get; }
