@@ -122,18 +122,19 @@ namespace Betting
             if (betLabel == BetLabel && State == PayoutLevel.Value3)
             {
                 ulong potential = GetPotentialPayout();
-                // Side-bet payouts: a tie pays 8 times the stake on outcome 84, and the pairs pay 11
-                // times when Session.IsTimed or Session.IsLocked holds. With tie and player pair on a stake of
-                // 100 and outcome 84, a payout of 800 against 200 at risk gives 87.
+                // Side-bet payouts, stake included as for the main bets: a tie returns 9 times the
+                // stake on outcome 84 (8 to 1), and the pairs return 12 times (11 to 1) when
+                // Session.IsTimed or Session.IsLocked holds. With tie and player pair on a stake of
+                // 100 and outcome 84, a payout of 900 against 200 at risk gives 87.
                 if (BetModes.IsSideBet(Mode))
                 {
                     Payout = 0;
                     if (BetModes.IsTie(Mode))
-                        Payout = Payout + (ulong)(Stake * (outcome == 84 ? 8d : 0d));
+                        Payout = Payout + (ulong)(Stake * (outcome == 84 ? 9d : 0d));
                     if (BetModes.IsPlayerPair(Mode))
-                        Payout = Payout + (ulong)(Stake * (Session.IsTimed(result) ? 11d : 0d));
+                        Payout = Payout + (ulong)(Stake * (Session.IsTimed(result) ? 12d : 0d));
                     if (BetModes.IsBankerPair(Mode))
-                        Payout = Payout + (ulong)(Stake * (Session.IsLocked(result) ? 11d : 0d));
+                        Payout = Payout + (ulong)(Stake * (Session.IsLocked(result) ? 12d : 0d));
                 }
                 else if (Mode == outcome)
                 {

@@ -1,7 +1,9 @@
 /*
  * The main window behind the login (issue 5), made without its Load: the rule type shows its
  * editor, Start needs a money file, and a round fed through a reader's frames is bet on the
- * ledger's stake, settled into the progression and stopped by the loss limit.
+ * ledger's stake, settled into the progression and stopped by the loss limit; a real side bet is
+ * priced per spot (issue 9); a vertical sheet follows the bet round's position (issue 10); the
+ * stop message closes only what opened while it was shown (issue 11).
  */
 using System.Reflection;
 using GarriTro;
@@ -113,6 +115,113 @@ public class MainFormTests
             Assert.Equal(-1000L, Field<long>(form, "profit"));
             Assert.False(config.BettingEnable);
             return Task.CompletedTask;
+        }, Timeout);
+    }
+
+    [Fact]
+    public void ARealSideBetKeepsTheAmountOnOneSpotAndIsPaidWithIt()
+    {
+        MainConfig config = LoadSettings();
+        config.RuleType = RuleType.TiePairCombination;
+        config.TiePairRule.TieEnable = config.TiePairRule.BankerPairEnable = true;
+        config.MoneyType = MoneyType.Martine;
+        config.IsReal = true;
+        Ledger ledger = Ledger.Create("side")!;
+        ledger.SetCell(0, 0, 1000);
+        Ledger.Save(ledger);
+        config.MoneyFile = "side";
+        UiThread.Run(() =>
+        {
+            using var form = new MainForm();
+            var reader = new Evolution();
+            form.Attach(reader, null);
+            form.StartButton_Click(form, EventArgs.Empty);
+            var bets = Field<BetSession>(form, "betSession");
+            void Round(string type, string more = "") =>
+                reader.Game(type, """{"tableId":"t1","gameId":"g1","gameNumber":"7" """ + more + "}");
+
+            Round("baccarat.newGame");
+            Round("baccarat.gameState", ""","betting":"BetsOpen","dealing":"Idle","timeRemaining":15000""");
+            // The provider's answer counts the stake laid on each of the two spots.
+            Round("baccarat.playerBettingState", ""","state":{"status":"Accepted","acceptedBets":{"Tie":{"amount":1000},"BankerPair":{"amount":1000}},"totalAmount":2000}""");
+            Assert.Equal((1000ul, 2000ul), (bets.Payout.Stake, bets.Payout.GetPotentialPayout()));
+
+            // A tie with a banker pair gives back 9 and 12 times the stake: 21,000 for 2,000 at risk.
+            Round("baccarat.resolved", ""","result":{"winner":"Tie","playerPair":false,"bankerPair":true}""");
+            Assert.Equal(19000L, Field<long>(form, "profit"));
+            return Task.CompletedTask;
+        }, Timeout);
+    }
+
+    /// <summary>
+    /// Feeds the shoe round by round to a vertical sheet of 3 with interval 1 on virtual bets, and
+    /// gives what the window bet each round, '-' for none.
+    /// </summary>
+    static string SheetBets(bool useTie, string shoe)
+    {
+        MainConfig config = LoadSettings();
+        config.RuleType = RuleType.VerticalSheet;
+        config.VerticalSheetRule.UseTie = useTie;
+        config.MoneyType = MoneyType.Martine;
+        config.IsReal = false;
+        Ledger ledger = Ledger.Create("sheet")!;
+        ledger.SetCell(0, 0, 1000);
+        ledger.SetCell(1, 0, 2000);
+        Ledger.Save(ledger);
+        config.MoneyFile = "sheet";
+        string placed = "";
+        UiThread.Run(() =>
+        {
+            using var form = new MainForm();
+            var reader = new Evolution();
+            form.Attach(reader, null);
+            form.StartButton_Click(form, EventArgs.Empty);
+            var bets = Field<BetSession>(form, "betSession");
+            for (int i = 0; i < shoe.Length; i++)
+            {
+                void Round(string type, string more = "") =>
+                    reader.Game(type, $$"""{"tableId":"t1","gameId":"g{{i}}","gameNumber":"{{i}}" {{more}}}""");
+                Round("baccarat.newGame");
+                Round("baccarat.gameState", ""","betting":"BetsOpen","dealing":"Idle","timeRemaining":15000""");
+                placed += bets.Payout.BetLabel == $"g{i}" ? (char)bets.Payout.Mode : '-';
+                string winner = shoe[i] switch { 'P' => "Player", 'B' => "Banker", _ => "Tie" };
+                Round("baccarat.resolved", $$$""","result":{"winner":"{{{winner}}}","playerPair":false,"bankerPair":false}""");
+                // The shoe so far, each round encoded as in the other tests: P "#$", B "#>", T "#J".
+                string history = string.Concat(shoe.Take(i + 1).Select(c => c == 'P' ? "#$" : c == 'B' ? "#>" : "#J"));
+                reader.Game("baccarat.encodedShoeState", $$"""{"tableId":"t1","history":"{{history}}"}""");
+            }
+            return Task.CompletedTask;
+        }, Timeout);
+        return placed;
+    }
+
+    [Fact]
+    public void VerticalSheetBetsOnThroughASheetFromTheBetRoundsPosition()
+    {
+        // Without ties a sheet is bet on after a loss; counting ties, a sheet that has won is not
+        // bet again (KeepBetting off) and a tie on a main bet leaves the sheet open.
+        Assert.Equal("---PBBBPB", SheetBets(false, "PBBBPBPBP"));
+        Assert.Equal("---PB-BBP", SheetBets(true, "PBTBBPPTB"));
+    }
+
+    [Fact]
+    public void TheStopMessageLeavesAFormOpenedAfterItWasDismissed()
+    {
+        UiThread.Run(async () =>
+        {
+            using var owner = new Form();
+            using var dismiss = new System.Windows.Forms.Timer { Interval = 200, Enabled = true };
+            dismiss.Tick += (sender, e) =>
+            {
+                foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                    box.Close();
+            };
+            DelayedMessage.ShowDelayed(owner, 1, "목표 수익에 도달하여 배팅을 정지합니다.", "알림");
+            dismiss.Enabled = false;
+            using var later = new Form();
+            later.Show();
+            await Task.Delay(1500);
+            Assert.Contains(later, Application.OpenForms.Cast<Form>());
         }, Timeout);
     }
 }

@@ -235,8 +235,9 @@ public class ReaderTests
         // Tie and banker pair, as TiePairEvaluator builds them: 200 at risk on a stake of 100.
         int target = (5 << 8) + 67;
 
-        Assert.Equal((87, 800ul), Price(target, 84));
-        Assert.Equal((87, 1100ul), Price(target, 66 | Session.LockBit));
+        // Each winning spot gives back its stake with the odds: 9 times on a tie, 12 on a pair.
+        Assert.Equal((87, 900ul), Price(target, 84));
+        Assert.Equal((87, 1200ul), Price(target, 66 | Session.LockBit));
         Assert.Equal((76, 0ul), Price(target, 80 | Session.TimedBit));
     }
 

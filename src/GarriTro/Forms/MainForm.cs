@@ -65,11 +65,12 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
     private Action<RuleEvaluator, PayoutStage, object[]>? roundEvent;
 
     /// <summary>
-    /// The game the open bet was placed on, and the level and step it was placed at.
+    /// The game the open bet was placed on, and the round's position in the shoe when it was placed
+    /// (Session.StartOffset and EndOffset), which the evaluator keeps with the result.
     /// </summary>
     private string betGameId = "";
-    private int betLevel;
-    private int betStep;
+    private int betStartOffset;
+    private int betEndOffset;
     private long profit;
     private ulong balance;
 
@@ -292,10 +293,23 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
             betSession.OnRoundClosed(betGameId);
     }
 
+    /// <summary>
+    /// A lobby that loads anew sends every table's snapshot again, so when the way back loads a
+    /// document the table list starts over.
+    /// </summary>
     private async void LobbyButton_Click(object? sender, EventArgs e)
     {
-        if (reader != null && await reader.ClickNavIconAsync(page))
+        if (reader == null || page == null)
+            return;
+        EventHandler<IRequest> startOver = (_, request) =>
+        {
+            if (request.IsNavigationRequest)
+                tables.ClearRecords();
+        };
+        page.Request += startOver;
+        if (await reader.ClickNavIconAsync(page))
             await reader.OpenBaccaratAsync(page);
+        page.Request -= startOver;
     }
 
     internal void StartButton_Click(object? sender, EventArgs e)
@@ -378,13 +392,14 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
         roundEvent?.Invoke(betSession.Evaluator, PayoutStage.ShowProbabilities, Array.Empty<object>());
         if (target == 0)
             return;
-        betLevel = betSession.GetCurrentLevel();
+        int betLevel = betSession.GetCurrentLevel();
         if ((target == 80 || target == 66) && AppSetting.Instance.BettingSet.IsReversedByNR(betLevel))
             target = target == 80 ? 66 : 80;
-        betStep = config.MoneyType is MoneyType.Cruze or MoneyType.MultiMartine ? betSession.GetPatternStep() : 0;
+        int betStep = config.MoneyType is MoneyType.Cruze or MoneyType.MultiMartine ? betSession.GetPatternStep() : 0;
         ulong stake = ledger.GetCell(betLevel, betStep);
         if (stake == ulong.MaxValue || stake == 0)
             return;
+        (betStartOffset, betEndOffset) = (session.StartOffset, session.EndOffset);
 
         betSession.OnBetPlaced(gameId, target, stake, false, message);
         MessageLabel.Text = message;
@@ -397,7 +412,8 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
 
     /// <summary>
     /// The provider's answer to a real bet, sent again after each chip: accepted prices it at the
-    /// accepted total so far.
+    /// accepted total so far. A side bet's total covers all its flagged spots, and the tracker keeps
+    /// the amount on one spot.
     /// </summary>
     private void OnBets(object sender, string gameId, uint error, ulong total)
     {
@@ -405,6 +421,9 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
             return;
         if (gameId != string.Empty && gameId != betGameId)
             return;
+        int mode = betSession.Payout.Mode;
+        if (BetModes.IsSideBet(mode))
+            total /= (ulong)Math.Max(1, (BetModes.IsTie(mode) ? 1 : 0) + (BetModes.IsPlayerPair(mode) ? 1 : 0) + (BetModes.IsBankerPair(mode) ? 1 : 0));
         betSession.OnBetStateChanged(betGameId, error == 0 ? PayoutLevel.Value3 : PayoutLevel.Value6, total);
         UpdateStatus();
     }
@@ -414,7 +433,7 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
         if (sender != reader || gameId != betGameId || betSession.Evaluator == null)
             return;
         ulong atRisk = betSession.Payout.GetPotentialPayout();
-        int outcome = betSession.ApplyResult(betLevel, betStep, betGameId, result, config.MoneyType, ledger!);
+        int outcome = betSession.ApplyResult(betStartOffset, betEndOffset, betGameId, result, config.MoneyType, ledger!);
         if (outcome == 0)
             return;
         long won = (long)betSession.Payout.Payout - (long)atRisk;
