@@ -24,14 +24,6 @@ public class MainFormLiveTests : IClassFixture<CasinoSiteFixture>
 
     static void Click(MainForm form, string handler) => typeof(MainForm).GetMethod(handler, Private)!.Invoke(form, new object?[] { form, EventArgs.Empty });
 
-    static Ledger Money(ulong stake)
-    {
-        var money = Ledger.Create("live")!;
-        money.SetCell(0, 0, stake);
-        Ledger.Save(money);
-        return money;
-    }
-
     /// <summary>
     /// Opens the site in the window, clicks the provider's link and waits for its two tables to be
     /// listed with their history, then runs body with the window, the popup and the list's rows.
@@ -85,7 +77,7 @@ public class MainFormLiveTests : IClassFixture<CasinoSiteFixture>
         config.PatternRule.SetElements("B-P\nP-P", out _); // always Player
         config.MoneyType = MoneyType.Martine;
         config.IsReal = true;
-        config.MoneyFile = Money(7000).Name; // two chips: 5000 and 2000
+        MainFormTests.Money(config, 7000); // two chips: 5000 and 2000
 
         Live("#evolution", new[] { "스피드 바카라 A", "스피드 바카라 B" }, async (form, popup, items) =>
         {
@@ -110,7 +102,7 @@ public class MainFormLiveTests : IClassFixture<CasinoSiteFixture>
         config.TiePairRule.TieEnable = config.TiePairRule.PlayerPairEnable = config.TiePairRule.BankerPairEnable = true;
         config.MoneyType = MoneyType.Martine;
         config.IsReal = true;
-        config.MoneyFile = Money(1000).Name;
+        MainFormTests.Money(config, 1000);
 
         Live("#pragmatic", new[] { "스피드 바카라 1", "스피드 바카라 2" }, async (form, popup, items) =>
         {

@@ -34,6 +34,36 @@ public class MainFormTests
         return AppConfig.Instance!.MainConfig;
     }
 
+    /// <summary>
+    /// A saved ledger with one stake a row, made the money file.
+    /// </summary>
+    internal static void Money(MainConfig config, params ulong[] stakes)
+    {
+        Ledger ledger = Ledger.Create("stakes")!;
+        for (int row = 0; row < stakes.Length; row++)
+            ledger.SetCell(row, 0, stakes[row]);
+        Ledger.Save(ledger);
+        config.MoneyFile = ledger.Name!;
+    }
+
+    /// <summary>
+    /// On the UI thread: a window with a reader attached and betting started, handed to body with
+    /// a feed of the reader's round frames (game, type, more arguments) and the bet session.
+    /// </summary>
+    static void Betting(Action<MainForm, Evolution, Action<string, string, string>, BetSession> body)
+    {
+        UiThread.Run(() =>
+        {
+            using var form = new MainForm();
+            var reader = new Evolution();
+            form.Attach(reader, null);
+            form.StartButton_Click(form, EventArgs.Empty);
+            body(form, reader, (gameId, type, more) =>
+                reader.Game(type, $$"""{"tableId":"t1","gameId":"{{gameId}}","gameNumber":"7" {{more}}}"""), Field<BetSession>(form, "betSession"));
+            return Task.CompletedTask;
+        }, Timeout);
+    }
+
     [Fact]
     public void RuleTypeShowsTheEditorHoldingThatRule()
     {
@@ -67,8 +97,7 @@ public class MainFormTests
             form.StartButton_Click(form, EventArgs.Empty);
             Assert.False(config.BettingEnable);
 
-            Ledger.Create("base")!.SetCell(0, 0, 1000);
-            config.MoneyFile = "base";
+            Money(config, 1000);
             form.StartButton_Click(form, EventArgs.Empty);
             Assert.True(config.BettingEnable);
             Assert.False(Field<Panel>(form, "EditorPanel").Controls[0].Enabled);
@@ -88,20 +117,10 @@ public class MainFormTests
         config.MoneyType = MoneyType.Martine;
         config.IsReal = false;
         config.StopLossMoney = 1000;
-        Ledger ledger = Ledger.Create("martine")!;
-        ledger.SetCell(0, 0, 1000);
-        ledger.SetCell(1, 0, 2000);
-        Ledger.Save(ledger);
-        config.MoneyFile = "martine";
-        UiThread.Run(() =>
+        Money(config, 1000, 2000);
+        Betting((form, reader, game, bets) =>
         {
-            using var form = new MainForm();
-            var reader = new Evolution();
-            form.Attach(reader, null);
-            form.StartButton_Click(form, EventArgs.Empty);
-            var bets = Field<BetSession>(form, "betSession");
-            void Round(string type, string more = "") =>
-                reader.Game(type, """{"tableId":"t1","gameId":"g1","gameNumber":"7" """ + more + "}");
+            void Round(string type, string more = "") => game("g1", type, more);
 
             reader.Game("baccarat.encodedShoeState", """{"tableId":"t1","history":"#$#>#J#>"}""");
             Round("baccarat.newGame");
@@ -114,8 +133,7 @@ public class MainFormTests
             Assert.Equal((1, 1), (bets.TotalLosses, bets.GetCurrentLevel()));
             Assert.Equal(-1000L, Field<long>(form, "profit"));
             Assert.False(config.BettingEnable);
-            return Task.CompletedTask;
-        }, Timeout);
+        });
     }
 
     [Fact]
@@ -126,19 +144,10 @@ public class MainFormTests
         config.TiePairRule.TieEnable = config.TiePairRule.BankerPairEnable = true;
         config.MoneyType = MoneyType.Martine;
         config.IsReal = true;
-        Ledger ledger = Ledger.Create("side")!;
-        ledger.SetCell(0, 0, 1000);
-        Ledger.Save(ledger);
-        config.MoneyFile = "side";
-        UiThread.Run(() =>
+        Money(config, 1000);
+        Betting((form, reader, game, bets) =>
         {
-            using var form = new MainForm();
-            var reader = new Evolution();
-            form.Attach(reader, null);
-            form.StartButton_Click(form, EventArgs.Empty);
-            var bets = Field<BetSession>(form, "betSession");
-            void Round(string type, string more = "") =>
-                reader.Game(type, """{"tableId":"t1","gameId":"g1","gameNumber":"7" """ + more + "}");
+            void Round(string type, string more = "") => game("g1", type, more);
 
             Round("baccarat.newGame");
             Round("baccarat.gameState", ""","betting":"BetsOpen","dealing":"Idle","timeRemaining":15000""");
@@ -149,8 +158,7 @@ public class MainFormTests
             // A tie with a banker pair gives back 9 and 12 times the stake: 21,000 for 2,000 at risk.
             Round("baccarat.resolved", ""","result":{"winner":"Tie","playerPair":false,"bankerPair":true}""");
             Assert.Equal(19000L, Field<long>(form, "profit"));
-            return Task.CompletedTask;
-        }, Timeout);
+        });
     }
 
     /// <summary>
@@ -164,23 +172,13 @@ public class MainFormTests
         config.VerticalSheetRule.UseTie = useTie;
         config.MoneyType = MoneyType.Martine;
         config.IsReal = false;
-        Ledger ledger = Ledger.Create("sheet")!;
-        ledger.SetCell(0, 0, 1000);
-        ledger.SetCell(1, 0, 2000);
-        Ledger.Save(ledger);
-        config.MoneyFile = "sheet";
+        Money(config, 1000, 2000);
         string placed = "";
-        UiThread.Run(() =>
+        Betting((form, reader, game, bets) =>
         {
-            using var form = new MainForm();
-            var reader = new Evolution();
-            form.Attach(reader, null);
-            form.StartButton_Click(form, EventArgs.Empty);
-            var bets = Field<BetSession>(form, "betSession");
             for (int i = 0; i < shoe.Length; i++)
             {
-                void Round(string type, string more = "") =>
-                    reader.Game(type, $$"""{"tableId":"t1","gameId":"g{{i}}","gameNumber":"{{i}}" {{more}}}""");
+                void Round(string type, string more = "") => game($"g{i}", type, more);
                 Round("baccarat.newGame");
                 Round("baccarat.gameState", ""","betting":"BetsOpen","dealing":"Idle","timeRemaining":15000""");
                 placed += bets.Payout.BetLabel == $"g{i}" ? (char)bets.Payout.Mode : '-';
@@ -190,8 +188,7 @@ public class MainFormTests
                 string history = string.Concat(shoe.Take(i + 1).Select(c => c == 'P' ? "#$" : c == 'B' ? "#>" : "#J"));
                 reader.Game("baccarat.encodedShoeState", $$"""{"tableId":"t1","history":"{{history}}"}""");
             }
-            return Task.CompletedTask;
-        }, Timeout);
+        });
         return placed;
     }
 
