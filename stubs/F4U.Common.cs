@@ -49,6 +49,13 @@ namespace F4U.Common
         public string? FilePath { get; set; }
 
         /// <summary>
+        /// Mono's SoundPlayer, given no sound device, plays nothing and retries for ever on its
+        /// pool thread, so under Mono there is a device to play to only with an ALSA playback one.
+        /// </summary>
+        static readonly bool HasDevice = Type.GetType("Mono.Runtime") == null
+            || (Directory.Exists("/dev/snd") && Directory.GetFiles("/dev/snd", "pcmC*p").Length > 0);
+
+        /// <summary>
         /// Starts playing FilePath and returns at once. A missing or unreadable file, or no sound
         /// device, means silence: Mono's SoundPlayer would otherwise fail on a pool thread (where
         /// nothing can catch it) when it cannot open the file, so the file is read here first.
@@ -57,7 +64,7 @@ namespace F4U.Common
         {
             try
             {
-                if (string.IsNullOrEmpty(FilePath) || !File.Exists(FilePath)) return;
+                if (!HasDevice || string.IsNullOrEmpty(FilePath) || !File.Exists(FilePath)) return;
                 var player = new SoundPlayer(new MemoryStream(File.ReadAllBytes(FilePath)));
                 player.Load();
                 player.Play();
