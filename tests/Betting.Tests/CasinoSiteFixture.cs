@@ -46,7 +46,7 @@ public sealed class CasinoSiteFixture : IDisposable
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
         Url = $"http://127.0.0.1:{port}/";
-        server = Run(root, $"\"{Path.Combine(project, "bin", "Debug", "net10.0", "CasinoSite.dll")}\" --urls http://127.0.0.1:{port} --seed 7 --bet-seconds 3 --pause-ms 200");
+        server = Run(root, $"\"{Path.Combine(project, "bin", "Debug", "net10.0", "CasinoSite.dll")}\" --urls http://127.0.0.1:{port} --seed 7 --bet-seconds 5 --pause-ms 200");
         for (var until = DateTime.UtcNow.AddSeconds(60); !Answers(port); Task.Delay(200).Wait())
         {
             if (server.HasExited || DateTime.UtcNow > until)

@@ -41,9 +41,13 @@ public class LiveTableTests : IClassFixture<CasinoSiteFixture>
         var open = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
         var accepted = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
         reader.A((object s, ulong amount) => { lock (gate) balances.Add(amount); });
+        // A betting window seen from its start (the table seen closed first), so the stake goes in before it shuts.
+        bool closed = false;
         reader.A((object s, string t, BetSlot state, string gameId, string gameNo, uint time) =>
         {
-            if (t == table && state == BetSlot.Value5)
+            if (t == table && state != BetSlot.Value5)
+                closed = true;
+            else if (t == table && closed)
                 open.TrySetResult(true);
         });
         reader.A((object s, string t, string gameId, uint error, ulong[] bets, ulong total) =>
@@ -70,6 +74,7 @@ public class LiveTableTests : IClassFixture<CasinoSiteFixture>
 
         if (enter)
             Assert.True(await reader.ClickTableAsync(popup, table, listed[0].Title, BetLevel.Value1), "ClickTableAsync");
+        (closed, open) = (false, new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously));
         await Live.Within(open.Task, 20, "betting open at " + table);
         ulong before;
         int seen;
