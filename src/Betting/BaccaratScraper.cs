@@ -113,7 +113,7 @@ namespace Betting
 			}
 			if (await page.Locator("iframe").CountAsync() > 0)
 			{
-				if ((await page.Locator("title").TextContentAsync())?.Contains("Pragmatic Play") ?? false)
+				if ((await page.FrameLocator("iframe").Locator("title").TextContentAsync())?.Contains("Pragmatic Play") ?? false)
 				{
 					return PayoutKind.Value2;
 				}
@@ -525,9 +525,8 @@ namespace Betting
 							string tableKey = property.GetString() ?? "";
 							if (!(tableKey == string.Empty))
 							{
-								// Add throws on a code already present. The catch then stops the
-								// whole load, and entries added before that stay.
-								tables.Add(tableCode, new Tuple<string, string>(tableId, tableKey));
+								// A code already present, as in a later response, takes the newer entry.
+								tables[tableCode] = new Tuple<string, string>(tableId, tableKey);
 							}
 						}
 					}
@@ -539,8 +538,8 @@ namespace Betting
 		}
 
 		/// <summary>
-		/// Copies every member of the "game" object as key to name. A duplicate key stops the load
-		/// the same way as in LoadTables.
+		/// Copies every member of the "game" object as key to name. A key already present takes the
+		/// newer name, as in LoadTables.
 		/// </summary>
 		protected void LoadGameNames(string data)
 		{
@@ -551,7 +550,7 @@ namespace Betting
 				JsonElement game = rootElement.GetProperty("game");
 				foreach (JsonProperty jp in game.EnumerateObject())
 				{
-					gameNames.Add(jp.Name, jp.Value.GetString() ?? "");
+					gameNames[jp.Name] = jp.Value.GetString() ?? "";
 				}
 			}
 			catch (Exception)
@@ -848,7 +847,7 @@ namespace Betting
 				JsonElement.ArrayEnumerator iter = rootElement.EnumerateArray();
 				foreach (JsonElement outer in iter)
 				{
-					string[] cols = new string[6];
+					string[] cols = new string[6] { "", "", "", "", "", "" };
 					int k = 0;
 					JsonElement.ArrayEnumerator iter2 = outer.EnumerateArray();
 					foreach (JsonElement inner in iter2)
@@ -895,7 +894,7 @@ namespace Betting
 						for (int k = i + 1; k < rows.Count; k++)
 						{
 							string[] vv = rows[k];
-							if (!gs.Contains(vv[j - 1][0]) || ss[0][0] != vv[j - 1][0])
+							if (vv[j - 1].Length != 3 || !gs.Contains(vv[j - 1][0]) || ss[0][0] != vv[j - 1][0])
 							{
 								break;
 							}

@@ -98,6 +98,7 @@ namespace Betting
                 case PayoutStage.Predicting:
 
                     StatusLabel.Text = "실시간 확률 예측 중...";
+                    StatusLabel.ForeColor = Color.FromArgb(192, 0, 192);
                     StatusLabel.Visible = true;
                     PlayerPercentLabel.Visible = false;
                     BankerPercentLabel.Visible = false;
@@ -161,6 +162,7 @@ namespace Betting
                     else
                     {
                         StatusLabel.Visible = false;
+                        timer.Enabled = false;
                     }
 
                     break;
@@ -225,6 +227,8 @@ namespace Betting
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+                timer.Dispose();
             if (disposing && (components != null))
             {
                 components.Dispose();

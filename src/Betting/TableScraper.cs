@@ -193,7 +193,7 @@ internal class TableScraper : BetModes
 
     /// <summary>
     /// Opens the games menu and selects the baccarat category. It returns false when there is no
-    /// game frame, even in Value1 mode where the locators are built on the popup.
+    /// game frame outside Value1 mode, where the locators are built on the popup.
     /// </summary>
     public override async Task<bool> OpenBaccaratAsync(IPage? popup)
     {
@@ -203,7 +203,7 @@ internal class TableScraper : BetModes
                 return false;
 
             var frame = GetGameFrame(popup);
-            if (frame == null)
+            if (frame == null && SiteKind() != PayoutKind.Value1)
                 return false;
 
             ILocator gamesButton;
@@ -289,7 +289,7 @@ internal class TableScraper : BetModes
                 return false;
 
             var frame = GetGameFrame(popup);
-            if (frame == null)
+            if (frame == null && SiteKind() != PayoutKind.Value1)
                 return false;
 
             ILocator locator;

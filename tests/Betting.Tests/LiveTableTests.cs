@@ -25,6 +25,26 @@ public class LiveTableTests : IClassFixture<CasinoSiteFixture>
         PlayAsync("#pragmatic", enter: true, "sb1001",
             ("sb1001", "스피드 바카라 1"), ("sb1002", "스피드 바카라 2")));
 
+    // Layouts the site does not serve: the second provider's title only inside the frame, and the
+    // first provider's game as the top page, where its locators are built on the page itself.
+    [Fact]
+    public Task OtherLayoutsAreToldAndTheirTablesClicked() => Task.Run(async () =>
+    {
+        using var playwright = await Playwright.CreateAsync();
+        await using var browser = await playwright.Chromium.LaunchAsync(new() { Channel = "chrome", Headless = true });
+        var page = await browser.NewPageAsync();
+        await page.SetContentAsync("""<title>카지노</title><iframe srcdoc="<title>Pragmatic Play | Lobby</title>"></iframe>""");
+        Assert.Equal(PayoutKind.Value2, await BaccaratScraper.DetectLayoutAsync(page));
+
+        await page.GotoAsync(site.Url + "evo/game?table=SpeedBacc0000001");
+        var reader = new TableScraper();
+        Assert.True(reader.AttachPage(page, PayoutKind.Value1));
+        Assert.True(await reader.OpenBaccaratAsync(page), "OpenBaccaratAsync");
+        await page.Locator("#tiles > div").First.WaitForAsync();
+        Assert.True(await reader.ClickTableAsync(page, "SpeedBacc0000002", "", BetLevel.Value1), "ClickTableAsync");
+        await Assertions.Expect(page.Locator("#table")).ToHaveTextAsync("SpeedBacc0000002");
+    });
+
     async Task PlayAsync(string link, bool enter, string table, params (string Id, string Title)[] listed)
     {
         const ulong stake = 7000; // two chip kinds, one clicked twice on the second provider

@@ -73,17 +73,25 @@ public class ReaderTests
         string id = Guid.NewGuid().ToString("N");
         reader.Tables("""{"tables":[{"game":"baccarat","operatorGameId":"opID","id":"lobbyID","title":{"key":"kID"}}]}""".Replace("ID", id));
         reader.Names("""{"game":{"kID":"스피드 바카라"}}""".Replace("ID", id));
-        string info = """{"tableType":"BACCARAT","tableSubtype":"speedbaccarat","tableName":"Speed Baccarat","tableId":"TABLE","tableOpen":true,"tableLimits":{"minBet":1000,"maxBet":"5000000.5"},"gameResult":[{"winner":"BANKER_WIN"},{"winner":"TIE"},{"winner":"PLAYER_WIN"}],"statistics":"[]"}""";
+        // A later load, as on the way back to the lobby, lists the known table again beside a new one.
+        reader.Tables("""{"tables":[{"game":"baccarat","operatorGameId":"opID","id":"lobbyID","title":{"key":"kID"}},{"game":"baccarat","operatorGameId":"newID","id":"roadID","title":{"key":"k2ID"}}]}""".Replace("ID", id));
+        reader.Names("""{"game":{"kID":"스피드 바카라","k2ID":"스피드 바카라 2"}}""".Replace("ID", id));
+        string info = """{"tableType":"BACCARAT","tableSubtype":"speedbaccarat","tableName":"Speed Baccarat","tableId":"TABLE","tableOpen":true,"tableLimits":{"minBet":1000,"maxBet":"5000000.5"},"gameResult":RESULTS,"statistics":"ROAD"}""";
+        string results = """[{"winner":"BANKER_WIN"},{"winner":"TIE"},{"winner":"PLAYER_WIN"}]""";
 
-        reader.Lobby(info.Replace("TABLE", "op" + id));
-        reader.Lobby(info.Replace("TABLE", "unknown" + id));
+        reader.Lobby(info.Replace("TABLE", "op" + id).Replace("RESULTS", results).Replace("ROAD", "[]"));
+        reader.Lobby(info.Replace("TABLE", "unknown" + id).Replace("RESULTS", results).Replace("ROAD", "[]"));
         reader.Lobby("""{"tableId":"opID","gameResult":[{"winner":"PLAYER_WIN"}]}""".Replace("ID", id));
+        // No results, so the history comes from the road, whose rows hold fewer than six cells.
+        reader.Lobby(info.Replace("TABLE", "new" + id).Replace("RESULTS", "[]").Replace("ROAD", """[[\"B00\",\"B01\",\"P00\"],[\"P00\"]]"""));
 
         // Registered under the lobby id with the localized name; the table the lookup lacks is dropped.
-        TimedRecord table = Assert.Single(tables.records).Value;
+        Assert.Equal(2, tables.records.Count);
+        TimedRecord table = tables.records["lobby" + id];
         Assert.Equal(("lobby" + id, "스피드 바카라", BetLevel.Value1, 1000u, 5000000u), (table.Key, table.Title, table.Kind, table.Level, table.Weight));
         Assert.Equal("BTPP", table.Label);
         Assert.Equal(BetSide.Value1, table.Placement);
+        Assert.Equal(("스피드 바카라 2", "BBTP", BetSide.Value1), (tables.records["road" + id].Title, tables.records["road" + id].Label, tables.records["road" + id].Placement));
     }
 
     [Fact]

@@ -1,8 +1,10 @@
 /*
- * Rule editors: PatternControl and ImpulseControl taking good input and refusing bad, and a
- * pattern file saved into the Rule folder beside the program, listed and loaded back.
+ * Rule editors: PatternControl and ImpulseControl taking good input and refusing bad, a
+ * probability panel's win flash ending with the panel, and a pattern file saved into the Rule
+ * folder beside the program, listed and loaded back.
  */
 using GarriTro.Config.Rule;
+using Rounds;
 
 namespace Betting.Tests;
 
@@ -53,6 +55,22 @@ public class RuleEditorTests : IDisposable
             Assert.False(Apply("B", "x"));
             Assert.Equal(0, impulse.Rule.BaseIndex);
             await Task.CompletedTask;
+        }, Limit);
+    }
+
+    [Fact]
+    public void AProbabilityPanelsWinFlashEndsWithThePanel()
+    {
+        UiThread.Run(async () =>
+        {
+            var editor = new SheetProbabilityEditor();
+            var host = new Form { Controls = { editor } };
+            host.Show();
+            var status = editor.Controls["panel1"].Controls["StatusLabel"];
+            editor.HandleRoundEvent(new SheetProbabilityEvaluator(), PayoutStage.Finished, 87, 5000L);
+            Assert.True(await UiThread.Until(() => status.ForeColor == Color.Orange, Limit));
+            host.Dispose();
+            Assert.False(await UiThread.Until(() => status.ForeColor != Color.Orange, TimeSpan.FromSeconds(1.5)));
         }, Limit);
     }
 
