@@ -1,6 +1,7 @@
 /*
  * Money files: a ledger created, filled, saved, listed and loaded from a Money folder, and the
- * generator's table for its default choices and its refusal of a rate it cannot read.
+ * generator's table for its default choices and its refusal of a rate it cannot read and of steps
+ * past the largest amount.
  */
 using System.Reflection;
 using GarriTro.Forms;
@@ -47,7 +48,7 @@ public class MoneyTests
     }
 
     [Fact]
-    public void GeneratorGivesTheDefaultTableAndRefusesAnUnreadableField()
+    public void GeneratorGivesTheDefaultTableAndRefusesAnUnreadableFieldOrTooManySteps()
     {
         var tables = new List<(int Column, ulong[] Values)>();
         UiThread.Run(async () =>
@@ -58,6 +59,11 @@ public class MoneyTests
             var args = new object[] { form, EventArgs.Empty };
             click.Invoke(form, args);
             form.Controls.Find("MoneyRateComboBox", true).Single().Text = "abc";
+            click.Invoke(form, args);
+            // 100,000 doubled over 50 steps passes the largest amount a step can hold.
+            form.Controls.Find("MoneyRateComboBox", true).Single().Text = "2";
+            form.Controls.Find("StartMoneyComboBox", true).Single().Text = "100,000";
+            ((ComboBox)form.Controls.Find("MaxStepComboBox", true).Single()).SelectedIndex = 49;
             click.Invoke(form, args);
             await Task.CompletedTask;
         }, TimeSpan.FromSeconds(20));

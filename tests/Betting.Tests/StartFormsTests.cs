@@ -1,8 +1,11 @@
 /*
- * Start-up forms: the update check and login against the refusing stand-in server, and the
- * fireworks and notice windows opening with the images and page copied beside the program.
+ * Start-up forms: the update check and login against the refusing stand-in server, a failed update
+ * download putting the files back, and the fireworks and notice windows opening with the images
+ * and page copied beside the program.
  */
 using System.Drawing;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Text.Json;
 using GarriTro.Forms;
@@ -22,11 +25,36 @@ public class StartFormsTests
         string old = Environment.CurrentDirectory, folder = Path.GetTempPath() + Path.GetRandomFileName();
         string backup = Path.Combine(Directory.CreateDirectory(Path.Combine(folder, "sub")).FullName, "a.bak");
         File.WriteAllText(backup, "");
+        var closed = new TcpListener(IPAddress.Loopback, 0);
+        closed.Start();
+        int port = ((IPEndPoint)closed.LocalEndpoint).Port;
+        closed.Stop();
         try
         {
             Environment.CurrentDirectory = folder;
             Assert.True(await UpdaterForm.CheckUpdate());
             Assert.False(File.Exists(backup));
+
+            // A download that fails leaves the update undone with the file as it was.
+            File.WriteAllText("a.txt", "old");
+            var result = DialogResult.None;
+            UiThread.Run(() =>
+            {
+                using var form = new UpdaterForm();
+                // Its closing prompt, whether to stop the update, is answered OK.
+                using var answer = new System.Windows.Forms.Timer { Interval = 50, Enabled = true };
+                answer.Tick += (s, e) =>
+                {
+                    foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                        box.DialogResult = DialogResult.OK;
+                };
+                typeof(UpdaterForm).GetField("_files", Private)!.SetValue(form, new Dictionary<string, string> { ["a.txt"] = $"http://127.0.0.1:{port}/a.txt" });
+                result = form.ShowDialog();
+                return Task.CompletedTask;
+            }, Limit);
+            Assert.Equal(DialogResult.Cancel, result);
+            Assert.Equal("old", File.ReadAllText("a.txt"));
+            Assert.False(File.Exists("a.txt.bak"));
         }
         finally
         {
@@ -107,8 +135,10 @@ public class StartFormsTests
         {
             var notice = MessageForm.Instance;
             var web = notice.Controls.OfType<WebView2>().Single();
+            bool loaded = false;
+            web.NavigationCompleted += (s, e) => loaded = e.IsSuccess;
             notice.Initialize();
-            Assert.True(await UiThread.Until(() => web.Source != null, Limit));
+            Assert.True(await UiThread.Until(() => loaded, Limit));
             Assert.EndsWith(Path.Combine("Res", "message.html"), web.Source!.LocalPath);
             Assert.Contains("id=\"container\"", File.ReadAllText(web.Source.LocalPath));
 
@@ -119,6 +149,11 @@ public class StartFormsTests
             Assert.StartsWith(target, script);
             Assert.Equal(html, JsonSerializer.Deserialize<string>(script.Substring(target.Length)));
             notice.Close();
+            Assert.False(notice.Visible || notice.IsDisposed);
+            // An application exit is let through.
+            var exit = new FormClosingEventArgs(CloseReason.ApplicationExitCall, false);
+            typeof(MessageForm).GetMethod("MessageForm_FormClosing", Private)!.Invoke(notice, new object[] { notice, exit });
+            Assert.False(exit.Cancel);
         }, Limit);
     }
 }

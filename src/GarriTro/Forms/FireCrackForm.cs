@@ -126,6 +126,7 @@ namespace GarriTro.Forms
             if (remainingBursts <= 0)
             {
                 burstTimer.Enabled = false;
+                frameTimer.Enabled = true;
             }
             else
             {

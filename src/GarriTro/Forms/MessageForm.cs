@@ -1,9 +1,10 @@
 /*
  * Keeps one hidden, always-on-top notice window whose embedded WebView2 shows a local page and
  * receives HTML fragments. Initialize must be called once before notices can appear: it starts the
- * browser core, and only a successful start loads the page and sets the ready flag. ShowMessage
- * centres the window on an optional parent, writes the HTML into the page's container element and
- * then shows the window. Closing only hides it, so the single instance stays reusable.
+ * browser core, a successful start loads the page, and only the loaded page sets the ready flag.
+ * ShowMessage centres the window on an optional parent, writes the HTML into the page's container
+ * element and then shows the window. A user's close only hides it, so the single instance stays
+ * reusable.
  */
 using System;
 using System.ComponentModel;
@@ -23,8 +24,8 @@ public class MessageForm : Form
     public static MessageForm Instance => _instance;
 
     /// <summary>
-    /// Set only after the browser core reports success; until then ShowMessage still moves the
-    /// window but drops the message without showing it.
+    /// Set only after the page has loaded; until then ShowMessage still moves the window but drops
+    /// the message without showing it.
     /// </summary>
     private bool _initialized;
     private IContainer? components;
@@ -40,7 +41,7 @@ public class MessageForm : Form
     {
         WebviewControl.EnsureCoreWebView2Async(null, null);
         WebviewControl.CoreWebView2InitializationCompleted += WebviewControl_CoreWebView2InitializationCompleted;
-        WebviewControl.NavigationCompleted += (sender, e) => { _ = e.IsSuccess; };
+        WebviewControl.NavigationCompleted += (sender, e) => { _initialized = e.IsSuccess; };
     }
 
     public async Task ShowMessage(string html, Form? parent)
@@ -62,16 +63,17 @@ public class MessageForm : Form
     {
         if (e.IsSuccess)
         {
-            _initialized = true;
             WebviewControl.Source = new Uri(Path.GetFullPath("Res/message.html"));
         }
     }
 
     /// <summary>
-    /// Cancelling the close keeps the singleton form alive for later ShowMessage calls.
+    /// Cancelling a user's close keeps the singleton form alive for later ShowMessage calls; an
+    /// application exit or a system shutdown closes it.
     /// </summary>
     private void MessageForm_FormClosing(object? sender, FormClosingEventArgs e)
     {
+        if (e.CloseReason != CloseReason.UserClosing) return;
         Visible = false;
         e.Cancel = true;
     }

@@ -53,7 +53,7 @@ public class MoneyForm : Form
     /// </summary>
     public static DialogResult EditMoneyFile(IWin32Window parent, ref string fileName)
     {
-        var form = new MoneyForm();
+        using var form = new MoneyForm();
         form._fileName = fileName;
         var result = form.ShowDialog(parent);
         if (result == DialogResult.OK) fileName = form._fileName;
@@ -230,8 +230,13 @@ public class MoneyForm : Form
             return;
         }
 
-        // Enter commits through CommitEdit, while Escape only hides the overlay.
-        if (e.KeyCode == Keys.Escape) MoneyTextBox.Visible = false;
+        // Enter commits through CommitEdit, while Escape puts the cell's text back before hiding
+        // the overlay, whose Leave then commits the unchanged value.
+        if (e.KeyCode == Keys.Escape)
+        {
+            MoneyTextBox.Text = MoneyListView.Items[_editRow].SubItems[_editColumn + 1].Text;
+            MoneyTextBox.Visible = false;
+        }
     }
 
     private void MoneyForm_Load(object? sender, EventArgs e)
@@ -268,7 +273,7 @@ public class MoneyForm : Form
         // child dialog is open.
         if (_ledger == null) return;
 
-        var form = new MoneyGeneratorForm();
+        using var form = new MoneyGeneratorForm();
         form.MoneyGenerated += MoneyGeneratorForm_MoneyGenerated;
         form.ShowDialog(this);
     }

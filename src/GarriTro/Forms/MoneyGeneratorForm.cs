@@ -120,12 +120,12 @@ namespace GarriTro.Forms
 			}
 			else if (MoneyIndexComboBox.Text != string.Empty)
 			{
-				// Typed text is read by its leading digits and capped at 3. For example, "2차"
-				// gives index 1, and "0" gives -1, which is rejected.
+				// Typed text is read by its leading digits and capped at 3, however long. For
+				// example, "2차" gives index 1, and "0" gives -1, which is rejected.
 				var match = Regex.Match(MoneyIndexComboBox.Text, @"^\s*(\d+)\s*");
 				if (match.Success)
 				{
-					index = Math.Min(3, int.Parse(match.Groups[1].Value)) - 1;
+					index = (int.TryParse(match.Groups[1].Value, out var typed) ? Math.Min(3, typed) : 3) - 1;
 				}
 			}
 			if (index < 0)
@@ -169,11 +169,11 @@ namespace GarriTro.Forms
 			}
 			else if (MaxStepComboBox.Text != string.Empty)
 			{
-				// Typed text is read by its leading digits and capped at 50 steps.
+				// Typed text is read by its leading digits and capped at 50 steps, however long.
 				var match = Regex.Match(MaxStepComboBox.Text, @"^\s*(\d+)\s*");
 				if (match.Success)
 				{
-					maxStep = Math.Min(50, int.Parse(match.Groups[1].Value));
+					maxStep = int.TryParse(match.Groups[1].Value, out var typed) ? Math.Min(50, typed) : 50;
 				}
 			}
 			if (maxStep < 1)
@@ -203,7 +203,12 @@ namespace GarriTro.Forms
 			{
 				// Each step multiplies and drops the fraction, then rounds half up to the unit.
 				// With 1,000, rate 2.1 and unit 1,000, this gives 2,100 + 500 = 2,600, which
-				// becomes 2,000.
+				// becomes 2,000. A step past the largest amount refuses the step count.
+				if (guardMoney * moneyRate + moneyUnit >= ulong.MaxValue)
+				{
+					selectComboBox(MaxStepComboBox);
+					return;
+				}
 				guardMoney = (ulong)(guardMoney * moneyRate);
 				guardMoney += moneyUnit / 2;
 				guardMoney -= guardMoney % moneyUnit;

@@ -120,7 +120,24 @@ namespace GarriTro.Forms
 
         private async void UpdaterForm_Load(object sender, EventArgs e)
         {
-            await UpdateFile();
+            try
+            {
+                await UpdateFile();
+            }
+            catch (Exception)
+            {
+                // A failed download puts back each file moved aside, and the update is not applied.
+                foreach (var kv in _files)
+                {
+                    if (File.Exists(kv.Key + ".bak"))
+                    {
+                        File.Delete(kv.Key);
+                        File.Move(kv.Key + ".bak", kv.Key);
+                    }
+                }
+                DialogResult = DialogResult.Cancel;
+                return;
+            }
             UpdateApp();
         }
 
