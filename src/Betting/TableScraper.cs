@@ -1054,8 +1054,8 @@ internal class TableScraper : BetModes
 
     /// <summary>
     /// Returns 80, 66 or 84 for the winner, or 0 when winner is unknown. Bit 0x10000 is added for a
-    /// player pair, or else bit 0x20000 for a banker pair. When both are true, only the player-pair
-    /// bit is set, so Banker with a banker pair is 66 | 0x20000 = 131138.
+    /// player pair and bit 0x20000 for a banker pair, both when both are true, so Banker with a
+    /// banker pair is 66 | 0x20000 = 131138.
     /// </summary>
     uint ParseGameDataResult(JsonElement gameData)
     {
@@ -1076,7 +1076,6 @@ internal class TableScraper : BetModes
 
             if (resultObj.GetProperty("playerPair").GetBoolean())
                 result |= 0x00010000;
-            else
             if (resultObj.GetProperty("bankerPair").GetBoolean())
                 result |= 0x00020000;
         }
@@ -1109,7 +1108,7 @@ internal class TableScraper : BetModes
 
             if (result.GetProperty("playerPair").GetBoolean())
                 winner |= 0x00010000; //pp
-            else if (result.GetProperty("bankerPair").GetBoolean())
+            if (result.GetProperty("bankerPair").GetBoolean())
                 winner |= 0x00020000; //bp
         }
         catch (Exception)

@@ -1,5 +1,6 @@
 /*
- * Money files: a ledger created, filled, saved, listed and loaded from a Money folder, and the
+ * Money files: a ledger created, filled, saved, listed and loaded from a Money folder, generated
+ * amounts filling their column in the money window beside a longer column, and the
  * generator's table for its default choices and its refusal of a rate it cannot read and of steps
  * past the largest amount.
  */
@@ -37,6 +38,38 @@ public class MoneyTests
             var loaded = Ledger.Load("x")!;
             Assert.Equal("x", loaded.Name);
             Assert.Equal(new[] { new ulong[] { 1000 }, new ulong[0] }, loaded.Cells!.Select(r => r.ToArray()));
+        }
+        finally
+        {
+            Ledger.FolderPath = oldFolder;
+            Ledger.Names.Clear();
+            Ledger.Names.AddRange(names);
+            Directory.Delete(Path.GetDirectoryName(folder)!, true);
+        }
+    }
+
+    [Fact]
+    public void GeneratedAmountsFillTheirColumnBesideALongerOne()
+    {
+        var names = Ledger.Names.ToList();
+        string oldFolder = Ledger.FolderPath;
+        string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "Money");
+        try
+        {
+            Ledger.ScanFolder(folder);
+            Ledger.Create("x");
+            UiThread.Run(async () =>
+            {
+                using var form = new MoneyForm();
+                form.Show();
+                ((ListView)form.Controls["FileListView"]).Items[0].Selected = true;
+                var generated = typeof(MoneyForm).GetMethod("MoneyGeneratorForm_MoneyGenerated", BindingFlags.Instance | BindingFlags.NonPublic)!;
+                generated.Invoke(form, new object[] { form, 0, new ulong[] { 1_000, 2_000, 4_000 } });
+                generated.Invoke(form, new object[] { form, 1, new ulong[] { 5_000 } });
+                var rows = ((ListView)form.Controls["MoneyListView"]).Items.Cast<ListViewItem>().Take(3);
+                Assert.Equal(new[] { "5,000", "", "" }, rows.Select(r => r.SubItems[2].Text));
+                await Task.CompletedTask;
+            }, TimeSpan.FromSeconds(20));
         }
         finally
         {

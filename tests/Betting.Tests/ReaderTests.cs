@@ -126,13 +126,13 @@ public class ReaderTests
         Round("baccarat.cardDealt", ""","card":"QH","spot":"Player" """);
         Round("baccarat.cardDealt", ""","card":"AS","spot":"Banker" """);
         Round("baccarat.cardDealt", ""","card":"5D","spot":"Player" """);
-        Round("baccarat.resolved", ""","result":{"winner":"Banker","playerPair":false,"bankerPair":true}""");
+        Round("baccarat.resolved", ""","result":{"winner":"Banker","playerPair":true,"bankerPair":true}""");
         reader.Game("balanceUpdated", """{"balance":"99000.5"}""");
 
         Assert.Equal("PBTB", session.Content);
         Assert.Equal(new uint[,] { { 25, 44, 0 }, { 1, 0, 0 } }, session.Grid);
         Assert.Equal((BetSlot.Value11, 66), (session.phase, session.SelectedIndex));
-        Assert.Equal(66u | Session.LockBit, result);
+        Assert.Equal(66u | Session.TimedBit | Session.LockBit, result);
         Assert.Equal((12u, 340u), (session.Snapshot.Low, session.Snapshot.High));
         Assert.Equal((1500.5, 5u, 40u), (session.Snapshot.Readings[0].Value, session.Snapshot.Readings[0].Lower, session.Snapshot.Readings[0].Upper));
         Assert.Equal(new ulong[] { 0, 5000, 0, 0, 0, 0 }, bets);

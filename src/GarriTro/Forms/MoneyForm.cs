@@ -120,8 +120,8 @@ public class MoneyForm : Form
     }
 
     /// <summary>
-    /// The column is a zero-based amount column. Rows beyond the ledger's row count are blanked,
-    /// and here a zero shows as 0 rather than blank.
+    /// The column is a zero-based amount column. Rows beyond the ledger's row count, or that end
+    /// before the column, are blanked, and here a zero shows as 0 rather than blank.
     /// </summary>
     private void RefreshColumn(int column)
     {
@@ -132,7 +132,7 @@ public class MoneyForm : Form
         for (var i = 0; i < MoneyListView.Items.Count; i++)
         {
             var row = MoneyListView.Items[i];
-            row.SubItems[1 + column].Text = i < rows.Count ? $"{rows[i][column]:n0}" : "";
+            row.SubItems[1 + column].Text = i < rows.Count && column < rows[i].Count ? $"{rows[i][column]:n0}" : "";
         }
     }
 
