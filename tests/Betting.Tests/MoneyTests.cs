@@ -12,8 +12,8 @@ namespace Betting.Tests;
 [Collection("Program state")]
 public class MoneyTests
 {
-    [Fact]
-    public void LedgerIsCreatedFilledSavedListedAndLoaded()
+    // Runs body with the ledgers scanned from a new Money folder, then puts the shared folder and names back.
+    static void InNewMoneyFolder(Action<string> body)
     {
         var names = Ledger.Names.ToList();
         string oldFolder = Ledger.FolderPath;
@@ -21,23 +21,7 @@ public class MoneyTests
         try
         {
             Ledger.ScanFolder(folder);
-            Assert.True(Directory.Exists(folder));
-            Assert.Empty(Ledger.Names);
-
-            var ledger = Ledger.Create("x")!;
-            Assert.True(File.Exists(Path.Combine(folder, "x.mny")));
-            ledger.SetCell(0, 0, 1000);
-            ledger.SetCell(2, 1, 5000);
-            Assert.Equal(3, ledger.RowCount);
-            ledger.SetCell(2, 1, 0);
-            Assert.Equal(2, ledger.RowCount);
-            Ledger.Save(ledger);
-
-            Ledger.ScanFolder(folder);
-            Assert.Equal(new[] { "x" }, Ledger.Names);
-            var loaded = Ledger.Load("x")!;
-            Assert.Equal("x", loaded.Name);
-            Assert.Equal(new[] { new ulong[] { 1000 }, new ulong[0] }, loaded.Cells!.Select(r => r.ToArray()));
+            body(folder);
         }
         finally
         {
@@ -49,36 +33,44 @@ public class MoneyTests
     }
 
     [Fact]
-    public void GeneratedAmountsFillTheirColumnBesideALongerOne()
+    public void LedgerIsCreatedFilledSavedListedAndLoaded() => InNewMoneyFolder(folder =>
     {
-        var names = Ledger.Names.ToList();
-        string oldFolder = Ledger.FolderPath;
-        string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "Money");
-        try
+        Assert.True(Directory.Exists(folder));
+        Assert.Empty(Ledger.Names);
+
+        var ledger = Ledger.Create("x")!;
+        Assert.True(File.Exists(Path.Combine(folder, "x.mny")));
+        ledger.SetCell(0, 0, 1000);
+        ledger.SetCell(2, 1, 5000);
+        Assert.Equal(3, ledger.RowCount);
+        ledger.SetCell(2, 1, 0);
+        Assert.Equal(2, ledger.RowCount);
+        Ledger.Save(ledger);
+
+        Ledger.ScanFolder(folder);
+        Assert.Equal(new[] { "x" }, Ledger.Names);
+        var loaded = Ledger.Load("x")!;
+        Assert.Equal("x", loaded.Name);
+        Assert.Equal(new[] { new ulong[] { 1000 }, new ulong[0] }, loaded.Cells!.Select(r => r.ToArray()));
+    });
+
+    [Fact]
+    public void GeneratedAmountsFillTheirColumnBesideALongerOne() => InNewMoneyFolder(_ =>
+    {
+        Ledger.Create("x");
+        UiThread.Run(async () =>
         {
-            Ledger.ScanFolder(folder);
-            Ledger.Create("x");
-            UiThread.Run(async () =>
-            {
-                using var form = new MoneyForm();
-                form.Show();
-                ((ListView)form.Controls["FileListView"]).Items[0].Selected = true;
-                var generated = typeof(MoneyForm).GetMethod("MoneyGeneratorForm_MoneyGenerated", BindingFlags.Instance | BindingFlags.NonPublic)!;
-                generated.Invoke(form, new object[] { form, 0, new ulong[] { 1_000, 2_000, 4_000 } });
-                generated.Invoke(form, new object[] { form, 1, new ulong[] { 5_000 } });
-                var rows = ((ListView)form.Controls["MoneyListView"]).Items.Cast<ListViewItem>().Take(3);
-                Assert.Equal(new[] { "5,000", "", "" }, rows.Select(r => r.SubItems[2].Text));
-                await Task.CompletedTask;
-            }, TimeSpan.FromSeconds(20));
-        }
-        finally
-        {
-            Ledger.FolderPath = oldFolder;
-            Ledger.Names.Clear();
-            Ledger.Names.AddRange(names);
-            Directory.Delete(Path.GetDirectoryName(folder)!, true);
-        }
-    }
+            using var form = new MoneyForm();
+            form.Show();
+            ((ListView)form.Controls["FileListView"]).Items[0].Selected = true;
+            var generated = typeof(MoneyForm).GetMethod("MoneyGeneratorForm_MoneyGenerated", BindingFlags.Instance | BindingFlags.NonPublic)!;
+            generated.Invoke(form, new object[] { form, 0, new ulong[] { 1_000, 2_000, 4_000 } });
+            generated.Invoke(form, new object[] { form, 1, new ulong[] { 5_000 } });
+            var rows = ((ListView)form.Controls["MoneyListView"]).Items.Cast<ListViewItem>().Take(3);
+            Assert.Equal(new[] { "5,000", "", "" }, rows.Select(r => r.SubItems[2].Text));
+            await Task.CompletedTask;
+        }, TimeSpan.FromSeconds(20));
+    });
 
     [Fact]
     public void GeneratorGivesTheDefaultTableAndRefusesAnUnreadableFieldOrTooManySteps()

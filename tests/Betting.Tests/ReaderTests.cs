@@ -91,7 +91,8 @@ public class ReaderTests
         Assert.Equal(("lobby" + id, "스피드 바카라", BetLevel.Value1, 1000u, 5000000u), (table.Key, table.Title, table.Kind, table.Level, table.Weight));
         Assert.Equal("BTPP", table.Label);
         Assert.Equal(BetSide.Value1, table.Placement);
-        Assert.Equal(("스피드 바카라 2", "BBTP", BetSide.Value1), (tables.records["road" + id].Title, tables.records["road" + id].Label, tables.records["road" + id].Placement));
+        TimedRecord road = tables.records["road" + id];
+        Assert.Equal(("스피드 바카라 2", "BBTP", BetSide.Value1), (road.Title, road.Label, road.Placement));
     }
 
     [Fact]
