@@ -102,26 +102,26 @@ namespace Betting
 		}
 
 		/// <summary>
-		/// The result is the PayoutKind that SiteKind() later returns, and the click methods use it
+		/// The result is the SiteType that SiteKind() later returns, and the click methods use it
 		/// to decide how many iframes to pass through.
 		/// </summary>
-		public static async Task<PayoutKind> DetectLayoutAsync(IPage page)
+		public static async Task<SiteType> DetectLayoutAsync(IPage page)
 		{
 			if ((await page.Locator("title").TextContentAsync())?.Contains("Pragmatic Play") ?? false)
 			{
-				return PayoutKind.Value1;
+				return SiteType.Value1;
 			}
 			if (await page.Locator("iframe").CountAsync() > 0)
 			{
 				if ((await page.FrameLocator("iframe").Locator("title").TextContentAsync())?.Contains("Pragmatic Play") ?? false)
 				{
-					return PayoutKind.Value2;
+					return SiteType.Value2;
 				}
 			}
-			return PayoutKind.Value0;
+			return SiteType.Value0;
 		}
 
-		public override bool AttachPage(IPage popup, PayoutKind site)
+		public override bool AttachPage(IPage popup, SiteType site)
 		{
 			if (!base.AttachPage(popup, site))
 			{
@@ -185,7 +185,7 @@ namespace Betting
 				// null and the method returns false.
 				switch (SiteKind())
 				{
-					case PayoutKind.Value1:
+					case SiteType.Value1:
 						switch (DetectPageKind(popup))
 						{
 							case PageKind.Game:
@@ -196,7 +196,7 @@ namespace Betting
 								break;
 						}
 						break;
-					case PayoutKind.Value2:
+					case SiteType.Value2:
 						locator = popup.FrameLocator("iframe").FrameLocator("iframe").Locator(selector);
 						break;
 				}
@@ -239,7 +239,7 @@ namespace Betting
 					string xpath = "." + key + "_PATH";
 					switch (SiteKind())
 					{
-						case PayoutKind.Value1:
+						case SiteType.Value1:
 							switch (DetectPageKind(popup))
 							{
 								case PageKind.Game:
@@ -250,7 +250,7 @@ namespace Betting
 									break;
 							}
 							break;
-						case PayoutKind.Value2:
+						case SiteType.Value2:
 							locator = popup.FrameLocator("iframe").FrameLocator("iframe").Locator(xpath);
 							break;
 					}
@@ -307,10 +307,10 @@ namespace Betting
 				ILocator locator;
 				switch (SiteKind())
 				{
-					case PayoutKind.Value1:
+					case SiteType.Value1:
 						locator = popup.Locator("a[data-testid='lobby-category-baccarat']");
 						break;
-					case PayoutKind.Value2:
+					case SiteType.Value2:
 						locator = popup.FrameLocator("iframe").Locator("a[data-testid='lobby-category-baccarat']");
 						break;
 					default:
@@ -352,7 +352,7 @@ namespace Betting
 				string selector = "div[class^='NavIconWrapper_navIconWrapper']";
 				switch (SiteKind())
 				{
-					case PayoutKind.Value1:
+					case SiteType.Value1:
 						switch (DetectPageKind(popup))
 						{
 							case PageKind.Game:
@@ -363,7 +363,7 @@ namespace Betting
 								break;
 						}
 						break;
-					case PayoutKind.Value2:
+					case SiteType.Value2:
 						locator = popup.FrameLocator("iframe").FrameLocator("iframe").Locator(selector);
 						break;
 				}
@@ -397,7 +397,7 @@ namespace Betting
 		/// <summary>
 		/// Finds the table tile whose id starts with tableId. tableType is not used.
 		/// </summary>
-		public override async Task<bool> ClickTableAsync(IPage? popup, string tableId, string name, BetLevel tableType)
+		public override async Task<bool> ClickTableAsync(IPage? popup, string tableId, string name, GameType tableType)
 		{
 			try
 			{
@@ -407,7 +407,7 @@ namespace Betting
 				}
 				ILocator locator;
 				string selector = $"div[id^='{tableId}']";
-				if (SiteKind() == PayoutKind.Value1)
+				if (SiteKind() == SiteType.Value1)
 				{
 					locator = popup.Locator(selector);
 				}
@@ -422,7 +422,7 @@ namespace Betting
 				{
 					string text = "//div[@id='root']/div[2]";
 					ILocator fl;
-					if (SiteKind() == PayoutKind.Value1)
+					if (SiteKind() == SiteType.Value1)
 					{
 						fl = popup.Locator(text);
 					}
@@ -740,9 +740,9 @@ namespace Betting
 					double minBet = BetModes.ReadNumber(tableLimits.GetProperty("minBet"));
 					double maxBet = BetModes.ReadNumber(tableLimits.GetProperty("maxBet"));
 					string result = ParseGameResults(child.GetProperty("gameResult"));
-					// Every table is registered with BetLevel.Value1 and the limits truncated to
+					// Every table is registered with GameType.Value1 and the limits truncated to
 					// whole units.
-					RegisterTable(tableCode ?? "", "", gameName ?? "", BetLevel.Value1, (uint)minBet, (uint)maxBet, false, isOpen, 0);
+					RegisterTable(tableCode ?? "", "", gameName ?? "", GameType.Value1, (uint)minBet, (uint)maxBet, false, isOpen, 0);
 					// Empty results, including the 20-or-more case from ParseGameResults, fall
 					// back to the road encoded in statistics.
 					if (result == string.Empty)
@@ -751,7 +751,7 @@ namespace Betting
 						result = ParseRoad(property.GetString() ?? "");
 					}
 					SetHistory(tableCode ?? "", result, false);
-					UpdateTableStatus(tableCode ?? "", isOpen ? BetSide.Value1 : BetSide.Value2, "");
+					UpdateTableStatus(tableCode ?? "", isOpen ? TableStatus.Value1 : TableStatus.Value2, "");
 				}
 			}
 		}
@@ -938,7 +938,7 @@ namespace Betting
 			{
 				return;
 			}
-			UpdateRoundStatus(ipage ?? "", (time > 0) ? BetSlot.Value5 : BetSlot.Value6, id ?? "", "", time * 1000);
+			UpdateRoundStatus(ipage ?? "", (time > 0) ? RoundState.Value5 : RoundState.Value6, id ?? "", "", time * 1000);
 		}
 
 		/// <summary>
@@ -1132,11 +1132,11 @@ namespace Betting
 				// | 0x10000 = 65602.
 				if (child.Attributes["player_pair"]?.Value == "true")
 				{
-					result |= 0x10000u;
+					result |= Session.PlayerPairBit;
 				}
 				if (child.Attributes["banker_pair"]?.Value == "true")
 				{
-					result |= 0x20000u;
+					result |= Session.BankerPairBit;
 				}
 				SetRoundResult(ipage ?? "", id ?? "", timestamp ?? "", result);
 			}
@@ -1198,17 +1198,17 @@ namespace Betting
 			try
 			{
 				string? ipage = child.Attributes["table"]?.Value;
-				BetSlot status = BetSlot.Value0;
+				RoundState status = RoundState.Value0;
 				switch (child.Name)
 				{
 					case "betsopen":
-						status = BetSlot.Value5;
+						status = RoundState.Value5;
 						break;
 					case "betsclosed":
-						status = BetSlot.Value6;
+						status = RoundState.Value6;
 						break;
 					case "startDealing":
-						status = BetSlot.Value8;
+						status = RoundState.Value8;
 						break;
 					default:
 						return;

@@ -13,7 +13,7 @@ namespace Betting;
 
 internal abstract class BetModes
 {
-    private PayoutKind site = PayoutKind.Value0;
+    private SiteType site = SiteType.Value0;
 
     public abstract string ProviderName { get; }
 
@@ -25,12 +25,12 @@ internal abstract class BetModes
     /// <summary>
     /// The kind of page AttachPage was given.
     /// </summary>
-    public PayoutKind SiteKind() => site;
+    public SiteType SiteKind() => site;
 
     public abstract Task<bool> PlaceBetAsync(IPage? popup, int outcome, uint chipValue, int clickCount = 1);
     public abstract Task<bool> OpenBaccaratAsync(IPage? popup);
     public abstract Task<bool> ClickNavIconAsync(IPage? popup);
-    public abstract Task<bool> ClickTableAsync(IPage? popup, string tableId, string name, BetLevel tableType);
+    public abstract Task<bool> ClickTableAsync(IPage? popup, string tableId, string name, GameType tableType);
     protected abstract bool TryParseLobbySocketId(string url, out string id);
     protected abstract bool TryParseBaccaratSocketId(string url, out string id);
     protected abstract void OnLobbySocketFrame(object? sender, IWebSocketFrame frame);
@@ -41,9 +41,9 @@ internal abstract class BetModes
     /// URL: the lobby socket to OnLobbySocketFrame, the table's game socket to
     /// OnBaccaratSocketFrame.
     /// </summary>
-    public virtual bool AttachPage(IPage popup, PayoutKind site)
+    public virtual bool AttachPage(IPage popup, SiteType site)
     {
-        if (popup == null || popup.IsClosed || site == PayoutKind.Value0)
+        if (popup == null || popup.IsClosed || site == SiteType.Value0)
             return false;
         this.site = site;
         popup.WebSocket += (sender, socket) =>
@@ -90,12 +90,12 @@ internal abstract class BetModes
         value.ValueKind == JsonValueKind.String ? double.Parse(value.GetString(), CultureInfo.InvariantCulture) : value.GetDouble();
 
     event Action<object, ulong>? BalanceUpdated;
-    event Action<object, string, string, string, BetLevel, uint, uint, bool, bool, int>? TableRegistered;
+    event Action<object, string, string, string, GameType, uint, uint, bool, bool, int>? TableRegistered;
     event Action<object, string, string, bool>? HistorySet;
-    event Action<object, string, BetSide, string>? TableStatusUpdated;
-    event Action<object, string, bool, string, BetSlot, string, string, List<uint>[], uint, uint>? TableStateSet;
+    event Action<object, string, TableStatus, string>? TableStatusUpdated;
+    event Action<object, string, bool, string, RoundState, string, string, List<uint>[], uint, uint>? TableStateSet;
     event Action<object, string, string, string>? RoundStarted;
-    event Action<object, string, BetSlot, string, string, uint>? RoundStatusUpdated;
+    event Action<object, string, RoundState, string, string, uint>? RoundStatusUpdated;
     event Action<object, string, string>? BeadPlateUpdated;
     event Action<object, string, string, bool, uint>? CardAdded;
     event Action<object, string, string, string, uint>? RoundResultSet;
@@ -107,12 +107,12 @@ internal abstract class BetModes
     /// Each overload subscribes the handler to the event whose arguments it takes.
     /// </summary>
     public void A(Action<object, ulong> handler) => BalanceUpdated += handler;
-    public void A(Action<object, string, string, string, BetLevel, uint, uint, bool, bool, int> handler) => TableRegistered += handler;
+    public void A(Action<object, string, string, string, GameType, uint, uint, bool, bool, int> handler) => TableRegistered += handler;
     public void A(Action<object, string, string, bool> handler) => HistorySet += handler;
-    public void A(Action<object, string, BetSide, string> handler) => TableStatusUpdated += handler;
-    public void A(Action<object, string, bool, string, BetSlot, string, string, List<uint>[], uint, uint> handler) => TableStateSet += handler;
+    public void A(Action<object, string, TableStatus, string> handler) => TableStatusUpdated += handler;
+    public void A(Action<object, string, bool, string, RoundState, string, string, List<uint>[], uint, uint> handler) => TableStateSet += handler;
     public void A(Action<object, string, string, string> handler) => RoundStarted += handler;
-    public void A(Action<object, string, BetSlot, string, string, uint> handler) => RoundStatusUpdated += handler;
+    public void A(Action<object, string, RoundState, string, string, uint> handler) => RoundStatusUpdated += handler;
     public void A(Action<object, string, string> handler) => BeadPlateUpdated += handler;
     public void A(Action<object, string, string, bool, uint> handler) => CardAdded += handler;
     public void A(Action<object, string, string, string, uint> handler) => RoundResultSet += handler;
@@ -125,14 +125,14 @@ internal abstract class BetModes
     public void B(Action<object, string, string> handler) => SecondaryTextSet += handler;
 
     protected void UpdateBalance(ulong balance) => BalanceUpdated?.Invoke(this, balance);
-    protected void RegisterTable(string tableId, string seats, string title, BetLevel type, uint min, uint max, bool first, bool open, int position) =>
+    protected void RegisterTable(string tableId, string seats, string title, GameType type, uint min, uint max, bool first, bool open, int position) =>
         TableRegistered?.Invoke(this, tableId, seats, title, type, min, max, first, open, position);
     protected void SetHistory(string tableId, string history, bool append) => HistorySet?.Invoke(this, tableId, history, append);
-    protected void UpdateTableStatus(string tableId, BetSide status, string dealer) => TableStatusUpdated?.Invoke(this, tableId, status, dealer);
-    protected void SetTableState(string tableId, bool active, string dealer, BetSlot state, string gameId, string gameNo, List<uint>[] cards, uint result, uint remainingTime) =>
+    protected void UpdateTableStatus(string tableId, TableStatus status, string dealer) => TableStatusUpdated?.Invoke(this, tableId, status, dealer);
+    protected void SetTableState(string tableId, bool active, string dealer, RoundState state, string gameId, string gameNo, List<uint>[] cards, uint result, uint remainingTime) =>
         TableStateSet?.Invoke(this, tableId, active, dealer, state, gameId, gameNo, cards, result, remainingTime);
     protected void StartRound(string tableId, string gameId, string gameNo) => RoundStarted?.Invoke(this, tableId, gameId, gameNo);
-    protected void UpdateRoundStatus(string tableId, BetSlot state, string gameId, string gameNo, uint remainingTime) =>
+    protected void UpdateRoundStatus(string tableId, RoundState state, string gameId, string gameNo, uint remainingTime) =>
         RoundStatusUpdated?.Invoke(this, tableId, state, gameId, gameNo, remainingTime);
     protected void UpdateBeadPlate(string tableId, string history) => BeadPlateUpdated?.Invoke(this, tableId, history);
     protected void AddCard(string tableId, string gameId, bool flag, uint card) => CardAdded?.Invoke(this, tableId, gameId, flag, card);

@@ -367,7 +367,7 @@ namespace Betting
             Payout.ApplyOutcome(betLabel, result);
         }
 
-        public void OnBetStateChanged(string betLabel, PayoutLevel state, ulong stake = 0UL)
+        public void OnBetStateChanged(string betLabel, BetState state, ulong stake = 0UL)
         {
             Payout.UpdateState(betLabel, state, stake);
         }

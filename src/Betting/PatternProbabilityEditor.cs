@@ -86,7 +86,7 @@ namespace Betting
             return true;
         }
 
-        public override void HandleRoundEvent(RuleEvaluator evaluator, PayoutStage stage, params object[] args)
+        public override void HandleRoundEvent(RuleEvaluator evaluator, RoundStage stage, params object[] args)
         {
             // Round events from any other evaluator type leave the panel untouched.
             PatternProbabilityEvaluator probability = evaluator as PatternProbabilityEvaluator;
@@ -95,7 +95,7 @@ namespace Betting
 
             switch (stage)
             {
-                case PayoutStage.Predicting:
+                case RoundStage.Predicting:
 
                     StatusLabel.Text = "실시간 확률 예측 중...";
                     StatusLabel.ForeColor = Color.FromArgb(192, 0, 192);
@@ -105,7 +105,7 @@ namespace Betting
 
                     break;
 
-                case PayoutStage.Hidden2:
+                case RoundStage.Hidden2:
 
                     StatusLabel.Visible = false;
                     PlayerPercentLabel.Visible = false;
@@ -113,7 +113,7 @@ namespace Betting
 
                     break;
 
-                case PayoutStage.ShowProbabilities:
+                case RoundStage.ShowProbabilities:
 
                     // Rates are fractions, and the format keeps up to six decimals without
                     // trailing zeros, so 0.4586 prints "P: 45.86%" and 0.5 prints "P: 50%".
@@ -132,7 +132,7 @@ namespace Betting
 
                     break;
 
-                case PayoutStage.Reset:
+                case RoundStage.Reset:
 
                     PlayerPercentLabel.Visible = false;
                     BankerPercentLabel.Visible = false;
@@ -141,7 +141,7 @@ namespace Betting
 
                     break;
 
-                case PayoutStage.Finished:
+                case RoundStage.Finished:
 
                     PlayerPercentLabel.Visible = false;
                     BankerPercentLabel.Visible = false;

@@ -18,7 +18,7 @@ namespace Betting
         /// </summary>
         private static uint nextSequenceId;
         public uint SequenceId;
-        public PayoutLevel State;
+        public BetState State;
         public string BetLabel = "";
         public int Mode;
         public ulong Stake;
@@ -35,7 +35,7 @@ namespace Betting
         /// </summary>
         public ulong GetPotentialPayout()
         {
-            if (State == PayoutLevel.Value0)
+            if (State == BetState.Value0)
                 return 0;
             ulong total = 0;
             if (BetModes.IsSideBet(Mode))
@@ -57,7 +57,7 @@ namespace Betting
 
         public void Reset()
         {
-            State = PayoutLevel.Value0;
+            State = BetState.Value0;
             BetLabel = "";
             Mode = 0;
             Stake = 0;
@@ -71,7 +71,7 @@ namespace Betting
         public void PlaceBet(string betLabel, int mode, ulong stake, bool isAlternate, string note)
         {
             SequenceId = nextSequenceId++;
-            State = PayoutLevel.Value1;
+            State = BetState.Value1;
             BetLabel = betLabel;
             Mode = mode;
             Stake = stake;
@@ -88,14 +88,14 @@ namespace Betting
         /// </summary>
         public void ApplyOutcome(string betLabel, uint result)
         {
-            if (result != 0 && State == PayoutLevel.Value1 && BetLabel == betLabel)
+            if (result != 0 && State == BetState.Value1 && BetLabel == betLabel)
             {
-                State = PayoutLevel.Value2;
+                State = BetState.Value2;
                 Stake = result;
             }
             else
             {
-                State = PayoutLevel.Value6;
+                State = BetState.Value6;
             }
         }
 
@@ -103,11 +103,11 @@ namespace Betting
         /// An empty label applies the state to whatever bet is open. A nonzero stake is taken only
         /// with Value3, even when the label did not match.
         /// </summary>
-        public void UpdateState(string betLabel, PayoutLevel state, ulong stake = 0UL)
+        public void UpdateState(string betLabel, BetState state, ulong stake = 0UL)
         {
             if (betLabel == string.Empty || BetLabel == betLabel)
                 State = state;
-            if (state == PayoutLevel.Value3 && stake != 0)
+            if (state == BetState.Value3 && stake != 0)
                 Stake = stake;
         }
 
@@ -119,22 +119,22 @@ namespace Betting
             // The low word of result is the round's outcome code, compared below with 84 and with
             // the main-bet mode.
             int outcome = Session.GetLowWord(result);
-            if (betLabel == BetLabel && State == PayoutLevel.Value3)
+            if (betLabel == BetLabel && State == BetState.Value3)
             {
                 ulong potential = GetPotentialPayout();
                 // Side-bet payouts, stake included as for the main bets: a tie returns 9 times the
                 // stake on outcome 84 (8 to 1), and the pairs return 12 times (11 to 1) when
-                // Session.IsTimed or Session.IsLocked holds. With tie and player pair on a stake of
-                // 100 and outcome 84, a payout of 900 against 200 at risk gives 87.
+                // Session.HasPlayerPair or Session.HasBankerPair holds. With tie and player pair on a
+                // stake of 100 and outcome 84, a payout of 900 against 200 at risk gives 87.
                 if (BetModes.IsSideBet(Mode))
                 {
                     Payout = 0;
                     if (BetModes.IsTie(Mode))
                         Payout = Payout + (ulong)(Stake * (outcome == 84 ? 9d : 0d));
                     if (BetModes.IsPlayerPair(Mode))
-                        Payout = Payout + (ulong)(Stake * (Session.IsTimed(result) ? 12d : 0d));
+                        Payout = Payout + (ulong)(Stake * (Session.HasPlayerPair(result) ? 12d : 0d));
                     if (BetModes.IsBankerPair(Mode))
-                        Payout = Payout + (ulong)(Stake * (Session.IsLocked(result) ? 12d : 0d));
+                        Payout = Payout + (ulong)(Stake * (Session.HasBankerPair(result) ? 12d : 0d));
                 }
                 else if (Mode == outcome)
                 {
@@ -156,7 +156,7 @@ namespace Betting
                 // 84 when the payout equals the amount at risk, 87 above it, 76 below it.
                 ResultCode = Payout == potential ? 84 : Payout > potential ? 87 : 76;
                 LastResult = result;
-                State = PayoutLevel.Value4;
+                State = BetState.Value4;
                 return ResultCode;
             }
 

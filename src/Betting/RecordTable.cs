@@ -22,7 +22,7 @@ namespace Betting
 
         public void ClearRecords() => records.Clear();
 
-        public void AddRecord(object sender, string key, string body, string title, BetLevel kind, uint level, uint weight, bool first, bool second, int extra) => records.Add(key, new TimedRecord
+        public void AddRecord(object sender, string key, string body, string title, GameType kind, uint level, uint weight, bool first, bool second, int extra) => records.Add(key, new TimedRecord
         {
             Key = key,
             Body = body,
@@ -47,7 +47,7 @@ namespace Betting
             record.Label = text;
         }
 
-        public void SetPlacement(object sender, string key, BetSide placement, string note)
+        public void SetPlacement(object sender, string key, TableStatus placement, string note)
         {
             TimedRecord record = records.GetValueOrDefault(key);
             if (record == null)

@@ -31,7 +31,7 @@ namespace Betting
             }
         }
 
-        public virtual void HandleRoundEvent(RuleEvaluator evaluator, PayoutStage stage, params object[] args) { }
+        public virtual void HandleRoundEvent(RuleEvaluator evaluator, RoundStage stage, params object[] args) { }
 
         public virtual void SetEnabled(bool enabled = true) { this.Enabled = enabled; }
 

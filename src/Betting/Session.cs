@@ -11,12 +11,12 @@ namespace Betting
         public string Source = "";
         public string Origin = "";
         public string Target = "";
-        public const int TimedBit = 0x10000;
-        public const int LockBit = 0x20000;
+        public const int PlayerPairBit = 0x10000;
+        public const int BankerPairBit = 0x20000;
         public uint[,] Grid = new uint[2, 3];
         private int gridCount = 0;
         public string Content = "";
-        public BetSlot phase = BetSlot.Value0;
+        public RoundState phase = RoundState.Value0;
         public int SelectedIndex;
         public int StartOffset;
         public int EndOffset;
@@ -24,15 +24,15 @@ namespace Betting
         private uint timerDuration = 0;
         public Snapshot Snapshot = new Snapshot();
 
-        public static bool IsTimed(uint value) => (value & TimedBit) == TimedBit;
-        public static bool IsLocked(uint value) => (value & LockBit) == LockBit;
+        public static bool HasPlayerPair(uint value) => (value & PlayerPairBit) == PlayerPairBit;
+        public static bool HasBankerPair(uint value) => (value & BankerPairBit) == BankerPairBit;
         public static int GetLowWord(uint value) => (int)(value & 0xFFFF);
 
         public uint RemainingTime
         {
             get
             {
-                if (phase == BetSlot.Value5)
+                if (phase == RoundState.Value5)
                 {
                     uint elapsed = (uint)(Environment.TickCount64 - timerStart);
                     if (elapsed <= timerDuration)
@@ -44,7 +44,7 @@ namespace Betting
             }
             private set
             {
-                if (phase == BetSlot.Value5)
+                if (phase == RoundState.Value5)
                 {
                     timerDuration = value;
                     timerStart = Environment.TickCount64;
@@ -90,7 +90,7 @@ namespace Betting
             Origin = "";
             Target = "";
             Content = "";
-            phase = BetSlot.Value0;
+            phase = RoundState.Value0;
             ClearGrid();
             SelectedIndex = 0;
             StartOffset = 0;
@@ -126,7 +126,7 @@ namespace Betting
             }
         }
 
-        public void ApplyFull(object sender, string source, bool flag, string subtitle, BetSlot slot, string origin, string target, List<uint>[] grid, uint index, uint duration)
+        public void ApplyFull(object sender, string source, bool flag, string subtitle, RoundState slot, string origin, string target, List<uint>[] grid, uint index, uint duration)
         {
             Source = source;
             Subtitle = subtitle;
@@ -159,17 +159,17 @@ namespace Betting
             }
             Origin = origin;
             Target = target;
-            phase = BetSlot.Value4;
+            phase = RoundState.Value4;
             ClearGrid();
             Snapshot.Clear();
             StartOffset = Content.Length + 1;
             EndOffset = DisplayText.Length + 1;
         }
 
-        public void ChangePhase(object sender, string source, BetSlot slot, string origin, string target, uint duration)
+        public void ChangePhase(object sender, string source, RoundState slot, string origin, string target, uint duration)
         {
             phase = slot;
-            if (slot == BetSlot.Value5)
+            if (slot == RoundState.Value5)
             {
                 if (origin != string.Empty)
                 {
@@ -194,7 +194,7 @@ namespace Betting
 
         public void SetProgress(object sender, string source, string origin, string target, uint index)
         {
-            phase = BetSlot.Value11;
+            phase = RoundState.Value11;
             SelectedIndex = GetLowWord(index);
         }
 

@@ -90,7 +90,7 @@ namespace Betting
             return true;
         }
 
-        public override void HandleRoundEvent(RuleEvaluator evaluator, PayoutStage stage, params object[] args)
+        public override void HandleRoundEvent(RuleEvaluator evaluator, RoundStage stage, params object[] args)
         {
             // Any other evaluator type is ignored.
             SheetProbabilityEvaluator probability = evaluator as SheetProbabilityEvaluator;
@@ -99,7 +99,7 @@ namespace Betting
 
             switch (stage)
             {
-                case PayoutStage.Predicting:
+                case RoundStage.Predicting:
 
                     StatusLabel.Text = "실시간 확률 예측 중...";
                     StatusLabel.ForeColor = Color.FromArgb(192, 0, 192);
@@ -109,7 +109,7 @@ namespace Betting
 
                     break;
 
-                case PayoutStage.Hidden2:
+                case RoundStage.Hidden2:
 
                     StatusLabel.Visible = false;
                     PlayerPercentLabel.Visible = false;
@@ -117,7 +117,7 @@ namespace Betting
 
                     break;
 
-                case PayoutStage.ShowProbabilities:
+                case RoundStage.ShowProbabilities:
 
                     // A rate of 0.4586 prints "P: 45.86%"; the format shows at most six decimals
                     // and drops trailing zeros.
@@ -136,7 +136,7 @@ namespace Betting
 
                     break;
 
-                case PayoutStage.Reset:
+                case RoundStage.Reset:
 
                     PlayerPercentLabel.Visible = false;
                     BankerPercentLabel.Visible = false;
@@ -145,7 +145,7 @@ namespace Betting
 
                     break;
 
-                case PayoutStage.Finished:
+                case RoundStage.Finished:
 
                     PlayerPercentLabel.Visible = false;
                     BankerPercentLabel.Visible = false;

@@ -70,20 +70,20 @@ internal class TableScraper : BetModes
     /// Checks the top page first and then the first iframe, so a page carrying the tag at both
     /// levels reports Value2. Value0 means the tag was found in neither place.
     /// </summary>
-    public static async Task<PayoutKind> DetectProviderAsync(IPage popup)
+    public static async Task<SiteType> DetectProviderAsync(IPage popup)
     {
         var selector = "meta[name='author'][content='Evolution Gaming']";
 
         if (await popup.Locator(selector).CountAsync() > 0)
-            return PayoutKind.Value2;
+            return SiteType.Value2;
 
         if (await popup.Locator("iframe").CountAsync() > 0)
         {
             if (await popup.FrameLocator("iframe").Locator(selector).CountAsync() > 0)
-                return PayoutKind.Value3;
+                return SiteType.Value3;
         }
 
-        return PayoutKind.Value0;
+        return SiteType.Value0;
     }
 
     /// <summary>
@@ -98,12 +98,12 @@ internal class TableScraper : BetModes
         IFrameLocator? result = null;
 
         var mode = SiteKind();
-        if (mode == PayoutKind.Value2 || mode == PayoutKind.Value3)
+        if (mode == SiteType.Value2 || mode == SiteType.Value3)
         {
             result = popup.FrameLocator("iframe");
 
             // Value3 needs a second FrameLocator hop, so the game is addressed two iframes deep.
-            if (SiteKind() == PayoutKind.Value3)
+            if (SiteKind() == SiteType.Value3)
                 result = result.FrameLocator("iframe");
         }
 
@@ -128,7 +128,7 @@ internal class TableScraper : BetModes
             var stackSelector = "div[data-role=\"chip-stack\"]";
             var chipSelector = $"div[data-role=\"chip\"][data-value=\"{chipValue}\"]";
 
-            if (SiteKind() == PayoutKind.Value1)
+            if (SiteKind() == SiteType.Value1)
                 locator = popup.Locator(stackSelector).Locator(chipSelector);
             else if (frame != null)
                 locator = frame.Locator(stackSelector).Locator(chipSelector);
@@ -203,11 +203,11 @@ internal class TableScraper : BetModes
                 return false;
 
             var frame = GetGameFrame(popup);
-            if (frame == null && SiteKind() != PayoutKind.Value1)
+            if (frame == null && SiteKind() != SiteType.Value1)
                 return false;
 
             ILocator gamesButton;
-            if (SiteKind() == PayoutKind.Value1)
+            if (SiteKind() == SiteType.Value1)
                 gamesButton = popup.Locator("button[data-role=games-button]");
             else
                 gamesButton = frame.Locator("button[data-role=games-button]");
@@ -219,7 +219,7 @@ internal class TableScraper : BetModes
 
             ILocator category;
             // Either category id is accepted, and Nth(0) keeps the locator strict when both exist.
-            if (SiteKind() == PayoutKind.Value1)
+            if (SiteKind() == SiteType.Value1)
                 category = popup.Locator("#category-navigator-baccarat_sicbo").Or(popup.Locator("#category-navigator-baccarat")).Nth(0);
             else
                 category = frame.Locator("#category-navigator-baccarat_sicbo").Or(frame.Locator("#category-navigator-baccarat")).Nth(0);
@@ -254,7 +254,7 @@ internal class TableScraper : BetModes
             ILocator? closeButton = null;
             string selector = "button[data-role=\"close-button\"]";
 
-            if (SiteKind() == PayoutKind.Value1)
+            if (SiteKind() == SiteType.Value1)
                 closeButton = popup.Locator(selector);
             else if (frame != null)
                 closeButton = frame.Locator(selector);
@@ -281,7 +281,7 @@ internal class TableScraper : BetModes
     /// Clicks the first table tile whose id starts with bet. If no tile matches, it scrolls the
     /// lobby list to load more entries before giving up.
     /// </summary>
-    public override async Task<bool> ClickTableAsync(IPage? popup, string bet, string id, BetLevel tableType)
+    public override async Task<bool> ClickTableAsync(IPage? popup, string bet, string id, GameType tableType)
     {
         try
         {
@@ -289,7 +289,7 @@ internal class TableScraper : BetModes
                 return false;
 
             var frame = GetGameFrame(popup);
-            if (frame == null && SiteKind() != PayoutKind.Value1)
+            if (frame == null && SiteKind() != SiteType.Value1)
                 return false;
 
             ILocator locator;
@@ -297,7 +297,7 @@ internal class TableScraper : BetModes
             // suffixes.
             var selector = "div[id^='" + bet + "']";
 
-            if (SiteKind() == PayoutKind.Value1)
+            if (SiteKind() == SiteType.Value1)
                 locator = popup.Locator(selector);
             else
                 locator = frame.Locator(selector);
@@ -307,7 +307,7 @@ internal class TableScraper : BetModes
                 var scrollSelector = "div[class^='customScroll-']";
                 ILocator scroll;
 
-                if (SiteKind() == PayoutKind.Value1)
+                if (SiteKind() == SiteType.Value1)
                     scroll = popup.Locator(scrollSelector);
                 else
                     scroll = frame.Locator(scrollSelector);
@@ -411,7 +411,7 @@ internal class TableScraper : BetModes
 
     /// <summary>
     /// Registers only tables that pass every filter in order: gp, gv, the gt type mapping to
-    /// BetLevel.Value1, a title matching the prefix pattern, descrKey, and published. position
+    /// GameType.Value1, a title matching the prefix pattern, descrKey, and published. position
     /// counts only registered tables, so it is their order among survivors in the configs object.
     /// </summary>
     void ParseLobbyConfigs(JsonElement args)
@@ -438,7 +438,7 @@ internal class TableScraper : BetModes
                 continue;
 
             var type = ToGameType(ci.GetProperty("gt").GetString() ?? "");
-            if (type != BetLevel.Value1)
+            if (type != GameType.Value1)
                 continue;
 
             var name = ci.GetProperty("title").GetString();
@@ -773,8 +773,8 @@ internal class TableScraper : BetModes
 
             // If betting is reported open but no time is left, the state is treated as Value6, the
             // same as closed betting with no dealing phase.
-            if (state == BetSlot.Value5 && remainingTime == 0)
-                state = BetSlot.Value6;
+            if (state == RoundState.Value5 && remainingTime == 0)
+                state = RoundState.Value6;
 
             UpdateRoundStatus(tableId ?? "", state, gameId ?? "", gameNo ?? "", remainingTime);
         }
@@ -977,40 +977,40 @@ internal class TableScraper : BetModes
     }
 
     /// <summary>
-    /// Maps betting and dealing strings to BetSlot. BetsOpen gives Value5 and Cancelled gives
+    /// Maps betting and dealing strings to RoundState. BetsOpen gives Value5 and Cancelled gives
     /// Value7. BetsClosed gives Value6, refined by dealing to Value8 for Dealing, Value9 for
     /// Revealing or Value10 for Finished. Any other betting value gives Value3.
     /// </summary>
-    BetSlot ToGameState(string state, string dealing)
+    RoundState ToGameState(string state, string dealing)
     {
-        BetSlot result = BetSlot.Value0;
+        RoundState result = RoundState.Value0;
 
         if (state == "BetsOpen")
         {
-            result = BetSlot.Value5;
+            result = RoundState.Value5;
         }
         else
         if (state == "BetsClosed")
         {
-            result = BetSlot.Value6;
+            result = RoundState.Value6;
 
             if (dealing == "Dealing")
-                result = BetSlot.Value8;
+                result = RoundState.Value8;
             else
             if (dealing == "Revealing")
-                result = BetSlot.Value9;
+                result = RoundState.Value9;
             else
             if (dealing == "Finished")
-                result = BetSlot.Value10;
+                result = RoundState.Value10;
         }
         else
         if (state == "Cancelled")
         {
-            result = BetSlot.Value7;
+            result = RoundState.Value7;
         }
         else
         {
-            result = BetSlot.Value3;
+            result = RoundState.Value3;
         }
 
         return result;
@@ -1075,9 +1075,9 @@ internal class TableScraper : BetModes
             }
 
             if (resultObj.GetProperty("playerPair").GetBoolean())
-                result |= 0x00010000;
+                result |= Session.PlayerPairBit;
             if (resultObj.GetProperty("bankerPair").GetBoolean())
-                result |= 0x00020000;
+                result |= Session.BankerPairBit;
         }
         catch (Exception)
         {
@@ -1107,9 +1107,9 @@ internal class TableScraper : BetModes
                 winner = 84; //T
 
             if (result.GetProperty("playerPair").GetBoolean())
-                winner |= 0x00010000; //pp
+                winner |= Session.PlayerPairBit;
             if (result.GetProperty("bankerPair").GetBoolean())
-                winner |= 0x00020000; //bp
+                winner |= Session.BankerPairBit;
         }
         catch (Exception)
         {
@@ -1164,39 +1164,39 @@ internal class TableScraper : BetModes
     /// <summary>
     /// Unknown game types map to Value0, which ParseLobbyConfigs rejects.
     /// </summary>
-    static BetLevel ToGameType(string gameType)
+    static GameType ToGameType(string gameType)
     {
         switch (gameType)
         {
             case "baccarat":
-                return BetLevel.Value1;
+                return GameType.Value1;
             case "sigbo":
-                return BetLevel.Value2;
+                return GameType.Value2;
             case "dragontiger":
-                return BetLevel.Value3;
+                return GameType.Value3;
 
             default:
-                return BetLevel.Value0;
+                return GameType.Value0;
         }
     }
 
     /// <summary>
     /// An empty status and "Opened" both give Value1; any unrecognised status gives Value3.
     /// </summary>
-    static BetSide ToTableStatus(string state)
+    static TableStatus ToTableStatus(string state)
     {
         if (state == string.Empty)
-            return BetSide.Value1;
+            return TableStatus.Value1;
 
         switch (state)
         {
             case "Opened":
-                return BetSide.Value1;
+                return TableStatus.Value1;
             case "Closed":
-                return BetSide.Value2;
+                return TableStatus.Value2;
 
             default:
-                return BetSide.Value3;
+                return TableStatus.Value3;
         }
     }
 

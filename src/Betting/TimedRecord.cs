@@ -8,10 +8,10 @@ namespace Betting
         public string Body = "";
         public string Title = "";
         public string Note = "";
-        public BetLevel Kind;
+        public GameType Kind;
         public uint Level = 0;
         public uint Weight = 0;
-        public BetSide Placement = BetSide.Value0;
+        public TableStatus Placement = TableStatus.Value0;
         private string label = "";
         private ulong labelTime = 0;
 

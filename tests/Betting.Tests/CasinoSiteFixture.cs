@@ -113,15 +113,15 @@ static class Live
     public static async Task<(BetModes Reader, Session Session, RecordTable Tables)> AttachAsync(IPage popup)
     {
         BetModes reader = new TableScraper();
-        var kind = PayoutKind.Value0;
+        var kind = SiteType.Value0;
         if (await TableScraper.WaitForTableFrame(popup))
             kind = await TableScraper.DetectProviderAsync(popup);
-        if (kind == PayoutKind.Value0 && await BaccaratScraper.IsLobbyOpenAsync(popup))
+        if (kind == SiteType.Value0 && await BaccaratScraper.IsLobbyOpenAsync(popup))
         {
             reader = new BaccaratScraper();
             kind = await BaccaratScraper.DetectLayoutAsync(popup);
         }
-        Assert.NotEqual(PayoutKind.Value0, kind);
+        Assert.NotEqual(SiteType.Value0, kind);
         Assert.True(reader.AttachPage(popup, kind));
         var session = new Session();
         var tables = new RecordTable();

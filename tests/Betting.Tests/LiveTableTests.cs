@@ -34,14 +34,14 @@ public class LiveTableTests : IClassFixture<CasinoSiteFixture>
         await using var browser = await playwright.Chromium.LaunchAsync(new() { Channel = "chrome", Headless = true });
         var page = await browser.NewPageAsync();
         await page.SetContentAsync("""<title>카지노</title><iframe srcdoc="<title>Pragmatic Play | Lobby</title>"></iframe>""");
-        Assert.Equal(PayoutKind.Value2, await BaccaratScraper.DetectLayoutAsync(page));
+        Assert.Equal(SiteType.Value2, await BaccaratScraper.DetectLayoutAsync(page));
 
         await page.GotoAsync(site.Url + "evo/game?table=SpeedBacc0000001");
         var reader = new TableScraper();
-        Assert.True(reader.AttachPage(page, PayoutKind.Value1));
+        Assert.True(reader.AttachPage(page, SiteType.Value1));
         Assert.True(await reader.OpenBaccaratAsync(page), "OpenBaccaratAsync");
         await page.Locator("#tiles > div").First.WaitForAsync();
-        Assert.True(await reader.ClickTableAsync(page, "SpeedBacc0000002", "", BetLevel.Value1), "ClickTableAsync");
+        Assert.True(await reader.ClickTableAsync(page, "SpeedBacc0000002", "", GameType.Value1), "ClickTableAsync");
         await Assertions.Expect(page.Locator("#table")).ToHaveTextAsync("SpeedBacc0000002");
     });
 
@@ -57,15 +57,15 @@ public class LiveTableTests : IClassFixture<CasinoSiteFixture>
 
         var gate = new object();
         var balances = new List<ulong>();
-        var rounds = new List<(string Content, int Result, BetSlot Phase, bool Cards)>();
+        var rounds = new List<(string Content, int Result, RoundState Phase, bool Cards)>();
         var open = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
         var accepted = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
         reader.A((object s, ulong amount) => { lock (gate) balances.Add(amount); });
         // A betting window seen from its start (the table seen closed first), so the stake goes in before it shuts.
         bool closed = false;
-        reader.A((object s, string t, BetSlot state, string gameId, string gameNo, uint time) =>
+        reader.A((object s, string t, RoundState state, string gameId, string gameNo, uint time) =>
         {
-            if (t == table && state != BetSlot.Value5)
+            if (t == table && state != RoundState.Value5)
                 closed = true;
             else if (t == table && closed)
                 open.TrySetResult(true);
@@ -89,11 +89,11 @@ public class LiveTableTests : IClassFixture<CasinoSiteFixture>
         {
             Assert.Equal(title, tables.records[id].Title);
             Assert.Matches("^[PBT]+$", tables.records[id].Label);
-            Assert.Equal(BetSide.Value1, tables.records[id].Placement);
+            Assert.Equal(TableStatus.Value1, tables.records[id].Placement);
         }
 
         if (enter)
-            Assert.True(await reader.ClickTableAsync(popup, table, listed[0].Title, BetLevel.Value1), "ClickTableAsync");
+            Assert.True(await reader.ClickTableAsync(popup, table, listed[0].Title, GameType.Value1), "ClickTableAsync");
         (closed, open) = (false, new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously));
         await Live.Within(open.Task, 20, "betting open at " + table);
         ulong before;
@@ -108,10 +108,10 @@ public class LiveTableTests : IClassFixture<CasinoSiteFixture>
         await Live.Within(accepted.Task, 10, "accepted Player bet of the stake");
         await Live.Until(() => { lock (gate) return balances.Contains(before - stake); }, 10, "balance less the stake");
 
-        Func<List<(string Content, int Result, BetSlot Phase, bool Cards)>> results = () =>
+        Func<List<(string Content, int Result, RoundState Phase, bool Cards)>> results = () =>
         {
             lock (gate)
-                return rounds.Skip(seen).Where(r => r.Phase == BetSlot.Value11).ToList();
+                return rounds.Skip(seen).Where(r => r.Phase == RoundState.Value11).ToList();
         };
         await Live.Until(() => results().Count >= 2, 30, "two round results");
         var (first, second) = (results()[0], results()[1]);

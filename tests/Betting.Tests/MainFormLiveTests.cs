@@ -87,7 +87,7 @@ public class MainFormLiveTests : IClassFixture<CasinoSiteFixture>
 
             form.StartButton_Click(form, EventArgs.Empty);
             var bets = Field<BetSession>(form, "betSession");
-            Assert.True(await UiThread.Until(() => bets.Payout.State == PayoutLevel.Value3 && bets.Payout.Stake == 7000, Wait), "bet accepted at the stake");
+            Assert.True(await UiThread.Until(() => bets.Payout.State == BetState.Value3 && bets.Payout.Stake == 7000, Wait), "bet accepted at the stake");
             Assert.Equal(80, bets.Payout.Mode);
             Assert.True(await UiThread.Until(() => bets.TotalRounds == 1, Wait), "round settled");
             Assert.Contains(Field<long>(form, "profit"), new[] { 7000L, 0L, -7000L });
@@ -109,8 +109,8 @@ public class MainFormLiveTests : IClassFixture<CasinoSiteFixture>
             await Enter(form, items, "sb1001");
             // Started as betting opens, so all three spots go in before it closes.
             var session = Field<Session>(form, "session");
-            Assert.True(await UiThread.Until(() => session.phase != BetSlot.Value5, Wait), "betting closed");
-            Assert.True(await UiThread.Until(() => Field<ulong>(form, "balance") > 0 && session.phase == BetSlot.Value5, Wait), "balance and betting open");
+            Assert.True(await UiThread.Until(() => session.phase != RoundState.Value5, Wait), "betting closed");
+            Assert.True(await UiThread.Until(() => Field<ulong>(form, "balance") > 0 && session.phase == RoundState.Value5, Wait), "balance and betting open");
             ulong before = Field<ulong>(form, "balance");
             form.StartButton_Click(form, EventArgs.Empty);
             var bets = Field<BetSession>(form, "betSession");

@@ -127,7 +127,7 @@ public class MainFormTests
             Round("baccarat.gameState", ""","betting":"BetsOpen","dealing":"Idle","timeRemaining":15000""");
 
             // History PBTB ends in B, so "B-P" bets P with row 0's stake, kept by the program.
-            Assert.Equal(("g1", 80, 1000ul, PayoutLevel.Value3), (bets.Payout.BetLabel, bets.Payout.Mode, bets.Payout.Stake, bets.Payout.State));
+            Assert.Equal(("g1", 80, 1000ul, BetState.Value3), (bets.Payout.BetLabel, bets.Payout.Mode, bets.Payout.Stake, bets.Payout.State));
 
             Round("baccarat.resolved", ""","result":{"winner":"Banker","playerPair":false,"bankerPair":false}""");
             Assert.Equal((1, 1), (bets.TotalLosses, bets.GetCurrentLevel()));

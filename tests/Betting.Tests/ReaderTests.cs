@@ -59,9 +59,9 @@ public class ReaderTests
 
         // t2's title is not a speed table's, so only t1 is registered.
         TimedRecord t1 = Assert.Single(tables.records).Value;
-        Assert.Equal(("t1", "7", "스피드 바카라 A", BetLevel.Value1, 1000u, 5000000u), (t1.Key, t1.Body, t1.Title, t1.Kind, t1.Level, t1.Weight));
+        Assert.Equal(("t1", "7", "스피드 바카라 A", GameType.Value1, 1000u, 5000000u), (t1.Key, t1.Body, t1.Title, t1.Kind, t1.Level, t1.Weight));
         Assert.Equal("BPTT", t1.Label);
-        Assert.Equal((BetSide.Value2, "Mina"), (t1.Placement, t1.Note));
+        Assert.Equal((TableStatus.Value2, "Mina"), (t1.Placement, t1.Note));
     }
 
     [Fact]
@@ -88,11 +88,11 @@ public class ReaderTests
         // Registered under the lobby id with the localized name; the table the lookup lacks is dropped.
         Assert.Equal(2, tables.records.Count);
         TimedRecord table = tables.records["lobby" + id];
-        Assert.Equal(("lobby" + id, "스피드 바카라", BetLevel.Value1, 1000u, 5000000u), (table.Key, table.Title, table.Kind, table.Level, table.Weight));
+        Assert.Equal(("lobby" + id, "스피드 바카라", GameType.Value1, 1000u, 5000000u), (table.Key, table.Title, table.Kind, table.Level, table.Weight));
         Assert.Equal("BTPP", table.Label);
-        Assert.Equal(BetSide.Value1, table.Placement);
+        Assert.Equal(TableStatus.Value1, table.Placement);
         TimedRecord road = tables.records["road" + id];
-        Assert.Equal(("스피드 바카라 2", "BBTP", BetSide.Value1), (road.Title, road.Label, road.Placement));
+        Assert.Equal(("스피드 바카라 2", "BBTP", TableStatus.Value1), (road.Title, road.Label, road.Placement));
     }
 
     [Fact]
@@ -114,13 +114,13 @@ public class ReaderTests
             {"tableId":"t1","active":true,"dealer":{"screenName":"Mina"},"currentGame":{"betting":"BetsClosed","dealing":"Finished","gameId":"g0","gameNumber":"6",
             "timeRemaining":0,"gameData":{"playerHand":{"cards":[25,3]},"bankerHand":{"cards":[40]},"result":{"winner":"Player","playerPair":false,"bankerPair":false}}}}
             """);
-        Assert.Equal(("t1", "Mina", BetSlot.Value10, 80), (session.Source, session.Subtitle, session.phase, session.SelectedIndex));
+        Assert.Equal(("t1", "Mina", RoundState.Value10, 80), (session.Source, session.Subtitle, session.phase, session.SelectedIndex));
         Assert.Equal(new uint[,] { { 25, 3, 0 }, { 40, 0, 0 } }, session.Grid);
         reader.Game("baccarat.encodedShoeState", """{"tableId":"t1","history":"#$#>#J#>"}""");
         Round("baccarat.newGame");
-        Assert.Equal((BetSlot.Value4, "g1", "21:04:05"), (session.phase, session.Origin, session.Target));
+        Assert.Equal((RoundState.Value4, "g1", "21:04:05"), (session.phase, session.Origin, session.Target));
         Round("baccarat.gameState", ""","betting":"BetsOpen","dealing":"Idle","timeRemaining":15000""");
-        Assert.Equal(BetSlot.Value5, session.phase);
+        Assert.Equal(RoundState.Value5, session.phase);
         Assert.True(session.RemainingTime > 0);
         Round("baccarat.bettingStats", ""","bettors":12,"watchers":340,"stats":{"Player":{"amount":1500.5,"players":5,"percentage":40}}""");
         Round("baccarat.playerBettingState", ""","state":{"status":"Accepted","acceptedBets":{"Banker":{"amount":"5000"}},"totalAmount":5000}""");
@@ -132,8 +132,8 @@ public class ReaderTests
 
         Assert.Equal("PBTB", session.Content);
         Assert.Equal(new uint[,] { { 25, 44, 0 }, { 1, 0, 0 } }, session.Grid);
-        Assert.Equal((BetSlot.Value11, 66), (session.phase, session.SelectedIndex));
-        Assert.Equal(66u | Session.TimedBit | Session.LockBit, result);
+        Assert.Equal((RoundState.Value11, 66), (session.phase, session.SelectedIndex));
+        Assert.Equal(66u | Session.PlayerPairBit | Session.BankerPairBit, result);
         Assert.Equal((12u, 340u), (session.Snapshot.Low, session.Snapshot.High));
         Assert.Equal((1500.5, 5u, 40u), (session.Snapshot.Readings[0].Value, session.Snapshot.Readings[0].Lower, session.Snapshot.Readings[0].Upper));
         Assert.Equal(new ulong[] { 0, 5000, 0, 0, 0, 0 }, bets);
@@ -156,9 +156,9 @@ public class ReaderTests
 
         reader.Game("""<statistic table="T2">{"beadPlate":[["B","R","-"],["G","R"]]}</statistic>""");
         reader.Game("""<game id="g2" table="T2">77</game>""");
-        Assert.Equal((BetSlot.Value4, "g2", "77"), (session.phase, session.Origin, session.Target));
+        Assert.Equal((RoundState.Value4, "g2", "77"), (session.phase, session.Origin, session.Target));
         reader.Game("""<timer id="g2" table="T2">15</timer>""");
-        Assert.Equal(BetSlot.Value5, session.phase);
+        Assert.Equal(RoundState.Value5, session.phase);
         Assert.True(session.RemainingTime > 0);
         reader.Game("""<betstats table="T2"><player total="1500.5" count="5" percentage="40.7"/><totalBets count="12"/></betstats>""");
         reader.Game("""<bets table="T2"><bet betcode="1" amount="5000"/></bets>""");
@@ -171,8 +171,8 @@ public class ReaderTests
         Assert.Equal("PBTB", session.Content);
         // Row 0 holds the player's cards and row 1 the banker's, as for the other reader.
         Assert.Equal(new uint[,] { { 25, 44, 0 }, { 10, 0, 0 } }, session.Grid);
-        Assert.Equal((BetSlot.Value11, 80), (session.phase, session.SelectedIndex));
-        Assert.Equal(80u | Session.TimedBit, result);
+        Assert.Equal((RoundState.Value11, 80), (session.phase, session.SelectedIndex));
+        Assert.Equal(80u | Session.PlayerPairBit, result);
         Assert.Equal(12u, session.Snapshot.Low);
         Assert.Equal((1500.5, 5u, 40u), (session.Snapshot.Readings[0].Value, session.Snapshot.Readings[0].Lower, session.Snapshot.Readings[0].Upper));
         Assert.Equal(new ulong[] { 0, 5000, 0, 0, 0, 0 }, bets);
@@ -202,7 +202,7 @@ public class ReaderTests
         pragmatic.Game("""<bets table="T2"><bet betcode="1" amount="5000"/><bet betcode="2" amount="x"/></bets>""");
 
         Assert.Empty(tables.records);
-        Assert.Equal((BetSlot.Value0, "", 0), (session.phase, session.Origin, session.SelectedIndex));
+        Assert.Equal((RoundState.Value0, "", 0), (session.phase, session.Origin, session.SelectedIndex));
         Assert.Null(bets);
 
         evolution.Game("baccarat.newGame", """{"tableId":"t1","gameId":"g1","gameNumber":"1"}""");
@@ -226,7 +226,7 @@ public class ReaderTests
     {
         var tracker = new PayoutTracker();
         tracker.PlaceBet("t1", target, 100, false, "");
-        tracker.UpdateState("t1", PayoutLevel.Value3);
+        tracker.UpdateState("t1", BetState.Value3);
         return (tracker.Resolve("t1", result), tracker.Payout);
     }
 
@@ -234,7 +234,7 @@ public class ReaderTests
     public void PayoutTrackerPricesMainBetsAndTiePushes()
     {
         Assert.Equal((87, 195ul), Price(66, 66));
-        Assert.Equal((76, 0ul), Price(80, 66 | Session.TimedBit));
+        Assert.Equal((76, 0ul), Price(80, 66 | Session.PlayerPairBit));
         Assert.Equal((84, 100ul), Price(80, 84));
     }
 
@@ -246,8 +246,8 @@ public class ReaderTests
 
         // Each winning spot gives back its stake with the odds: 9 times on a tie, 12 on a pair.
         Assert.Equal((87, 900ul), Price(target, 84));
-        Assert.Equal((87, 1200ul), Price(target, 66 | Session.LockBit));
-        Assert.Equal((76, 0ul), Price(target, 80 | Session.TimedBit));
+        Assert.Equal((87, 1200ul), Price(target, 66 | Session.BankerPairBit));
+        Assert.Equal((76, 0ul), Price(target, 80 | Session.PlayerPairBit));
     }
 
     [Fact]
@@ -257,6 +257,6 @@ public class ReaderTests
         tracker.PlaceBet("t1", 66, 100, false, "");
 
         Assert.Equal(0, tracker.Resolve("t1", 66));
-        Assert.Equal((PayoutLevel.Value0, 0ul), (tracker.State, tracker.GetPotentialPayout()));
+        Assert.Equal((BetState.Value0, 0ul), (tracker.State, tracker.GetPotentialPayout()));
     }
 }

@@ -67,7 +67,7 @@ public class RuleEditorTests : IDisposable
             var host = new Form { Controls = { editor } };
             host.Show();
             var status = editor.Controls["panel1"].Controls["StatusLabel"];
-            editor.HandleRoundEvent(new SheetProbabilityEvaluator(), PayoutStage.Finished, 87, 5000L);
+            editor.HandleRoundEvent(new SheetProbabilityEvaluator(), RoundStage.Finished, 87, 5000L);
             Assert.True(await UiThread.Until(() => status.ForeColor == Color.Orange, Limit));
             host.Dispose();
             Assert.False(await UiThread.Until(() => status.ForeColor != Color.Orange, TimeSpan.FromSeconds(1.5)));

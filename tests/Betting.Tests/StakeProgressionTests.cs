@@ -21,7 +21,7 @@ public class StakeProgressionTests
         results.Select(won =>
         {
             bets.OnBetPlaced("t1", 80, 1000, false, "");
-            bets.OnBetStateChanged("t1", PayoutLevel.Value3);
+            bets.OnBetStateChanged("t1", BetState.Value3);
             Assert.Equal(won ? 87 : 76, bets.ApplyResult(bets.GetCurrentLevel(), bets.GetPatternStep(), "t1", won ? 80u : 66u, type, ledger));
             return (bets.GetCurrentLevel(), bets.GetPatternStep());
         }).ToArray();
@@ -78,7 +78,7 @@ public class StakeProgressionTests
         Run(bets, MoneyType.Martine, ThreeRows, Loss);
 
         bets.OnBetPlaced("t1", 80, 1000, false, "");
-        bets.OnBetStateChanged("t1", PayoutLevel.Value3);
+        bets.OnBetStateChanged("t1", BetState.Value3);
         Assert.Equal(84, bets.ApplyResult(1, 0, "t1", 84, MoneyType.Martine, ThreeRows));
         bets.OnBetPlaced("t1", 80, 1000, false, "");
         Assert.Equal(0, bets.ApplyResult(1, 0, "t1", 66, MoneyType.Martine, ThreeRows));

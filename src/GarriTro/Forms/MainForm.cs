@@ -62,7 +62,7 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
     /// </summary>
     private Func<bool, bool>? applyEditor;
     private Action<bool>? enableEditor;
-    private Action<RuleEvaluator, PayoutStage, object[]>? roundEvent;
+    private Action<RuleEvaluator, RoundStage, object[]>? roundEvent;
 
     /// <summary>
     /// The game the open bet was placed on, and the round's position in the shoe when it was placed
@@ -204,15 +204,15 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
     internal async Task<bool> AttachPageAsync(IPage opened)
     {
         BetModes candidate = new TableScraper();
-        PayoutKind kind = PayoutKind.Value0;
+        SiteType kind = SiteType.Value0;
         if (await TableScraper.WaitForTableFrame(opened))
             kind = await TableScraper.DetectProviderAsync(opened);
-        if (kind == PayoutKind.Value0 && await BaccaratScraper.IsLobbyOpenAsync(opened))
+        if (kind == SiteType.Value0 && await BaccaratScraper.IsLobbyOpenAsync(opened))
         {
             candidate = new BaccaratScraper();
             kind = await BaccaratScraper.DetectLayoutAsync(opened);
         }
-        if (kind == PayoutKind.Value0)
+        if (kind == SiteType.Value0)
             return false;
         Attach(candidate, opened);
         if (!candidate.AttachPage(opened, kind))
@@ -235,10 +235,10 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
         tables = new RecordTable();
         session.Bind(modes);
         tables.Bind(modes);
-        modes.A((object sender, string table, string title, string name, BetLevel kind, uint min, uint max, bool first, bool open, int position) => OnUiThread(() => ForReader(sender, RefreshTables)));
+        modes.A((object sender, string table, string title, string name, GameType kind, uint min, uint max, bool first, bool open, int position) => OnUiThread(() => ForReader(sender, RefreshTables)));
         modes.A((object sender, string table, string history, bool append) => OnUiThread(() => ForReader(sender, RefreshTables)));
-        modes.A((object sender, string table, BetSide status, string dealer) => OnUiThread(() => ForReader(sender, RefreshTables)));
-        modes.A((object sender, string table, BetSlot state, string gameId, string gameNo, uint time) => OnUiThread(() => OnRoundStatus(sender, table, state, gameId)));
+        modes.A((object sender, string table, TableStatus status, string dealer) => OnUiThread(() => ForReader(sender, RefreshTables)));
+        modes.A((object sender, string table, RoundState state, string gameId, string gameNo, uint time) => OnUiThread(() => OnRoundStatus(sender, table, state, gameId)));
         modes.A((object sender, string table, string history) => OnUiThread(() => OnHistory(sender, history)));
         modes.A((object sender, string table, string gameId, string gameNo, uint result) => OnUiThread(() => OnRoundResult(sender, gameId, result)));
         modes.A((object sender, string table, string gameId, uint error, ulong[] bets, ulong total) => OnUiThread(() => OnBets(sender, gameId, error, total)));
@@ -277,7 +277,7 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
         {
             var item = new ListViewItem(record.Title) { Tag = record };
             item.SubItems.Add(record.Label);
-            item.SubItems.Add(record.Placement == BetSide.Value1 ? "열림" : "닫힘");
+            item.SubItems.Add(record.Placement == TableStatus.Value1 ? "열림" : "닫힘");
             item.SubItems.Add(record.Note);
             TableListView.Items.Add(item);
         }
@@ -343,7 +343,7 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
         enableEditor?.Invoke(true);
         betSession.ClearRunCounters();
         if (betSession.Evaluator != null)
-            roundEvent?.Invoke(betSession.Evaluator, PayoutStage.Reset, Array.Empty<object>());
+            roundEvent?.Invoke(betSession.Evaluator, RoundStage.Reset, Array.Empty<object>());
         SetBettingControls();
         StatusLabel.Text = "정지";
     }
@@ -373,23 +373,23 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
     /// <summary>
     /// Betting open on the current table, with no bet yet for that game, asks the evaluator.
     /// </summary>
-    private async void OnRoundStatus(object sender, string table, BetSlot state, string gameId)
+    private async void OnRoundStatus(object sender, string table, RoundState state, string gameId)
     {
         if (sender != reader)
             return;
         UpdateStatus();
-        if (state != BetSlot.Value5 || !config.BettingEnable || table != session.Source)
+        if (state != RoundState.Value5 || !config.BettingEnable || table != session.Source)
             return;
         if (gameId == string.Empty)
             gameId = session.Origin;
         if (gameId == betGameId || betSession.Evaluator == null || ledger == null)
             return;
         betGameId = gameId;
-        roundEvent?.Invoke(betSession.Evaluator, PayoutStage.Predicting, Array.Empty<object>());
+        roundEvent?.Invoke(betSession.Evaluator, RoundStage.Predicting, Array.Empty<object>());
 
         string message = "";
         int target = betSession.Evaluator.Evaluate(session, betSession, ref message);
-        roundEvent?.Invoke(betSession.Evaluator, PayoutStage.ShowProbabilities, Array.Empty<object>());
+        roundEvent?.Invoke(betSession.Evaluator, RoundStage.ShowProbabilities, Array.Empty<object>());
         if (target == 0)
             return;
         int betLevel = betSession.GetCurrentLevel();
@@ -405,9 +405,9 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
         MessageLabel.Text = message;
         UpdateStatus();
         if (!config.IsReal)
-            betSession.OnBetStateChanged(gameId, PayoutLevel.Value3);
+            betSession.OnBetStateChanged(gameId, BetState.Value3);
         else if (!await reader.PlaceStakeAsync(page, target, stake))
-            betSession.OnBetStateChanged(gameId, PayoutLevel.Value6);
+            betSession.OnBetStateChanged(gameId, BetState.Value6);
     }
 
     /// <summary>
@@ -417,14 +417,14 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
     /// </summary>
     private void OnBets(object sender, string gameId, uint error, ulong total)
     {
-        if (sender != reader || !config.IsReal || betSession.Payout.State is not (PayoutLevel.Value1 or PayoutLevel.Value3))
+        if (sender != reader || !config.IsReal || betSession.Payout.State is not (BetState.Value1 or BetState.Value3))
             return;
         if (gameId != string.Empty && gameId != betGameId)
             return;
         int mode = betSession.Payout.Mode;
         if (BetModes.IsSideBet(mode))
             total /= (ulong)Math.Max(1, (BetModes.IsTie(mode) ? 1 : 0) + (BetModes.IsPlayerPair(mode) ? 1 : 0) + (BetModes.IsBankerPair(mode) ? 1 : 0));
-        betSession.OnBetStateChanged(betGameId, error == 0 ? PayoutLevel.Value3 : PayoutLevel.Value6, total);
+        betSession.OnBetStateChanged(betGameId, error == 0 ? BetState.Value3 : BetState.Value6, total);
         UpdateStatus();
     }
 
@@ -441,7 +441,7 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
         betSession.TotalRounds++;
         if (outcome == 84)
             betSession.TotalDraws++;
-        roundEvent?.Invoke(betSession.Evaluator, PayoutStage.Finished, new object[] { outcome, won });
+        roundEvent?.Invoke(betSession.Evaluator, RoundStage.Finished, new object[] { outcome, won });
         UpdateStatus();
 
         var other = AppSetting.Instance.OtherSet;
@@ -484,7 +484,7 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
     private void UpdateStatus()
     {
         tables.records.TryGetValue(session.Source, out TimedRecord? record);
-        TableLabel.Text = $"테이블: {record?.Title ?? session.Source}  딜러: {record?.Note ?? session.Subtitle}  회차: {session.Target}  상태: {(session.phase == BetSlot.Value5 ? "배팅중" : "마감")}  남은시간: {session.RemainingTime / 1000}초";
+        TableLabel.Text = $"테이블: {record?.Title ?? session.Source}  딜러: {record?.Note ?? session.Subtitle}  회차: {session.Target}  상태: {(session.phase == RoundState.Value5 ? "배팅중" : "마감")}  남은시간: {session.RemainingTime / 1000}초";
         HistoryLabel.Text = $"기록: {session.Content}";
         BalanceLabel.Text = $"잔액: {balance:n0}";
         var bet = betSession.Payout;
