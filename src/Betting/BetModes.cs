@@ -135,7 +135,7 @@ internal abstract class BetModes
     protected void UpdateRoundStatus(string tableId, RoundState state, string gameId, string gameNo, uint remainingTime) =>
         RoundStatusUpdated?.Invoke(this, tableId, state, gameId, gameNo, remainingTime);
     protected void UpdateBeadPlate(string tableId, string history) => BeadPlateUpdated?.Invoke(this, tableId, history);
-    protected void AddCard(string tableId, string gameId, bool flag, uint card) => CardAdded?.Invoke(this, tableId, gameId, flag, card);
+    protected void AddCard(string tableId, string gameId, bool isBanker, uint card) => CardAdded?.Invoke(this, tableId, gameId, isBanker, card);
     protected void SetRoundResult(string tableId, string gameId, string gameNo, uint result) => RoundResultSet?.Invoke(this, tableId, gameId, gameNo, result);
     protected void UpdateBets(string tableId, string gameId, uint error, ulong[] bets, ulong total) => BetsUpdated?.Invoke(this, tableId, gameId, error, bets, total);
     protected void UpdateBetStats(string tableId, string gameId, Snapshot stats) => BetStatsUpdated?.Invoke(this, tableId, gameId, stats);

@@ -357,9 +357,9 @@ namespace Betting
         /// <summary>
         /// Starts a new open bet on the tracker, replacing whatever bet it held.
         /// </summary>
-        public void OnBetPlaced(string betLabel, int mode, ulong stake, bool isAlternate, string note)
+        public void OnBetPlaced(string betLabel, int target, ulong stake, bool isAlternate, string note)
         {
-            Payout.PlaceBet(betLabel, mode, stake, isAlternate, note);
+            Payout.PlaceBet(betLabel, target, stake, isAlternate, note);
         }
 
         public void RecordRoundResult(string betLabel, uint result)

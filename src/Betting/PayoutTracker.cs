@@ -1,5 +1,5 @@
 /*
- * Tracks the one open bet: its label, mode, stake and a state that goes from Value0 (cleared) to
+ * Tracks the one open bet: its label, target, stake and a state that goes from Value0 (cleared) to
  * Value1 when placed, to Value2 or Value6 after ApplyOutcome, and to whatever UpdateState sets.
  * Resolve prices a bet only once UpdateState has put it in Value3, then compares the payout with
  * the amount at risk to give a win, loss or push code and moves it to Value4. Any Resolve call
@@ -20,7 +20,7 @@ namespace Betting
         public uint SequenceId;
         public BetState State;
         public string BetLabel = "";
-        public int Mode;
+        public int Target;
         public ulong Stake;
         public string Note = "";
         public bool IsAlternate;
@@ -33,18 +33,18 @@ namespace Betting
         /// for each of IsTie, IsPlayerPair and IsBankerPair that is set, so a stake of 100 with two flags gives 200; otherwise it
         /// is the plain stake.
         /// </summary>
-        public ulong GetPotentialPayout()
+        public ulong GetAmountAtRisk()
         {
             if (State == BetState.Value0)
                 return 0;
             ulong total = 0;
-            if (BetModes.IsSideBet(Mode))
+            if (BetModes.IsSideBet(Target))
             {
-                if (BetModes.IsTie(Mode))
+                if (BetModes.IsTie(Target))
                     total += Stake;
-                if (BetModes.IsPlayerPair(Mode))
+                if (BetModes.IsPlayerPair(Target))
                     total += Stake;
-                if (BetModes.IsBankerPair(Mode))
+                if (BetModes.IsBankerPair(Target))
                     total += Stake;
             }
             else
@@ -59,7 +59,7 @@ namespace Betting
         {
             State = BetState.Value0;
             BetLabel = "";
-            Mode = 0;
+            Target = 0;
             Stake = 0;
             Note = "";
             IsAlternate = false;
@@ -68,12 +68,12 @@ namespace Betting
             ResultCode = 0;
         }
 
-        public void PlaceBet(string betLabel, int mode, ulong stake, bool isAlternate, string note)
+        public void PlaceBet(string betLabel, int target, ulong stake, bool isAlternate, string note)
         {
             SequenceId = nextSequenceId++;
             State = BetState.Value1;
             BetLabel = betLabel;
-            Mode = mode;
+            Target = target;
             Stake = stake;
             IsAlternate = isAlternate;
             Note = note;
@@ -117,26 +117,26 @@ namespace Betting
         public int Resolve(string betLabel, uint result)
         {
             // The low word of result is the round's outcome code, compared below with 84 and with
-            // the main-bet mode.
+            // the main-bet target.
             int outcome = Session.GetLowWord(result);
             if (betLabel == BetLabel && State == BetState.Value3)
             {
-                ulong potential = GetPotentialPayout();
+                ulong atRisk = GetAmountAtRisk();
                 // Side-bet payouts, stake included as for the main bets: a tie returns 9 times the
                 // stake on outcome 84 (8 to 1), and the pairs return 12 times (11 to 1) when
                 // Session.HasPlayerPair or Session.HasBankerPair holds. With tie and player pair on a
                 // stake of 100 and outcome 84, a payout of 900 against 200 at risk gives 87.
-                if (BetModes.IsSideBet(Mode))
+                if (BetModes.IsSideBet(Target))
                 {
                     Payout = 0;
-                    if (BetModes.IsTie(Mode))
+                    if (BetModes.IsTie(Target))
                         Payout = Payout + (ulong)(Stake * (outcome == 84 ? 9d : 0d));
-                    if (BetModes.IsPlayerPair(Mode))
+                    if (BetModes.IsPlayerPair(Target))
                         Payout = Payout + (ulong)(Stake * (Session.HasPlayerPair(result) ? 12d : 0d));
-                    if (BetModes.IsBankerPair(Mode))
+                    if (BetModes.IsBankerPair(Target))
                         Payout = Payout + (ulong)(Stake * (Session.HasBankerPair(result) ? 12d : 0d));
                 }
-                else if (Mode == outcome)
+                else if (Target == outcome)
                 {
                     // A correct main bet returns 2 times the stake, or 1.95 times on 66, so 100 on
                     // 66 gives 195.
@@ -154,7 +154,7 @@ namespace Betting
                 }
 
                 // 84 when the payout equals the amount at risk, 87 above it, 76 below it.
-                ResultCode = Payout == potential ? 84 : Payout > potential ? 87 : 76;
+                ResultCode = Payout == atRisk ? 84 : Payout > atRisk ? 87 : 76;
                 LastResult = result;
                 State = BetState.Value4;
                 return ResultCode;

@@ -16,23 +16,23 @@ namespace Betting
             }
 
             modes.A(AddRecord);
-            modes.A(AppendText);
-            modes.A(SetPlacement);
+            modes.A(SetHistory);
+            modes.A(SetStatus);
         }
 
         public void ClearRecords() => records.Clear();
 
-        public void AddRecord(object sender, string key, string body, string title, GameType kind, uint level, uint weight, bool first, bool second, int extra) => records.Add(key, new TimedRecord
+        public void AddRecord(object sender, string key, string seats, string title, GameType kind, uint minBet, uint maxBet, bool first, bool open, int position) => records.Add(key, new TimedRecord
         {
             Key = key,
-            Body = body,
+            Seats = seats,
             Title = title,
             Kind = kind,
-            Level = level,
-            Weight = weight
+            MinBet = minBet,
+            MaxBet = maxBet
         });
 
-        public void AppendText(object sender, string key, string text, bool append)
+        public void SetHistory(object sender, string key, string history, bool append)
         {
             TimedRecord record = records.GetValueOrDefault(key);
             if (record == null)
@@ -41,21 +41,21 @@ namespace Betting
             }
             if (append)
             {
-                record.Label = record.Label + text;
+                record.History = record.History + history;
                 return;
             }
-            record.Label = text;
+            record.History = history;
         }
 
-        public void SetPlacement(object sender, string key, TableStatus placement, string note)
+        public void SetStatus(object sender, string key, TableStatus status, string dealer)
         {
             TimedRecord record = records.GetValueOrDefault(key);
             if (record == null)
             {
                 return;
             }
-            record.Placement = placement;
-            record.Note = note;
+            record.Status = status;
+            record.Dealer = dealer;
         }
     }
 }

@@ -6,12 +6,12 @@ namespace Betting
     partial class Session
     {
         /// <summary>
-        /// The flag picks the row, and the card takes that row's first free column; a full row
-        /// keeps its cards.
+        /// A banker's card goes in row 1 and a player's in row 0, in that row's first free column; a
+        /// full row keeps its cards.
         /// </summary>
-        public void ApplyResult(object sender, string source, string origin, bool flag, uint card)
+        public void AddCard(object sender, string source, string origin, bool isBanker, uint card)
         {
-            int row = flag ? 1 : 0;
+            int row = isBanker ? 1 : 0;
             for (int column = 0; column < Grid.GetLength(1); column++)
             {
                 if (Grid[row, column] == 0)

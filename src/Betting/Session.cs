@@ -17,7 +17,7 @@ namespace Betting
         private int gridCount = 0;
         public string Content = "";
         public RoundState phase = RoundState.Value0;
-        public int SelectedIndex;
+        public int Outcome;
         public int StartOffset;
         public int EndOffset;
         private long timerStart;
@@ -92,7 +92,7 @@ namespace Betting
             Content = "";
             phase = RoundState.Value0;
             ClearGrid();
-            SelectedIndex = 0;
+            Outcome = 0;
             StartOffset = 0;
             EndOffset = 0;
         }
@@ -105,11 +105,11 @@ namespace Betting
             }
 
             modes.A(ApplyFull);
-            modes.A(Activate);
+            modes.A(StartRound);
             modes.A(ChangePhase);
             modes.A(SetText);
-            modes.A(SetProgress);
-            modes.A(ApplyResult);
+            modes.A(SetRoundResult);
+            modes.A(AddCard);
             modes.A(CopyValues);
             modes.B(SetSecondary);
         }
@@ -126,21 +126,21 @@ namespace Betting
             }
         }
 
-        public void ApplyFull(object sender, string source, bool flag, string subtitle, RoundState slot, string origin, string target, List<uint>[] grid, uint index, uint duration)
+        public void ApplyFull(object sender, string source, bool active, string subtitle, RoundState state, string origin, string target, List<uint>[] cards, uint result, uint duration)
         {
             Source = source;
             Subtitle = subtitle;
-            phase = slot;
+            phase = state;
             Origin = origin;
             Target = target;
-            SelectedIndex = GetLowWord(index);
+            Outcome = GetLowWord(result);
             for (int row = 0; row < Grid.GetLength(0); row++)
             {
                 for (int column = 0; column < Grid.GetLength(1); column++)
                 {
-                    if (row < grid.Count() && column < grid[row].Count)
+                    if (row < cards.Length && column < cards[row].Count)
                     {
-                        Grid[row, column] = grid[row][column];
+                        Grid[row, column] = cards[row][column];
                     }
                     else
                     {
@@ -151,7 +151,7 @@ namespace Betting
             RemainingTime = duration;
         }
 
-        public void Activate(object sender, string source, string origin, string target)
+        public void StartRound(object sender, string source, string origin, string target)
         {
             if (Source != source)
             {
@@ -192,13 +192,13 @@ namespace Betting
             }
         }
 
-        public void SetProgress(object sender, string source, string origin, string target, uint index)
+        public void SetRoundResult(object sender, string source, string origin, string target, uint result)
         {
             phase = RoundState.Value11;
-            SelectedIndex = GetLowWord(index);
+            Outcome = GetLowWord(result);
         }
 
-        public void CopyValues(object sender, string source, string text, Snapshot snapshot)
+        public void CopyValues(object sender, string source, string origin, Snapshot snapshot)
         {
             Snapshot.Low = snapshot.Low;
             Snapshot.High = snapshot.High;

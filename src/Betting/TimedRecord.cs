@@ -5,26 +5,26 @@ namespace Betting
     class TimedRecord
     {
         public string Key = "";
-        public string Body = "";
+        public string Seats = "";
         public string Title = "";
-        public string Note = "";
+        public string Dealer = "";
         public GameType Kind;
-        public uint Level = 0;
-        public uint Weight = 0;
-        public TableStatus Placement = TableStatus.Value0;
-        private string label = "";
-        private ulong labelTime = 0;
+        public uint MinBet = 0;
+        public uint MaxBet = 0;
+        public TableStatus Status = TableStatus.Value0;
+        private string history = "";
+        private ulong historyTime = 0;
 
-        public string Label
+        public string History
         {
-            get => label;
+            get => history;
             set
             {
-                label = value;
-                labelTime = (ulong)Environment.TickCount64;
+                history = value;
+                historyTime = (ulong)Environment.TickCount64;
             }
         }
 
-        public ulong Age => labelTime == 0 ? 0xFFFFFFFFFFFFFFFF : ((ulong)Environment.TickCount64 - labelTime);
+        public ulong Age => historyTime == 0 ? ulong.MaxValue : ((ulong)Environment.TickCount64 - historyTime);
     }
 }

@@ -36,16 +36,16 @@ namespace Rounds
         }
 
         /// <summary>
-        /// Accepts a record only if it has a label whose sheet win rate is above 0.5.
+        /// Accepts a record only if it has a history whose sheet win rate is above 0.5.
         /// </summary>
         public override bool IsApplicable(TimedRecord record)
         {
-            if (record == null || record.Label == string.Empty)
+            if (record == null || record.History == string.Empty)
                 return false;
             SheetProbabilityRule rule = GetRule() as SheetProbabilityRule;
             if (rule == null)
                 return false;
-            return ComputeSheetRates(record.Label, rule.Sheet, out _).Item1 > 0.5;
+            return ComputeSheetRates(record.History, rule.Sheet, out _).Item1 > 0.5;
         }
 
         public override int Evaluate(Session tableInfo, BetSession session, ref string message)

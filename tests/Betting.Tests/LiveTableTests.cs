@@ -79,17 +79,17 @@ public class LiveTableTests : IClassFixture<CasinoSiteFixture>
         reader.A((object s, string t, string history) =>
         {
             lock (gate)
-                rounds.Add((session.Content, session.SelectedIndex, session.phase, session.Grid[0, 0] != 0 && session.Grid[1, 0] != 0));
+                rounds.Add((session.Content, session.Outcome, session.phase, session.Grid[0, 0] != 0 && session.Grid[1, 0] != 0));
         });
 
         // As MainForm.AttachPageAsync: the page loaded before its kind was told, so it loads again.
         await popup.ReloadAsync();
-        await Live.Until(() => listed.All(x => tables.records.TryGetValue(x.Id, out var r) && r.Label != ""), 20, "tables with history");
+        await Live.Until(() => listed.All(x => tables.records.TryGetValue(x.Id, out var r) && r.History != ""), 20, "tables with history");
         foreach (var (id, title) in listed)
         {
             Assert.Equal(title, tables.records[id].Title);
-            Assert.Matches("^[PBT]+$", tables.records[id].Label);
-            Assert.Equal(TableStatus.Value1, tables.records[id].Placement);
+            Assert.Matches("^[PBT]+$", tables.records[id].History);
+            Assert.Equal(TableStatus.Value1, tables.records[id].Status);
         }
 
         if (enter)

@@ -88,7 +88,7 @@ public class MainFormLiveTests : IClassFixture<CasinoSiteFixture>
             form.StartButton_Click(form, EventArgs.Empty);
             var bets = Field<BetSession>(form, "betSession");
             Assert.True(await UiThread.Until(() => bets.Payout.State == BetState.Value3 && bets.Payout.Stake == 7000, Wait), "bet accepted at the stake");
-            Assert.Equal(80, bets.Payout.Mode);
+            Assert.Equal(80, bets.Payout.Target);
             Assert.True(await UiThread.Until(() => bets.TotalRounds == 1, Wait), "round settled");
             Assert.Contains(Field<long>(form, "profit"), new[] { 7000L, 0L, -7000L });
         });
@@ -116,7 +116,7 @@ public class MainFormLiveTests : IClassFixture<CasinoSiteFixture>
             var bets = Field<BetSession>(form, "betSession");
             Assert.True(await UiThread.Until(() => bets.TotalRounds == 1, Wait), "round settled");
             form.StopButton_Click(form, EventArgs.Empty);
-            Assert.Equal((1000ul, 3000ul), (bets.Payout.Stake, bets.Payout.GetPotentialPayout()));
+            Assert.Equal((1000ul, 3000ul), (bets.Payout.Stake, bets.Payout.GetAmountAtRisk()));
             long profit = Field<long>(form, "profit");
             Assert.True(await UiThread.Until(() => (long)Field<ulong>(form, "balance") - (long)before == profit, Wait), $"balance moved by the profit {profit}");
 

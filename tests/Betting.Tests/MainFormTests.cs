@@ -127,7 +127,7 @@ public class MainFormTests
             Round("baccarat.gameState", ""","betting":"BetsOpen","dealing":"Idle","timeRemaining":15000""");
 
             // History PBTB ends in B, so "B-P" bets P with row 0's stake, kept by the program.
-            Assert.Equal(("g1", 80, 1000ul, BetState.Value3), (bets.Payout.BetLabel, bets.Payout.Mode, bets.Payout.Stake, bets.Payout.State));
+            Assert.Equal(("g1", 80, 1000ul, BetState.Value3), (bets.Payout.BetLabel, bets.Payout.Target, bets.Payout.Stake, bets.Payout.State));
 
             Round("baccarat.resolved", ""","result":{"winner":"Banker","playerPair":false,"bankerPair":false}""");
             Assert.Equal((1, 1), (bets.TotalLosses, bets.GetCurrentLevel()));
@@ -153,7 +153,7 @@ public class MainFormTests
             Round("baccarat.gameState", ""","betting":"BetsOpen","dealing":"Idle","timeRemaining":15000""");
             // The provider's answer counts the stake laid on each of the two spots.
             Round("baccarat.playerBettingState", ""","state":{"status":"Accepted","acceptedBets":{"Tie":{"amount":1000},"BankerPair":{"amount":1000}},"totalAmount":2000}""");
-            Assert.Equal((1000ul, 2000ul), (bets.Payout.Stake, bets.Payout.GetPotentialPayout()));
+            Assert.Equal((1000ul, 2000ul), (bets.Payout.Stake, bets.Payout.GetAmountAtRisk()));
 
             // A tie with a banker pair gives back 9 and 12 times the stake: 21,000 for 2,000 at risk.
             Round("baccarat.resolved", ""","result":{"winner":"Tie","playerPair":false,"bankerPair":true}""");
@@ -181,7 +181,7 @@ public class MainFormTests
                 void Round(string type, string more = "") => game($"g{i}", type, more);
                 Round("baccarat.newGame");
                 Round("baccarat.gameState", ""","betting":"BetsOpen","dealing":"Idle","timeRemaining":15000""");
-                placed += bets.Payout.BetLabel == $"g{i}" ? (char)bets.Payout.Mode : '-';
+                placed += bets.Payout.BetLabel == $"g{i}" ? (char)bets.Payout.Target : '-';
                 string winner = shoe[i] switch { 'P' => "Player", 'B' => "Banker", _ => "Tie" };
                 Round("baccarat.resolved", $$$""","result":{"winner":"{{{winner}}}","playerPair":false,"bankerPair":false}""");
                 // The shoe so far, each round encoded as in the other tests: P "#$", B "#>", T "#J".

@@ -59,9 +59,9 @@ public class ReaderTests
 
         // t2's title is not a speed table's, so only t1 is registered.
         TimedRecord t1 = Assert.Single(tables.records).Value;
-        Assert.Equal(("t1", "7", "스피드 바카라 A", GameType.Value1, 1000u, 5000000u), (t1.Key, t1.Body, t1.Title, t1.Kind, t1.Level, t1.Weight));
-        Assert.Equal("BPTT", t1.Label);
-        Assert.Equal((TableStatus.Value2, "Mina"), (t1.Placement, t1.Note));
+        Assert.Equal(("t1", "7", "스피드 바카라 A", GameType.Value1, 1000u, 5000000u), (t1.Key, t1.Seats, t1.Title, t1.Kind, t1.MinBet, t1.MaxBet));
+        Assert.Equal("BPTT", t1.History);
+        Assert.Equal((TableStatus.Value2, "Mina"), (t1.Status, t1.Dealer));
     }
 
     [Fact]
@@ -88,11 +88,11 @@ public class ReaderTests
         // Registered under the lobby id with the localized name; the table the lookup lacks is dropped.
         Assert.Equal(2, tables.records.Count);
         TimedRecord table = tables.records["lobby" + id];
-        Assert.Equal(("lobby" + id, "스피드 바카라", GameType.Value1, 1000u, 5000000u), (table.Key, table.Title, table.Kind, table.Level, table.Weight));
-        Assert.Equal("BTPP", table.Label);
-        Assert.Equal(TableStatus.Value1, table.Placement);
+        Assert.Equal(("lobby" + id, "스피드 바카라", GameType.Value1, 1000u, 5000000u), (table.Key, table.Title, table.Kind, table.MinBet, table.MaxBet));
+        Assert.Equal("BTPP", table.History);
+        Assert.Equal(TableStatus.Value1, table.Status);
         TimedRecord road = tables.records["road" + id];
-        Assert.Equal(("스피드 바카라 2", "BBTP", TableStatus.Value1), (road.Title, road.Label, road.Placement));
+        Assert.Equal(("스피드 바카라 2", "BBTP", TableStatus.Value1), (road.Title, road.History, road.Status));
     }
 
     [Fact]
@@ -114,7 +114,7 @@ public class ReaderTests
             {"tableId":"t1","active":true,"dealer":{"screenName":"Mina"},"currentGame":{"betting":"BetsClosed","dealing":"Finished","gameId":"g0","gameNumber":"6",
             "timeRemaining":0,"gameData":{"playerHand":{"cards":[25,3]},"bankerHand":{"cards":[40]},"result":{"winner":"Player","playerPair":false,"bankerPair":false}}}}
             """);
-        Assert.Equal(("t1", "Mina", RoundState.Value10, 80), (session.Source, session.Subtitle, session.phase, session.SelectedIndex));
+        Assert.Equal(("t1", "Mina", RoundState.Value10, 80), (session.Source, session.Subtitle, session.phase, session.Outcome));
         Assert.Equal(new uint[,] { { 25, 3, 0 }, { 40, 0, 0 } }, session.Grid);
         reader.Game("baccarat.encodedShoeState", """{"tableId":"t1","history":"#$#>#J#>"}""");
         Round("baccarat.newGame");
@@ -132,7 +132,7 @@ public class ReaderTests
 
         Assert.Equal("PBTB", session.Content);
         Assert.Equal(new uint[,] { { 25, 44, 0 }, { 1, 0, 0 } }, session.Grid);
-        Assert.Equal((RoundState.Value11, 66), (session.phase, session.SelectedIndex));
+        Assert.Equal((RoundState.Value11, 66), (session.phase, session.Outcome));
         Assert.Equal(66u | Session.PlayerPairBit | Session.BankerPairBit, result);
         Assert.Equal((12u, 340u), (session.Snapshot.Low, session.Snapshot.High));
         Assert.Equal((1500.5, 5u, 40u), (session.Snapshot.Readings[0].Value, session.Snapshot.Readings[0].Lower, session.Snapshot.Readings[0].Upper));
@@ -171,7 +171,7 @@ public class ReaderTests
         Assert.Equal("PBTB", session.Content);
         // Row 0 holds the player's cards and row 1 the banker's, as for the other reader.
         Assert.Equal(new uint[,] { { 25, 44, 0 }, { 10, 0, 0 } }, session.Grid);
-        Assert.Equal((RoundState.Value11, 80), (session.phase, session.SelectedIndex));
+        Assert.Equal((RoundState.Value11, 80), (session.phase, session.Outcome));
         Assert.Equal(80u | Session.PlayerPairBit, result);
         Assert.Equal(12u, session.Snapshot.Low);
         Assert.Equal((1500.5, 5u, 40u), (session.Snapshot.Readings[0].Value, session.Snapshot.Readings[0].Lower, session.Snapshot.Readings[0].Upper));
@@ -202,7 +202,7 @@ public class ReaderTests
         pragmatic.Game("""<bets table="T2"><bet betcode="1" amount="5000"/><bet betcode="2" amount="x"/></bets>""");
 
         Assert.Empty(tables.records);
-        Assert.Equal((RoundState.Value0, "", 0), (session.phase, session.Origin, session.SelectedIndex));
+        Assert.Equal((RoundState.Value0, "", 0), (session.phase, session.Origin, session.Outcome));
         Assert.Null(bets);
 
         evolution.Game("baccarat.newGame", """{"tableId":"t1","gameId":"g1","gameNumber":"1"}""");
@@ -257,6 +257,6 @@ public class ReaderTests
         tracker.PlaceBet("t1", 66, 100, false, "");
 
         Assert.Equal(0, tracker.Resolve("t1", 66));
-        Assert.Equal((BetState.Value0, 0ul), (tracker.State, tracker.GetPotentialPayout()));
+        Assert.Equal((BetState.Value0, 0ul), (tracker.State, tracker.GetAmountAtRisk()));
     }
 }

@@ -34,11 +34,11 @@ public class RuleTests
         return Pick(bets, history);
     }
 
-    /// <summary>A table whose round has started after the given history, as Activate leaves it.</summary>
+    /// <summary>A table whose round has started after the given history, as StartRound leaves it.</summary>
     static Session NewRound(string history)
     {
         var table = new Session { Content = history };
-        table.Activate(table, "t1", "g1", "1");
+        table.StartRound(table, "t1", "g1", "1");
         return table;
     }
 

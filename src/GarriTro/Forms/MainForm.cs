@@ -276,9 +276,9 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
         foreach (TimedRecord record in tables.records.Values.ToArray())
         {
             var item = new ListViewItem(record.Title) { Tag = record };
-            item.SubItems.Add(record.Label);
-            item.SubItems.Add(record.Placement == TableStatus.Value1 ? "열림" : "닫힘");
-            item.SubItems.Add(record.Note);
+            item.SubItems.Add(record.History);
+            item.SubItems.Add(record.Status == TableStatus.Value1 ? "열림" : "닫힘");
+            item.SubItems.Add(record.Dealer);
             TableListView.Items.Add(item);
         }
         TableListView.EndUpdate();
@@ -421,7 +421,7 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
             return;
         if (gameId != string.Empty && gameId != betGameId)
             return;
-        int mode = betSession.Payout.Mode;
+        int mode = betSession.Payout.Target;
         if (BetModes.IsSideBet(mode))
             total /= (ulong)Math.Max(1, (BetModes.IsTie(mode) ? 1 : 0) + (BetModes.IsPlayerPair(mode) ? 1 : 0) + (BetModes.IsBankerPair(mode) ? 1 : 0));
         betSession.OnBetStateChanged(betGameId, error == 0 ? BetState.Value3 : BetState.Value6, total);
@@ -432,7 +432,7 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
     {
         if (sender != reader || gameId != betGameId || betSession.Evaluator == null)
             return;
-        ulong atRisk = betSession.Payout.GetPotentialPayout();
+        ulong atRisk = betSession.Payout.GetAmountAtRisk();
         int outcome = betSession.ApplyResult(betStartOffset, betEndOffset, betGameId, result, config.MoneyType, ledger!);
         if (outcome == 0)
             return;
@@ -484,11 +484,11 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
     private void UpdateStatus()
     {
         tables.records.TryGetValue(session.Source, out TimedRecord? record);
-        TableLabel.Text = $"테이블: {record?.Title ?? session.Source}  딜러: {record?.Note ?? session.Subtitle}  회차: {session.Target}  상태: {(session.phase == RoundState.Value5 ? "배팅중" : "마감")}  남은시간: {session.RemainingTime / 1000}초";
+        TableLabel.Text = $"테이블: {record?.Title ?? session.Source}  딜러: {record?.Dealer ?? session.Subtitle}  회차: {session.Target}  상태: {(session.phase == RoundState.Value5 ? "배팅중" : "마감")}  남은시간: {session.RemainingTime / 1000}초";
         HistoryLabel.Text = $"기록: {session.Content}";
         BalanceLabel.Text = $"잔액: {balance:n0}";
         var bet = betSession.Payout;
-        string target = bet.Mode switch { 80 => "P", 66 => "B", 0 => "-", _ => "T/페어" };
+        string target = bet.Target switch { 80 => "P", 66 => "B", 0 => "-", _ => "T/페어" };
         BetLabel.Text = $"단계: {betSession.GetCurrentLevel() + 1}  스텝: {betSession.GetPatternStep() + 1}  타겟: {target}  금액: {bet.Stake:n0}";
         TotalsLabel.Text = $"승: {betSession.TotalWins}  패: {betSession.TotalLosses}  무: {betSession.TotalDraws}  수익: {profit:n0}";
     }
