@@ -84,7 +84,9 @@ public class LiveTableTests : IClassFixture<CasinoSiteFixture>
 
         // As MainForm.AttachPageAsync: the page loaded before its kind was told, so it loads again.
         await popup.ReloadAsync();
-        await Live.Until(() => listed.All(x => tables.records.TryGetValue(x.Id, out var r) && r.History != ""), 20, "tables with history");
+        // The first provider's lobby sends the histories before the statuses.
+        await Live.Until(() => listed.All(x => tables.records.TryGetValue(x.Id, out var r) && r.History != "" && r.Status != TableStatus.Value0),
+            20, "tables with history and status");
         foreach (var (id, title) in listed)
         {
             Assert.Equal(title, tables.records[id].Title);
