@@ -55,7 +55,7 @@ namespace Rounds
             {
                 // '0' means no fixed cap: with more than one group it takes the current run
                 // length, which turns the bet at once.
-                runLength = rule.Pattern[position] - 48;
+                runLength = rule.Pattern[position] - '0';
                 if (runLength == 0 && groups.Count > 1)
                     runLength = groups[groups.Count - 1].Length;
             }

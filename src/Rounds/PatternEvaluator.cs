@@ -30,7 +30,7 @@ namespace Rounds
             }
 
             if (best != null)
-                message = $"{best?.Pattern ?? ""}-{best?.Target ?? 'X'}";
+                message = $"{best.Pattern}-{best.Target}";
             // No match returns 0; with history "PBPB", patterns "B" and "PB" both match, and "PB"
             // gives the target.
             return best?.Target ?? 0;

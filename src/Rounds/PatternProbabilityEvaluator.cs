@@ -158,7 +158,7 @@ namespace Rounds
         {
             int[] weights = new int[2];
             rates = new double[2];
-            for (int length = 1; length <= System.Math.Min(6, history.Length); length++)
+            for (int length = 1; length <= System.Math.Min(PatternProbabilityRule.MaxPatternLength, history.Length); length++)
             {
                 string suffix = history.Substring(history.Length - length, length);
                 if (counts.TryGetValue(suffix, out var hits))

@@ -45,7 +45,7 @@ namespace Rounds
             SheetProbabilityRule rule = GetRule() as SheetProbabilityRule;
             if (rule == null)
                 return false;
-            return ComputeSheetRates(record.History, rule.Sheet, out _).Item1 > 0.5;
+            return ComputeSheetRates(record.History, rule.Sheet, out _).winRate > 0.5;
         }
 
         public override int Evaluate(Session tableInfo, BetSession session, ref string message)
@@ -97,7 +97,7 @@ namespace Rounds
             if (GetRule() is SheetProbabilityRule rule)
             {
                 // Caps the look-back at 9 whatever the rule's Sheet.
-                UpdateRates(note, System.Math.Min(rule.Sheet, 9));
+                UpdateRates(note, System.Math.Min(rule.Sheet, SheetProbabilityRule.MaxSheet));
             }
         }
 
@@ -115,8 +115,8 @@ namespace Rounds
         private void UpdateRates(string note, int sheets)
         {
             var computed = ComputeSheetRates(note.Replace("T", ""), sheets, out var sheetRates);
-            winRate = computed.Item1;
-            sheetCount = computed.Item3;
+            winRate = computed.winRate;
+            sheetCount = computed.sheetCount;
             for (int index = 0; index < 2; index++)
                 rates[index] = sheetRates[index];
         }

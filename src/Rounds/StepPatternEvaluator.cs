@@ -35,7 +35,7 @@ namespace Rounds
             }
 
             if (best != null)
-                message = $"{best?.Pattern ?? ""}-{best?.Target ?? 'X'}";
+                message = $"{best.Pattern}-{best.Target}";
             return best?.Target ?? 0;
         }
     }

@@ -140,9 +140,9 @@ namespace Strategies
         /// </summary>
         private void InitializeRates(string note)
         {
-            (double Item1, double Item2, Dictionary<string, int[]>) rates = ComputeInitialRates(note);
-            winRate = rates.Item1;
-            sampleCount = rates.Item2;
+            var rates = ComputeInitialRates(note);
+            winRate = rates.winRate;
+            sampleCount = rates.sampleCount;
         }
 
         /// <summary>
