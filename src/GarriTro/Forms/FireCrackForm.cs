@@ -114,9 +114,9 @@ namespace GarriTro.Forms
         {
             if (frames.Count > 0)
             {
-                int maxX = Math .Max (1, Width-frames[0].Width);
-                int maxY = Math.Max(1,Height - frames[0].Height);
-                for (int count = random.Next(3)+1, i = 0; i < count; i++)
+                int maxX = Math.Max(1, Width - frames[0].Width);
+                int maxY = Math.Max(1, Height - frames[0].Height);
+                for (int count = random.Next(3) + 1, i = 0; i < count; i++)
                 {
                     sparks.AddLast(new Spark { X = random.Next(maxX), Y = random.Next(maxY) });
                     PlaySound();
@@ -187,7 +187,7 @@ namespace GarriTro.Forms
             ShowInTaskbar = false;
             Text = "FireCrackForm";
             TopMost = true;
-            Paint +=OnFormPaint;
+            Paint += OnFormPaint;
             ResumeLayout(false);
         }
     }

@@ -76,10 +76,10 @@ public class MoneyForm : Form
 
         // Fixed 50 rows numbered 1 to 50, each with three empty amount subitems; LoadLedger and
         // RefreshColumn only rewrite text and never add rows.
-        for (var i = 0; i < 50; i++)
+        for (var i = 0; i < Ledger.DefaultLimit; i++)
         {
             var row = new ListViewItem {Text = $"{i + 1}"};
-            for (var k = 0; k < 3; k++) row.SubItems.Add("");
+            for (var k = 0; k < Ledger.DefaultCapacity; k++) row.SubItems.Add("");
             MoneyListView.Items.Add(row);
         }
 
@@ -108,9 +108,9 @@ public class MoneyForm : Form
         // group separators, e.g. 15000 shows as 15,000 where the comma is the separator.
         for (var i = 0; i < _ledger.RowCount; i++)
         {
-            if (i >= 50) break;
+            if (i >= Ledger.DefaultLimit) break;
 
-            for (var k = 0; k < 3; k++)
+            for (var k = 0; k < Ledger.DefaultCapacity; k++)
             {
                 var value = _ledger.GetCell(i, k);
                 var subItem = MoneyListView.Items[i].SubItems[k + 1];

@@ -10,6 +10,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Globalization;
+using Betting;
 
 namespace GarriTro.Forms
 {
@@ -35,7 +36,7 @@ namespace GarriTro.Forms
 			// Money Index
 			MoneyIndexComboBox.BeginUpdate();
 			{
-				for (int i = 0; i < 3; i++)
+				for (int i = 0; i < Ledger.DefaultCapacity; i++)
 				{
 					MoneyIndexComboBox.Items.Add($"{i + 1}차금액");
 				}
@@ -47,7 +48,7 @@ namespace GarriTro.Forms
 			ulong[] startMoneyArray = new ulong[] { 1_000UL, 2_000UL, 5_000UL, 10_000UL, 20_000UL, 50_000UL, 100_000UL, };
 			StartMoneyComboBox.BeginUpdate();
 			{
-				for (int i = 0; i < startMoneyArray.Count(); i++)
+				for (int i = 0; i < startMoneyArray.Length; i++)
 				{
 					StartMoneyComboBox.Items.Add($"{startMoneyArray[i]:n0}");
 				}
@@ -70,7 +71,7 @@ namespace GarriTro.Forms
 			// Max Step
 			MaxStepComboBox.BeginUpdate();
 			{
-				for (int i = 0; i < 50; i++)
+				for (int i = 0; i < Ledger.DefaultLimit; i++)
 				{
 					MaxStepComboBox.Items.Add($"{i + 1}단계");
 				}
@@ -125,7 +126,7 @@ namespace GarriTro.Forms
 				var match = Regex.Match(MoneyIndexComboBox.Text, @"^\s*(\d+)\s*");
 				if (match.Success)
 				{
-					index = (int.TryParse(match.Groups[1].Value, out var typed) ? Math.Min(3, typed) : 3) - 1;
+					index = (int.TryParse(match.Groups[1].Value, out var typed) ? Math.Min(Ledger.DefaultCapacity, typed) : Ledger.DefaultCapacity) - 1;
 				}
 			}
 			if (index < 0)
@@ -173,7 +174,7 @@ namespace GarriTro.Forms
 				var match = Regex.Match(MaxStepComboBox.Text, @"^\s*(\d+)\s*");
 				if (match.Success)
 				{
-					maxStep = int.TryParse(match.Groups[1].Value, out var typed) ? Math.Min(50, typed) : 50;
+					maxStep = int.TryParse(match.Groups[1].Value, out var typed) ? Math.Min(Ledger.DefaultLimit, typed) : Ledger.DefaultLimit;
 				}
 			}
 			if (maxStep < 1)
@@ -198,21 +199,21 @@ namespace GarriTro.Forms
 			// The first entry is the start amount, unrounded.
 			var moneyList = new ulong[maxStep];
 			moneyList[0] = startMoney;
-			ulong guardMoney = startMoney;
+			ulong stepMoney = startMoney;
 			for (int i = 0; i < maxStep - 1; i++)
 			{
 				// Each step multiplies and drops the fraction, then rounds half up to the unit.
 				// With 1,000, rate 2.1 and unit 1,000, this gives 2,100 + 500 = 2,600, which
 				// becomes 2,000. A step past the largest amount refuses the step count.
-				if (guardMoney * moneyRate + moneyUnit >= ulong.MaxValue)
+				if (stepMoney * moneyRate + moneyUnit >= ulong.MaxValue)
 				{
 					selectComboBox(MaxStepComboBox);
 					return;
 				}
-				guardMoney = (ulong)(guardMoney * moneyRate);
-				guardMoney += moneyUnit / 2;
-				guardMoney -= guardMoney % moneyUnit;
-				moneyList[i + 1] = guardMoney;
+				stepMoney = (ulong)(stepMoney * moneyRate);
+				stepMoney += moneyUnit / 2;
+				stepMoney -= stepMoney % moneyUnit;
+				moneyList[i + 1] = stepMoney;
 			}
 
 			MoneyGenerated?.Invoke(this, index, moneyList);
