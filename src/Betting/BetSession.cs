@@ -153,7 +153,7 @@ namespace Betting
         /// tracker's code: 76 loss, 87 win, 84 when the payout equals the amount at risk, 0 when no
         /// matching bet was waiting; only 76 and 87 change counters or the progression.
         /// </summary>
-        public int ApplyResult(int level, int patternStep, string betLabel, uint result, MoneyType moneyType, Ledger moneySet)
+        public int ApplyResult(int level, int patternStep, string betLabel, uint result, MoneyType moneyType, Ledger ledger)
         {
             // Resolve clears the tracker and yields 0 if the label or state does not match, so a
             // stray result leaves the progression as it was.
@@ -177,19 +177,19 @@ namespace Betting
                         // last row; with 4 rows, a loss at level 3 goes back to 0.
                         case MoneyType.Martine:
                         case MoneyType.Cruze:
-                            if (moneySet != null && moneySet.RowCount > 0)
-                                SetCurrentLevel((GetCurrentLevel() + 1) % moneySet.RowCount);
+                            if (ledger != null && ledger.RowCount > 0)
+                                SetCurrentLevel((GetCurrentLevel() + 1) % ledger.RowCount);
                             SetPatternStep(0);
                             break;
 
                         case MoneyType.Custom:
-                            if (moneySet != null)
+                            if (ledger != null)
                             {
                                 // Column 2 of the current row holds the 1-based row to go to after
                                 // a loss. An empty cell (ulong.MaxValue) or a value outside
                                 // 1..RowCount falls back to row 0; a cell of 3 gives level 2.
-                                ulong next = moneySet.GetCell(GetCurrentLevel(), 2);
-                                if (next == ulong.MaxValue || (int)next <= 0 || (int)next > moneySet.RowCount)
+                                ulong next = ledger.GetCell(GetCurrentLevel(), 2);
+                                if (next == ulong.MaxValue || (int)next <= 0 || (int)next > ledger.RowCount)
                                     SetCurrentLevel(0);
                                 else
                                     SetCurrentLevel((int)next - 1);
@@ -199,8 +199,8 @@ namespace Betting
                             break;
 
                         case MoneyType.MultiMartine:
-                            if (moneySet != null && moneySet.RowCount > 0)
-                                SetCurrentLevel((GetCurrentLevel() + 1) % moneySet.RowCount);
+                            if (ledger != null && ledger.RowCount > 0)
+                                SetCurrentLevel((GetCurrentLevel() + 1) % ledger.RowCount);
                             // After raising the level in the current slot, the session moves to
                             // the next of the three slots, so the next bet uses that slot's own
                             // level, and the step counter cycles 0, 1, 2.
@@ -233,27 +233,26 @@ namespace Betting
                         // next column is empty the sequence is complete, and both level and step
                         // restart at 0.
                         case MoneyType.Cruze:
-                            if (moneySet != null)
-                                if (moneySet.GetCell(GetCurrentLevel(), GetPatternStep() + 1) == ulong.MaxValue)
+                            if (ledger != null)
+                                if (ledger.GetCell(GetCurrentLevel(), GetPatternStep() + 1) == ulong.MaxValue)
                                 {
                                     SetPatternStep(0);
                                     SetCurrentLevel(0);
                                 }
                                 else
                                 {
-                                    int step = GetPatternStep();
-                                    SetPatternStep(step + 1);
+                                    SetPatternStep(GetPatternStep() + 1);
                                 }
 
                             break;
 
                         case MoneyType.Custom:
-                            if (moneySet != null)
+                            if (ledger != null)
                             {
                                 // Column 1 holds the 1-based row to go to after a win, with the
                                 // same fallback to row 0 as the loss column.
-                                var next = moneySet.GetCell(GetCurrentLevel(), 1);
-                                if (next == ulong.MaxValue || (int)next <= 0 || (int)next > moneySet.RowCount)
+                                var next = ledger.GetCell(GetCurrentLevel(), 1);
+                                if (next == ulong.MaxValue || (int)next <= 0 || (int)next > ledger.RowCount)
                                     SetCurrentLevel(0);
                                 else
                                     SetCurrentLevel((int)next - 1);
@@ -270,8 +269,8 @@ namespace Betting
                         // Reverse progression climbs one row per win, wrapping to 0 after the last
                         // row.
                         case MoneyType.RevMartine:
-                            if (moneySet != null && moneySet.RowCount > 0)
-                                SetCurrentLevel((GetCurrentLevel() + 1) % moneySet.RowCount);
+                            if (ledger != null && ledger.RowCount > 0)
+                                SetCurrentLevel((GetCurrentLevel() + 1) % ledger.RowCount);
                             SetPatternStep(0);
                             break;
                     }
@@ -293,8 +292,7 @@ namespace Betting
         {
             if (GetCurrentLevel() > 0)
             {
-                int level = GetCurrentLevel();
-                SetCurrentLevel(level - 1);
+                SetCurrentLevel(GetCurrentLevel() - 1);
                 return true;
             }
 
@@ -305,12 +303,11 @@ namespace Betting
         /// Manual step up; unlike a loss in ApplyResult it never wraps and stops at the last row
         /// (RowCount - 1).
         /// </summary>
-        public bool TryAdvanceLevel(Ledger moneySet)
+        public bool TryAdvanceLevel(Ledger ledger)
         {
-            if (moneySet != null && GetCurrentLevel() + 1 < moneySet.RowCount)
+            if (ledger != null && GetCurrentLevel() + 1 < ledger.RowCount)
             {
-                int level = GetCurrentLevel();
-                SetCurrentLevel(level + 1);
+                SetCurrentLevel(GetCurrentLevel() + 1);
                 return true;
             }
 
@@ -324,8 +321,7 @@ namespace Betting
         {
             if (GetPatternStep() > 0)
             {
-                int step = GetPatternStep();
-                SetPatternStep(step - 1);
+                SetPatternStep(GetPatternStep() - 1);
                 return true;
             }
 
@@ -336,15 +332,14 @@ namespace Betting
         /// Only Cruze has pattern steps to advance, and only while the current row has a value in
         /// the next column.
         /// </summary>
-        public bool TryAdvancePattern(MoneyType moneyType, Ledger moneySet)
+        public bool TryAdvancePattern(MoneyType moneyType, Ledger ledger)
         {
             switch (moneyType)
             {
                 case MoneyType.Cruze:
-                    if (moneySet != null && moneySet.GetCell(GetCurrentLevel(), GetPatternStep() + 1) != ulong.MaxValue)
+                    if (ledger != null && ledger.GetCell(GetCurrentLevel(), GetPatternStep() + 1) != ulong.MaxValue)
                     {
-                        int step = GetPatternStep();
-                        SetPatternStep(step + 1);
+                        SetPatternStep(GetPatternStep() + 1);
                         return true;
                     }
 

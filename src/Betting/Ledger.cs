@@ -39,7 +39,7 @@ namespace Betting
         /// Struttura dati: List<[Page 1..n]>
         /// [Page...]: List<ulong>{[Valore cella 1..n]}
         /// </summary>
-        private List<List<ulong>>? _pages;
+        private List<List<ulong>>? _cells;
 
         private string? _name;
 
@@ -47,7 +47,7 @@ namespace Betting
         /// This grid is the only member written to JSON, because every other public member is
         /// marked JsonIgnore.
         /// </summary>
-        public List<List<ulong>>? Cells { get => _pages; set => _pages = value; }
+        public List<List<ulong>>? Cells { get => _cells; set => _cells = value; }
 
         /// <summary>
         /// Struttura dati: List<[Page 1..n]>
@@ -69,11 +69,11 @@ namespace Betting
         /// Returns ulong.MaxValue rather than zero for a missing grid, a missing or null row, or an
         /// out-of-range cell, so an absent cell reads differently from a stored zero.
         /// </summary>
-        public ulong GetCell(int page, int cell)
+        public ulong GetCell(int row, int cell)
         {
-            if (Cells != null && page >= 0 && page < Cells.Count)
+            if (Cells != null && row >= 0 && row < Cells.Count)
             {
-                List<ulong>? values = Cells[page];
+                List<ulong>? values = Cells[row];
                 if (values != null && cell >= 0 && cell < values.Count)
                 {
                     return values[cell];
@@ -82,7 +82,7 @@ namespace Betting
             return ulong.MaxValue;
         }
 
-        public void SetCell(int page, int cell, ulong value)
+        public void SetCell(int row, int cell, ulong value)
         {
             if (Cells == null)
             {
@@ -94,14 +94,14 @@ namespace Betting
             if (value != 0)
             {
                 List<ulong>? values;
-                if (page >= Cells.Count)
+                if (row >= Cells.Count)
                 {
-                    for (int i = Cells.Count; i <= page; ++i)
+                    for (int i = Cells.Count; i <= row; ++i)
                     {
                         Cells.Add(new List<ulong>(DefaultCapacity));
                     }
                 }
-                values = Cells[page];
+                values = Cells[row];
                 if (cell >= values.Count)
                 {
                     for (int i = values.Count; i <= cell; ++i)
@@ -116,14 +116,14 @@ namespace Betting
                 // A zero is written only into a cell that already exists, so it never grows the
                 // grid. If that row is the last one and now holds only zeros, it is removed. Only
                 // that single row is checked.
-                if (page < Cells.Count && cell < Cells[page].Count)
+                if (row < Cells.Count && cell < Cells[row].Count)
                 {
-                    Cells[page][cell] = value;
-                    if (page == Cells.Count - 1)
+                    Cells[row][cell] = value;
+                    if (row == Cells.Count - 1)
                     {
-                        if (Cells[page].FindIndex(v => v != 0) < 0)
+                        if (Cells[row].FindIndex(v => v != 0) < 0)
                         {
-                            Cells.RemoveAt(page);
+                            Cells.RemoveAt(row);
                         }
                     }
                 }
@@ -175,10 +175,10 @@ namespace Betting
             if (name != null && name != string.Empty)
             {
                 // The new ledger has no cells, so Save writes a null grid.
-                Ledger money = new Ledger() { Name = name };
-                Save(money, name);
+                Ledger ledger = new Ledger() { Name = name };
+                Save(ledger, name);
                 Names.Add(name);
-                return money;
+                return ledger;
             }
             return null;
         }
@@ -198,37 +198,35 @@ namespace Betting
                 string filePath = GetFilePath(name);
                 if (File.Exists(filePath))
                 {
-                    Ledger? money;
-                    string jsonString = File.ReadAllText(filePath);
-                    money = JsonSerializer.Deserialize<Ledger>(jsonString);
-                    if (money != null)
+                    Ledger? ledger = JsonSerializer.Deserialize<Ledger>(File.ReadAllText(filePath));
+                    if (ledger != null)
                     {
                         // Name is not stored in the JSON, so it is restored from the name used to
                         // find the file.
-                        money.Name = name;
+                        ledger.Name = name;
                     }
-                    return money;
+                    return ledger;
                 }
             }
             return null;
         }
 
-        public static void Save(Ledger money, string name = "")
+        public static void Save(Ledger ledger, string name = "")
         {
             // With no name given, the ledger's own Name is used. Afterwards Name is set to the
             // name the file was saved under, so saving under a new name renames the ledger in
             // memory.
             if (name == string.Empty)
             {
-                name = money.Name ?? string.Empty;
+                name = ledger.Name ?? string.Empty;
             }
             string filePath = GetFilePath(name);
             JsonSerializerOptions options = new();
-            string jsonString = JsonSerializer.Serialize(money, options);
+            string jsonString = JsonSerializer.Serialize(ledger, options);
             File.WriteAllText(filePath, jsonString);
-            if (money != null)
+            if (ledger != null)
             {
-                money.Name = name;
+                ledger.Name = name;
             }
         }
     }

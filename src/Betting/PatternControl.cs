@@ -25,7 +25,7 @@ internal class PatternControl : RuleEditorBase<PatternRule>
     public PatternControl()
     {
         InitializeComponent();
-        FileObjectLoad();
+        ReloadFileList();
     }
 
     public override PatternRule? Rule
@@ -66,9 +66,9 @@ internal class PatternControl : RuleEditorBase<PatternRule>
             {
                 if (index >= 0)
                 {
-                    int stpos = ChartInputTextBox.GetFirstCharIndexFromLine(index);
-                    int len = ChartInputTextBox.Lines[index].Length;
-                    ChartInputTextBox.Select(stpos, len);
+                    int start = ChartInputTextBox.GetFirstCharIndexFromLine(index);
+                    int length = ChartInputTextBox.Lines[index].Length;
+                    ChartInputTextBox.Select(start, length);
                 }
                 else
                 {
@@ -148,14 +148,13 @@ internal class PatternControl : RuleEditorBase<PatternRule>
     /// </summary>
     private static string? GetFilePath(string filename)
     {
-        string filePath = Path.Combine(RuleFolder ?? string.Empty, filename + $".{FileExtension}");
-        return filePath;
+        return Path.Combine(RuleFolder ?? string.Empty, filename + $".{FileExtension}");
     }
 
     /// <summary>
     /// Creates the Rule folder if missing so RuleFileNames can list it. Failures are ignored.
     /// </summary>
-    static void Common()
+    static void EnsureRuleFolder()
     {
         try
         {
@@ -171,9 +170,9 @@ internal class PatternControl : RuleEditorBase<PatternRule>
     /// <summary>
     /// Rebuilds the list from disk inside BeginUpdate/EndUpdate. A null name list leaves it empty.
     /// </summary>
-    void FileObjectLoad()
+    void ReloadFileList()
     {
-        Common();
+        EnsureRuleFolder();
 
         FileComboBox.BeginUpdate();
 
@@ -238,7 +237,7 @@ internal class PatternControl : RuleEditorBase<PatternRule>
             catch { }
         }
 
-        FileObjectLoad();
+        ReloadFileList();
 
         ChartInputTextBox.Text = "";
         FileComboBox.Text = "";
@@ -258,14 +257,14 @@ internal class PatternControl : RuleEditorBase<PatternRule>
                 if (folder is null)
                     return null;
 
-                string[] fileNames = Directory.GetFiles(folder, "*.txt", SearchOption.TopDirectoryOnly);
+                string[] filePaths = Directory.GetFiles(folder, $"*.{FileExtension}", SearchOption.TopDirectoryOnly);
 
-                string[] fileNameList = new string[fileNames.Length];
+                string[] fileNames = new string[filePaths.Length];
 
-                for (int i = 0; i < fileNames.Length; i++)
-                    fileNameList[i] = Path.GetFileNameWithoutExtension(fileNames[i]);
+                for (int i = 0; i < filePaths.Length; i++)
+                    fileNames[i] = Path.GetFileNameWithoutExtension(filePaths[i]);
 
-                return fileNameList;
+                return fileNames;
             }
             catch
             {

@@ -26,16 +26,16 @@ namespace Betting
         /// Counts ticks since the current animation began; in the rate blink, odd counts show the
         /// blinking label and even counts hide it.
         /// </summary>
-        private int calculateCount;
+        private int tickCount;
         /// <summary>
         /// True when the second (banker) rate is higher, so the banker label blinks; on a tie the
         /// player label blinks.
         /// </summary>
-        private bool calculateSide;
+        private bool blinkBanker;
         /// <summary>
         /// Chooses the win-flash branch of timer_Tick instead of the rate blink.
         /// </summary>
-        private bool completeSequence;
+        private bool showingWin;
 
         private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.Panel panel1;
@@ -71,13 +71,13 @@ namespace Betting
 
             InitializeComponent();
 
-            timer.Tick += new EventHandler(timer_Tick);
+            timer.Tick += timer_Tick;
         }
         #endregion
 
         #region Method
 
-        public override bool ApplySettings(bool apply)
+        public override bool ApplySettings(bool ignoreError)
         {
             currentRule.RandomTarget = RandomCheckBox.Checked;
             // Clamps to 50..100: a value of 120 gives Math.Min(100, 120) = 100, and 30 gives
@@ -125,9 +125,9 @@ namespace Betting
 
                     // Every ShowProbabilities restarts the blink from count 0 and picks the side
                     // afresh, which also ends a win flash still on the timer.
-                    calculateCount = 0;
-                    calculateSide = probability.GetFirstRate() < probability.GetSecondRate();
-                    completeSequence = false;
+                    tickCount = 0;
+                    blinkBanker = probability.GetFirstRate() < probability.GetSecondRate();
+                    showingWin = false;
                     timer.Enabled = true;
 
                     break;
@@ -154,8 +154,8 @@ namespace Betting
                         // second line.
                         StatusLabel.Text = $"이기셨습니다!!!\r\n\\{args[1]}";
                         StatusLabel.Visible = true;
-                        completeSequence = true;
-                        // The flash counts on from the current calculateCount, which is 0 once a
+                        showingWin = true;
+                        // The flash counts on from the current tickCount, which is 0 once a
                         // rate blink has run its full ten ticks.
                         timer.Enabled = true;
                     }
@@ -189,22 +189,22 @@ namespace Betting
 
         private void timer_Tick(object sender, EventArgs e)
         {
-            calculateCount++;
+            tickCount++;
 
-            if (!completeSequence)
+            if (!showingWin)
             {
-                if (calculateSide)
-                    BankerPercentLabel.Visible = calculateCount % 2 != 0;
+                if (blinkBanker)
+                    BankerPercentLabel.Visible = tickCount % 2 != 0;
                 else
-                    PlayerPercentLabel.Visible = calculateCount % 2 != 0;
+                    PlayerPercentLabel.Visible = tickCount % 2 != 0;
 
                 // Ten ticks, about 5 s, end the blink; count 10 is even and has just hidden the
                 // label, so both labels are forced visible before the timer stops.
-                if (calculateCount >= 10)
+                if (tickCount >= 10)
                 {
                     PlayerPercentLabel.Visible = true;
                     BankerPercentLabel.Visible = true;
-                    calculateCount = 0;
+                    tickCount = 0;
                     timer.Enabled = false;
                 }
             }
@@ -212,7 +212,7 @@ namespace Betting
             {
                 // From count 16 on, every tick clears and shows the status label and returns, and
                 // the timer keeps ticking until Reset disables it.
-                if (calculateCount >= 16)
+                if (tickCount >= 16)
                 {
                     StatusLabel.Text = "";
                     StatusLabel.Visible = true;
@@ -220,7 +220,7 @@ namespace Betting
                 }
 
                 // Even counts paint blue and odd counts orange, so the colour swaps every 500 ms.
-                StatusLabel.ForeColor = calculateCount % 2 == 0 ? Color.Blue : Color.Orange;
+                StatusLabel.ForeColor = tickCount % 2 == 0 ? Color.Blue : Color.Orange;
             }
         }
         #endregion

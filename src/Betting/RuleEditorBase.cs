@@ -8,7 +8,7 @@ using System.Windows.Forms;
 namespace Betting
 {
     /// <summary>
-    /// Probability Pannel
+    /// The base of the rule editor panels.
     /// </summary>
     [
         ToolboxItem(false),
@@ -35,7 +35,7 @@ namespace Betting
 
         public virtual void SetEnabled(bool enabled = true) { this.Enabled = enabled; }
 
-        public abstract bool ApplySettings(bool apply);
+        public abstract bool ApplySettings(bool ignoreError);
 
         /// <summary>
         /// The new() constraint allows this field to start with a fresh rule before any Rule

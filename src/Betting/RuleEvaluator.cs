@@ -34,7 +34,7 @@ namespace Betting
             RuleEvaluator evaluator = null;
             // A null rule is treated as type value 0; any type without a case leaves evaluator
             // null, and BetSession then runs with no evaluator.
-            switch ((RuleType)(rule != null ? (int)rule.Type : 0))
+            switch (rule?.Type ?? RuleType.None)
             {
                 case RuleType.Impulse:
                     evaluator = new ImpulseEvaluator();

@@ -26,16 +26,16 @@ namespace Betting
         /// Counts ticks since the current animation began; during the rate blink, odd counts show
         /// the label and even counts hide it.
         /// </summary>
-        private int calculateCount;
+        private int tickCount;
         /// <summary>
         /// Set when the banker rate exceeds the player rate, so the banker label blinks; equal
         /// rates blink the player label.
         /// </summary>
-        private bool calculateSide;
+        private bool blinkBanker;
         /// <summary>
         /// Switches timer_Tick from the rate blink to the win flash.
         /// </summary>
-        private bool completeSequence;
+        private bool showingWin;
 
         private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.Panel panel1;
@@ -73,13 +73,13 @@ namespace Betting
 
             InitializeComponent();
 
-            timer.Tick += new EventHandler(timer_Tick);
+            timer.Tick += timer_Tick;
         }
         #endregion
 
         #region Method
 
-        public override bool ApplySettings(bool apply)
+        public override bool ApplySettings(bool ignoreError)
         {
             // Inverse of the setter: index 3 stores Sheet 4, and with nothing selected, index -1
             // stores 0.
@@ -129,9 +129,9 @@ namespace Betting
 
                     // Each ShowProbabilities restarts the blink from zero and picks the side
                     // again, which also cuts short a win flash.
-                    calculateCount = 0;
-                    calculateSide = probability.GetFirstRate() < probability.GetSecondRate();
-                    completeSequence = false;
+                    tickCount = 0;
+                    blinkBanker = probability.GetFirstRate() < probability.GetSecondRate();
+                    showingWin = false;
                     timer.Enabled = true;
 
                     break;
@@ -156,9 +156,9 @@ namespace Betting
                     {
                         StatusLabel.Text = $"이기셨습니다!!!\r\n\\{args[1]}";
                         StatusLabel.Visible = true;
-                        // The flash counts on from the current calculateCount, which is 0 after a
+                        // The flash counts on from the current tickCount, which is 0 after a
                         // completed ten-tick blink.
-                        completeSequence = true;
+                        showingWin = true;
                         timer.Enabled = true;
                     }
                     else
@@ -191,22 +191,22 @@ namespace Betting
 
         private void timer_Tick(object sender, EventArgs e)
         {
-            calculateCount++;
+            tickCount++;
 
-            if (!completeSequence)
+            if (!showingWin)
             {
-                if (calculateSide)
-                    BankerPercentLabel.Visible = calculateCount % 2 != 0;
+                if (blinkBanker)
+                    BankerPercentLabel.Visible = tickCount % 2 != 0;
                 else
-                    PlayerPercentLabel.Visible = calculateCount % 2 != 0;
+                    PlayerPercentLabel.Visible = tickCount % 2 != 0;
 
                 // After ten ticks, about 5 s, the blink ends; tick 10 has just hidden the label,
                 // so both labels are set visible before the timer stops.
-                if (calculateCount >= 10)
+                if (tickCount >= 10)
                 {
                     PlayerPercentLabel.Visible = true;
                     BankerPercentLabel.Visible = true;
-                    calculateCount = 0;
+                    tickCount = 0;
                     timer.Enabled = false;
                 }
             }
@@ -214,7 +214,7 @@ namespace Betting
             {
                 // Once the count reaches 16, each tick only clears and shows the status label,
                 // until Reset disables the timer.
-                if (calculateCount >= 16)
+                if (tickCount >= 16)
                 {
                     StatusLabel.Text = "";
                     StatusLabel.Visible = true;
@@ -222,7 +222,7 @@ namespace Betting
                 }
 
                 // Alternates blue on even counts and orange on odd counts.
-                StatusLabel.ForeColor = calculateCount % 2 == 0 ? Color.Blue : Color.Orange;
+                StatusLabel.ForeColor = tickCount % 2 == 0 ? Color.Blue : Color.Orange;
             }
         }
         #endregion
