@@ -103,7 +103,7 @@ internal class TableScraper : BetModes
             result = popup.FrameLocator("iframe");
 
             // Value3 needs a second FrameLocator hop, so the game is addressed two iframes deep.
-            if (SiteKind() == SiteType.Value3)
+            if (mode == SiteType.Value3)
                 result = result.FrameLocator("iframe");
         }
 
@@ -179,7 +179,7 @@ internal class TableScraper : BetModes
 
                 // The pause runs only when several spots are clicked, spacing consecutive side-bet
                 // clicks.
-                if (spots.Count() > 1)
+                if (spots.Count > 1)
                     await Task.Delay(50);
             }
         }
@@ -278,10 +278,10 @@ internal class TableScraper : BetModes
     }
 
     /// <summary>
-    /// Clicks the first table tile whose id starts with bet. If no tile matches, it scrolls the
+    /// Clicks the first table tile whose id starts with tableId. If no tile matches, it scrolls the
     /// lobby list to load more entries before giving up.
     /// </summary>
-    public override async Task<bool> ClickTableAsync(IPage? popup, string bet, string id, GameType tableType)
+    public override async Task<bool> ClickTableAsync(IPage? popup, string tableId, string name, GameType tableType)
     {
         try
         {
@@ -295,7 +295,7 @@ internal class TableScraper : BetModes
             ILocator locator;
             // A prefix match (^=) lets a bare table id match elements whose ids carry extra
             // suffixes.
-            var selector = "div[id^='" + bet + "']";
+            var selector = "div[id^='" + tableId + "']";
 
             if (SiteKind() == SiteType.Value1)
                 locator = popup.Locator(selector);
@@ -345,16 +345,16 @@ internal class TableScraper : BetModes
     /// <summary>
     /// Takes the path segment after public/lobby/socket/v2/ up to the query mark. For example,
     /// ".../public/lobby/socket/v2/abc?x=1" yields "abc". A URL without a query string does not
-    /// match, and tableId stays empty.
+    /// match, and id stays empty.
     /// </summary>
-    protected override bool TryParseLobbySocketId(string url, out string tableId)
+    protected override bool TryParseLobbySocketId(string url, out string id)
     {
-        tableId = "";
+        id = "";
 
         var match = Regex.Match(url, @"public/lobby/socket/v2/([^\?]+)\?");
 
         if (match.Success)
-            tableId += match.Groups[1].Value;
+            id = match.Groups[1].Value;
 
         return match.Success;
     }
@@ -363,14 +363,14 @@ internal class TableScraper : BetModes
     /// Takes the segment between public/baccarat/player/game/ and /socket. For example,
     /// ".../public/baccarat/player/game/T9/socket?y" yields "T9".
     /// </summary>
-    protected override bool TryParseBaccaratSocketId(string url, out string gameId)
+    protected override bool TryParseBaccaratSocketId(string url, out string tableId)
     {
-        gameId = "";
+        tableId = "";
 
         var match = Regex.Match(url, @"public/baccarat/player/game/([^\/]+)/socket");
 
         if (match.Success)
-            gameId += match.Groups[1].Value;
+            tableId = match.Groups[1].Value;
 
         return match.Success;
     }
@@ -423,42 +423,42 @@ internal class TableScraper : BetModes
         {
             // Keys may be "table" or "table:extra". The part after the colon becomes seatCount,
             // and it is empty when there is no colon.
-            var tidSplit = prop.Name.Split(':');
-            if (tidSplit.Length < 1)
+            var keyParts = prop.Name.Split(':');
+            if (keyParts.Length < 1)
                 continue;
 
-            var tableId = tidSplit[0];
-            var seatCount = ((tidSplit.Length > 1) ? tidSplit[1] : "");
+            var tableId = keyParts[0];
+            var seatCount = ((keyParts.Length > 1) ? keyParts[1] : "");
 
-            var ci = prop.Value;
+            var config = prop.Value;
 
-            if (ci.GetProperty("gp").GetString() != "evolution")
+            if (config.GetProperty("gp").GetString() != "evolution")
                 continue;
-            if (ci.GetProperty("gv").GetString() != "live")
+            if (config.GetProperty("gv").GetString() != "live")
                 continue;
 
-            var type = ToGameType(ci.GetProperty("gt").GetString() ?? "");
+            var type = ToGameType(config.GetProperty("gt").GetString() ?? "");
             if (type != GameType.Value1)
                 continue;
 
-            var name = ci.GetProperty("title").GetString();
+            var name = config.GetProperty("title").GetString();
             if (name == null)
                 continue;
             if (!Regex.IsMatch(name, "^스피드"))
                 continue;
 
-            if (ci.GetProperty("descrKey").GetString() != "speed")
+            if (config.GetProperty("descrKey").GetString() != "speed")
                 continue;
 
-            var bl = ci.GetProperty("bl");
+            var limits = config.GetProperty("bl");
             // Limits pass through BetModes.ReadNumber and are then cast to uint, so fractional limits
             // are truncated.
-            var min = BetModes.ReadNumber(bl.GetProperty("min"));
-            var max = BetModes.ReadNumber(bl.GetProperty("max"));
-            var published = ci.GetProperty("published").GetBoolean();
+            var min = BetModes.ReadNumber(limits.GetProperty("min"));
+            var max = BetModes.ReadNumber(limits.GetProperty("max"));
+            var published = config.GetProperty("published").GetBoolean();
 
             if (published)
-                RegisterTable(tableId ?? "", seatCount ?? "", name ?? "", type, (uint)min, (uint)max, false, published, position++);
+                RegisterTable(tableId, seatCount, name, type, (uint)min, (uint)max, false, published, position++);
         }
     }
 
@@ -501,16 +501,16 @@ internal class TableScraper : BetModes
     {
         var infos = args.GetProperty("infos");
 
-        foreach (var tableHistory in infos.EnumerateObject())
+        foreach (var tableInfo in infos.EnumerateObject())
         {
-            var tableId = tableHistory.Name;
+            var tableId = tableInfo.Name;
 
             var dealerName = "";
-            if (tableHistory.Value.TryGetProperty("dealer", out var dealer))
+            if (tableInfo.Value.TryGetProperty("dealer", out var dealer))
                 dealerName = dealer.GetProperty("name").GetString();
 
             var state = "";
-            if (tableHistory.Value.TryGetProperty("tableStatus", out var tableStatus))
+            if (tableInfo.Value.TryGetProperty("tableStatus", out var tableStatus))
                 state = tableStatus.GetString();
 
             UpdateTableStatus(tableId, ToTableStatus(state ?? ""), dealerName ?? "");
@@ -519,15 +519,15 @@ internal class TableScraper : BetModes
 
     void ParseLobbyInfoUpdated(JsonElement args)
     {
-        foreach (var tableHistory in args.EnumerateObject())
+        foreach (var tableInfo in args.EnumerateObject())
         {
-            var tableId = tableHistory.Name;
+            var tableId = tableInfo.Name;
             // Unlike the infos message, dealer is required here. If it is missing, the exception
             // aborts this update and every later table in it.
-            var dealerName = tableHistory.Value.GetProperty("dealer").GetProperty("name").GetString();
+            var dealerName = tableInfo.Value.GetProperty("dealer").GetProperty("name").GetString();
 
             var state = "";
-            if (tableHistory.Value.TryGetProperty("tableStatus", out var tableStatus))
+            if (tableInfo.Value.TryGetProperty("tableStatus", out var tableStatus))
                 state = tableStatus.GetString();
 
             UpdateTableStatus(tableId, ToTableStatus(state ?? ""), dealerName ?? "");
@@ -596,8 +596,8 @@ internal class TableScraper : BetModes
         {
             // prefix is the text before the first dot, for example "baccarat". The parsers that
             // receive it discard it as their _ parameter.
-            string[] typeDot = type.Split('.');
-            string prefix = (typeDot.Length > 0) ? typeDot[0] : "";
+            string[] typeParts = type.Split('.');
+            string prefix = (typeParts.Length > 0) ? typeParts[0] : "";
 
             switch (type)
             {
@@ -685,13 +685,13 @@ internal class TableScraper : BetModes
             var gameId = currentGame.GetProperty("gameId").GetString();
             var gameNo = currentGame.GetProperty("gameNumber").GetString();
 
-            // cards receives two lists, index 0 for player and 1 for banker. history is the packed
+            // cards receives two lists, index 0 for player and 1 for banker. result is the packed
             // result code from ParseGameDataResult, or 0 on failure.
-            var history = ParseGameData(currentGame, out var cards);
+            var result = ParseGameData(currentGame, out var cards);
 
             var remainingTime = currentGame.GetProperty("timeRemaining").GetUInt32();
 
-            SetTableState(tableId ?? "", active, dealerName ?? "", state, gameId ?? "", gameNo ?? "", cards, history, remainingTime);
+            SetTableState(tableId ?? "", active, dealerName ?? "", state, gameId ?? "", gameNo ?? "", cards, result, remainingTime);
         }
         catch (Exception)
         {
@@ -807,8 +807,8 @@ internal class TableScraper : BetModes
     }
 
     /// <summary>
-    /// A face-down card ("XX") or an empty name is reported as card 0 with reversed false.
-    /// Otherwise reversed is true exactly when the spot is "Banker".
+    /// A face-down card ("XX") or an empty name is reported as card 0 with isBanker false.
+    /// Otherwise isBanker is true exactly when the spot is "Banker".
     /// </summary>
     void ParseCardDealt(string? _, JsonElement args)
     {
@@ -817,16 +817,16 @@ internal class TableScraper : BetModes
             var tableId = args.GetProperty("tableId").GetString();
             var gameId = args.GetProperty("gameId").GetString();
 
-            var reversed = false;
+            var isBanker = false;
             var cardName = args.GetProperty("card").GetString();
             uint card = 0;
             if (cardName != string.Empty && cardName != "XX")
             {
-                reversed = args.GetProperty("spot").GetString() == "Banker";
+                isBanker = args.GetProperty("spot").GetString() == "Banker";
                 card = ParseCard(cardName ?? "");
             }
 
-            AddCard(tableId ?? "", gameId ?? "", reversed, card);
+            AddCard(tableId ?? "", gameId ?? "", isBanker, card);
         }
         catch (Exception)
         {
@@ -847,9 +847,9 @@ internal class TableScraper : BetModes
             var cards = args.GetProperty("cards");
             var card = ParseCard(cards[0].GetString() ?? "");
 
-            var reversed = args.GetProperty("spot").GetString() == "Banker";
+            var isBanker = args.GetProperty("spot").GetString() == "Banker";
 
-            AddCard(tableId ?? "", gameId ?? "", reversed, card);
+            AddCard(tableId ?? "", gameId ?? "", isBanker, card);
         }
         catch (Exception)
         {
@@ -883,13 +883,12 @@ internal class TableScraper : BetModes
 
                 if (status == "Accepted")
                 {
-                    error = 0;
-                    if (state.TryGetProperty("acceptedBets", out var arr))
+                    if (state.TryGetProperty("acceptedBets", out var acceptedBets))
                     {
                         for (int index = 0; index < betTypes.Length; ++index)
                         {
-                            if (arr.TryGetProperty(betTypes[index], out var el))
-                                bets[index] = (ulong)BetModes.ReadNumber(el.GetProperty("amount"));
+                            if (acceptedBets.TryGetProperty(betTypes[index], out var bet))
+                                bets[index] = (ulong)BetModes.ReadNumber(bet.GetProperty("amount"));
                             else
                                 bets[index] = 0;
                         }
@@ -902,16 +901,16 @@ internal class TableScraper : BetModes
                     // longer 1 unless the code itself was 1. A code that fails uint.TryParse sets
                     // error to 0.
                     error = 1;
-                    if (state.TryGetProperty("rejectedBets", out var arr))
+                    if (state.TryGetProperty("rejectedBets", out var rejectedBets))
                     {
                         for (int index = 0; index < betTypes.Length; ++index)
                         {
-                            if (arr.TryGetProperty(betTypes[index], out var el))
+                            if (rejectedBets.TryGetProperty(betTypes[index], out var bet))
                             {
-                                bets[index] = (ulong)BetModes.ReadNumber(el.GetProperty("amount"));
+                                bets[index] = (ulong)BetModes.ReadNumber(bet.GetProperty("amount"));
 
                                 if (error == 1)
-                                    uint.TryParse(el.GetProperty("error").GetString(), out error);
+                                    uint.TryParse(bet.GetProperty("error").GetString(), out error);
                             }
                             else
                                 bets[index] = 0;
@@ -945,13 +944,13 @@ internal class TableScraper : BetModes
     {
         try
         {
-            var bs = new Snapshot();
+            var snapshot = new Snapshot();
 
             var tableId = args.GetProperty("tableId").GetString();
             var gameId = args.GetProperty("gameId").GetString();
 
-            bs.Low = args.GetProperty("bettors").GetUInt32();
-            bs.High = args.GetProperty("watchers").GetUInt32();
+            snapshot.Low = args.GetProperty("bettors").GetUInt32();
+            snapshot.High = args.GetProperty("watchers").GetUInt32();
 
             if (args.TryGetProperty("stats", out var stats))
             {
@@ -961,14 +960,14 @@ internal class TableScraper : BetModes
                 {
                     if (stats.TryGetProperty(types[index], out var element))
                     {
-                        bs.Readings[index].Value = element.GetProperty("amount").GetDouble();
-                        bs.Readings[index].Lower = element.GetProperty("players").GetUInt32();
-                        bs.Readings[index].Upper = element.GetProperty("percentage").GetUInt32();
+                        snapshot.Readings[index].Value = element.GetProperty("amount").GetDouble();
+                        snapshot.Readings[index].Lower = element.GetProperty("players").GetUInt32();
+                        snapshot.Readings[index].Upper = element.GetProperty("percentage").GetUInt32();
                     }
                 }
             }
 
-            UpdateBetStats(tableId ?? "", gameId ?? "", bs);
+            UpdateBetStats(tableId ?? "", gameId ?? "", snapshot);
         }
         catch (Exception)
         {
@@ -981,16 +980,16 @@ internal class TableScraper : BetModes
     /// Value7. BetsClosed gives Value6, refined by dealing to Value8 for Dealing, Value9 for
     /// Revealing or Value10 for Finished. Any other betting value gives Value3.
     /// </summary>
-    RoundState ToGameState(string state, string dealing)
+    RoundState ToGameState(string betting, string dealing)
     {
         RoundState result = RoundState.Value0;
 
-        if (state == "BetsOpen")
+        if (betting == "BetsOpen")
         {
             result = RoundState.Value5;
         }
         else
-        if (state == "BetsClosed")
+        if (betting == "BetsClosed")
         {
             result = RoundState.Value6;
 
@@ -1004,7 +1003,7 @@ internal class TableScraper : BetModes
                 result = RoundState.Value10;
         }
         else
-        if (state == "Cancelled")
+        if (betting == "Cancelled")
         {
             result = RoundState.Value7;
         }
@@ -1020,13 +1019,13 @@ internal class TableScraper : BetModes
     /// The two out lists are allocated before the try, so callers always get two non-null lists,
     /// even when parsing fails and 0 is returned.
     /// </summary>
-    uint ParseGameData(JsonElement currentGame, out List<uint>[] alwaysLeftRight)
+    uint ParseGameData(JsonElement currentGame, out List<uint>[] handCards)
     {
         uint result = 0;
 
-        alwaysLeftRight = new List<uint>[2];
-        for (int b = 0; b < alwaysLeftRight.Length; b++)
-            alwaysLeftRight[b] = new List<uint>();
+        handCards = new List<uint>[2];
+        for (int b = 0; b < handCards.Length; b++)
+            handCards[b] = new List<uint>();
 
         try
         {
@@ -1039,7 +1038,7 @@ internal class TableScraper : BetModes
                 var cards = hand.GetProperty("cards");
 
                 foreach (var card in cards.EnumerateArray())
-                    alwaysLeftRight[b].Add((uint)card.GetUInt32());
+                    handCards[b].Add(card.GetUInt32());
             }
 
             result = ParseGameDataResult(gameData);
@@ -1059,7 +1058,7 @@ internal class TableScraper : BetModes
     /// </summary>
     uint ParseGameDataResult(JsonElement gameData)
     {
-        var result = (uint)0;
+        uint result = 0;
 
         try
         {
@@ -1092,30 +1091,30 @@ internal class TableScraper : BetModes
     /// </summary>
     uint ParseResolvedResult(JsonElement args)
     {
-        uint winner = 0;
+        uint result = 0;
 
         try
         {
-            var result = args.GetProperty("result");
+            var resultObj = args.GetProperty("result");
 
-            var resultWinner = result.GetProperty("winner").GetString();
-            if (resultWinner == "Banker")
-                winner = 66; //B
-            else if (resultWinner == "Player")
-                winner = 80; //P
+            var winner = resultObj.GetProperty("winner").GetString();
+            if (winner == "Banker")
+                result = 66; //B
+            else if (winner == "Player")
+                result = 80; //P
             else
-                winner = 84; //T
+                result = 84; //T
 
-            if (result.GetProperty("playerPair").GetBoolean())
-                winner |= Session.PlayerPairBit;
-            if (result.GetProperty("bankerPair").GetBoolean())
-                winner |= Session.BankerPairBit;
+            if (resultObj.GetProperty("playerPair").GetBoolean())
+                result |= Session.PlayerPairBit;
+            if (resultObj.GetProperty("bankerPair").GetBoolean())
+                result |= Session.BankerPairBit;
         }
         catch (Exception)
         {
         }
 
-        return winner;
+        return result;
     }
 
     /// <summary>
@@ -1139,26 +1138,26 @@ internal class TableScraper : BetModes
             default: return 0;
         }
 
-        uint value = 0;
+        uint rank = 0;
         if (card[0] >= '2' && card[0] <= '9')
         {
-            value = (uint)(card[0] - '0');
+            rank = (uint)(card[0] - '0');
         }
         else
         {
             switch (card[0])
             {
-                case 'A': value = 1; break;
-                case 'T': value = 10; break;
-                case 'J': value = 11; break;
-                case 'Q': value = 12; break;
-                case 'K': value = 13; break;
+                case 'A': rank = 1; break;
+                case 'T': rank = 10; break;
+                case 'J': rank = 11; break;
+                case 'Q': rank = 12; break;
+                case 'K': rank = 13; break;
 
                 default: return 0;
             }
         }
 
-        return (uint)(suit * 13 + value);
+        return (uint)(suit * 13 + rank);
     }
 
     /// <summary>
