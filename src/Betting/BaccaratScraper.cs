@@ -84,17 +84,17 @@ namespace Betting
 		/// Classifies the page only by the end of its URL, so a URL with a query string or no
 		/// trailing slash counts as Unknown.
 		/// </summary>
-		protected static PageKind DetectPageKind(IPage? p)
+		protected static PageKind DetectPageKind(IPage? page)
 		{
-			if (p == null)
+			if (page == null)
 			{
 				return PageKind.Unknown;
 			}
-			if (p.Url.EndsWith("launcher/"))
+			if (page.Url.EndsWith("launcher/"))
 			{
 				return PageKind.Launcher;
 			}
-			if (p.Url.EndsWith("baccaratgame/"))
+			if (page.Url.EndsWith("baccaratgame/"))
 			{
 				return PageKind.Game;
 			}
@@ -135,33 +135,33 @@ namespace Betting
 
 		/// <summary>
 		/// Sorts responses by URL substring. The two balance endpoints differ in format, XML for
-		/// balance.jsp and JSON for the wallet API, which the rtn flag tells ReportBalance. Every
+		/// balance.jsp and JSON for the wallet API, which the isJson flag tells ReportBalance. Every
 		/// exception is swallowed, because nothing awaits an async void handler and an escaping
 		/// exception could end the process.
 		/// </summary>
-		private async void OnResponse(object? sender, IResponse it)
+		private async void OnResponse(object? sender, IResponse response)
 		{
 			try
 			{
-				if (it.Url.Contains("api/lobby/tables"))
+				if (response.Url.Contains("api/lobby/tables"))
 				{
-					UTF8Encoding enc = new UTF8Encoding(encoderShouldEmitUTF8Identifier: false);
-					LoadTables(enc.GetString(await it.BodyAsync()));
+					LoadTables(new UTF8Encoding(encoderShouldEmitUTF8Identifier: false)
+						.GetString(await response.BodyAsync()));
 				}
-				else if (it.Url.Contains("ko/table_name.json"))
+				else if (response.Url.Contains("ko/table_name.json"))
 				{
-					UTF8Encoding enc2 = new UTF8Encoding(encoderShouldEmitUTF8Identifier: false);
-					LoadGameNames(enc2.GetString(await it.BodyAsync()));
+					LoadGameNames(new UTF8Encoding(encoderShouldEmitUTF8Identifier: false)
+						.GetString(await response.BodyAsync()));
 				}
-				else if (it.Url.Contains("cgibin/balance.jsp"))
+				else if (response.Url.Contains("cgibin/balance.jsp"))
 				{
-					UTF8Encoding enc3 = new UTF8Encoding(encoderShouldEmitUTF8Identifier: false);
-					ReportBalance(enc3.GetString(await it.BodyAsync()), rtn: false);
+					ReportBalance(new UTF8Encoding(encoderShouldEmitUTF8Identifier: false)
+						.GetString(await response.BodyAsync()), isJson: false);
 				}
-				else if (it.Url.Contains("api/wallet/balance"))
+				else if (response.Url.Contains("api/wallet/balance"))
 				{
-					UTF8Encoding enc4 = new UTF8Encoding(encoderShouldEmitUTF8Identifier: false);
-					ReportBalance(enc4.GetString(await it.BodyAsync()), rtn: true);
+					ReportBalance(new UTF8Encoding(encoderShouldEmitUTF8Identifier: false)
+						.GetString(await response.BodyAsync()), isJson: true);
 				}
 			}
 			catch
@@ -169,7 +169,7 @@ namespace Betting
 			}
 		}
 
-		public override async Task<bool> PlaceBetAsync(IPage? popup, int betCode, uint amount, int count = 1)
+		public override async Task<bool> PlaceBetAsync(IPage? popup, int outcome, uint chipValue, int clickCount = 1)
 		{
 			try
 			{
@@ -179,7 +179,7 @@ namespace Betting
 				}
 				ILocator? locator = null;
 				// Chip is picked by exact value, so 25000 becomes div[value='25000'].
-				string selector = $"div[value='{amount}']";
+				string selector = $"div[value='{chipValue}']";
 				// Value1 looks in the top page on a game URL or one iframe down on a launcher URL.
 				// Value2 always goes two iframes down. Any other combination leaves the locator
 				// null and the method returns false.
@@ -211,61 +211,61 @@ namespace Betting
 					Timeout = 2000f
 				});
 				await Task.Delay(50);
-				List<string> texts = new List<string>();
+				List<string> areas = new List<string>();
 				// A side-bet code can select several areas (tie, player pair, banker pair), each
 				// clicked in turn. Any main bet other than 66 is treated as player.
-				if (BetModes.IsSideBet(betCode))
+				if (BetModes.IsSideBet(outcome))
 				{
-					if (BetModes.IsTie(betCode))
+					if (BetModes.IsTie(outcome))
 					{
-						texts.Add("TIE");
+						areas.Add("TIE");
 					}
-					if (BetModes.IsPlayerPair(betCode))
+					if (BetModes.IsPlayerPair(outcome))
 					{
-						texts.Add("PLAYER_PAIR");
+						areas.Add("PLAYER_PAIR");
 					}
-					if (BetModes.IsBankerPair(betCode))
+					if (BetModes.IsBankerPair(outcome))
 					{
-						texts.Add("BANKER_PAIR");
+						areas.Add("BANKER_PAIR");
 					}
 				}
 				else
 				{
-					texts.Add((betCode == 66) ? "BANKER" : "PLAYER");
+					areas.Add((outcome == 66) ? "BANKER" : "PLAYER");
 				}
-				foreach (string key in texts)
+				foreach (string area in areas)
 				{
 					// Builds a class selector such as .BANKER_PATH for the bet area.
-					string xpath = "." + key + "_PATH";
+					string areaSelector = "." + area + "_PATH";
 					switch (SiteKind())
 					{
 						case SiteType.Value1:
 							switch (DetectPageKind(popup))
 							{
 								case PageKind.Game:
-									locator = popup.Locator(xpath);
+									locator = popup.Locator(areaSelector);
 									break;
 								case PageKind.Launcher:
-									locator = popup.FrameLocator("iframe").Locator(xpath);
+									locator = popup.FrameLocator("iframe").Locator(areaSelector);
 									break;
 							}
 							break;
 						case SiteType.Value2:
-							locator = popup.FrameLocator("iframe").FrameLocator("iframe").Locator(xpath);
+							locator = popup.FrameLocator("iframe").FrameLocator("iframe").Locator(areaSelector);
 							break;
 					}
 					await locator.CountAsync();
 					// ClickCount repeats the click on the area, stacking the chip chosen above
-					// count times.
+					// clickCount times.
 					await locator.ClickAsync(new LocatorClickOptions
 					{
 						Delay = 100f,
 						Timeout = 2000f,
-						ClickCount = count
+						ClickCount = clickCount
 					});
 					// A short gap only when more than one area is clicked, so successive areas
 					// don't follow each other instantly.
-					if (texts.Count() > 1)
+					if (areas.Count > 1)
 					{
 						await Task.Delay(50);
 					}
@@ -276,17 +276,17 @@ namespace Betting
 				return false;
 			}
 			// Reached only if every click succeeded. Only codes 80, 66 and 84 are tallied, each
-			// adding amount × count, so a 5000 chip clicked 3 times on banker adds 15000.
-			switch (betCode)
+			// adding chipValue × clickCount, so a 5000 chip clicked 3 times on banker adds 15000.
+			switch (outcome)
 			{
 				case 80:
-					betTotals.PlayerBet += (uint)(amount * count);
+					betTotals.PlayerBet += (uint)(chipValue * clickCount);
 					break;
 				case 66:
-					betTotals.BankerBet += (uint)(amount * count);
+					betTotals.BankerBet += (uint)(chipValue * clickCount);
 					break;
 				case 84:
-					betTotals.TieBet += (uint)(amount * count);
+					betTotals.TieBet += (uint)(chipValue * clickCount);
 					break;
 			}
 			return true;
@@ -420,17 +420,17 @@ namespace Betting
 				// further down can appear.
 				if ((await locator.CountAsync()) <= 0)
 				{
-					string text = "//div[@id='root']/div[2]";
-					ILocator fl;
+					string listXPath = "//div[@id='root']/div[2]";
+					ILocator list;
 					if (SiteKind() == SiteType.Value1)
 					{
-						fl = popup.Locator(text);
+						list = popup.Locator(listXPath);
 					}
 					else
 					{
-						fl = popup.FrameLocator("iframe").Locator(text);
+						list = popup.FrameLocator("iframe").Locator(listXPath);
 					}
-					await fl.HoverAsync();
+					await list.HoverAsync();
 					for (int j = 5; j > 0; j--)
 					{
 						if ((await locator.CountAsync()) > 0)
@@ -463,16 +463,15 @@ namespace Betting
 		}
 
 		/// <summary>
-		/// Any URL ending in /ws counts as the game socket. A URL of exactly "/ws" fails the length
-		/// test, and title is always empty.
+		/// Any URL ending in /ws counts as the lobby socket, whose JSON frames go to
+		/// OnLobbySocketFrame. A URL of exactly "/ws" fails the length test, and id is always empty.
 		/// </summary>
-		protected override bool TryParseLobbySocketId(string url, out string title)
+		protected override bool TryParseLobbySocketId(string url, out string id)
 		{
-			title = "";
+			id = "";
 			if (url.Length > 3)
 			{
-				string value = url.Substring(url.Length - 3);
-				if (value == "/ws")
+				if (url.Substring(url.Length - 3) == "/ws")
 				{
 					return true;
 				}
@@ -504,29 +503,24 @@ namespace Betting
 			try
 			{
 				using JsonDocument jd = JsonDocument.Parse(data);
-				JsonElement rootElement = jd.RootElement;
-				JsonElement tableList = rootElement.GetProperty("tables");
-				foreach (JsonElement w in tableList.EnumerateArray())
+				JsonElement tableList = jd.RootElement.GetProperty("tables");
+				foreach (JsonElement table in tableList.EnumerateArray())
 				{
-					if (w.GetProperty("game").GetString() != "baccarat")
+					if (table.GetProperty("game").GetString() != "baccarat")
 					{
 						continue;
 					}
-					JsonElement property = w.GetProperty("operatorGameId");
-					string tableCode = property.GetString() ?? "";
-					if (!(tableCode == string.Empty))
+					string operatorGameId = table.GetProperty("operatorGameId").GetString() ?? "";
+					if (operatorGameId != string.Empty)
 					{
-						property = w.GetProperty("id");
-						string tableId = property.GetString() ?? "";
-						if (!(tableId == string.Empty))
+						string lobbyId = table.GetProperty("id").GetString() ?? "";
+						if (lobbyId != string.Empty)
 						{
-							property = w.GetProperty("title");
-							property = property.GetProperty("key");
-							string tableKey = property.GetString() ?? "";
-							if (!(tableKey == string.Empty))
+							string titleKey = table.GetProperty("title").GetProperty("key").GetString() ?? "";
+							if (titleKey != string.Empty)
 							{
 								// A code already present, as in a later response, takes the newer entry.
-								tables[tableCode] = new Tuple<string, string>(tableId, tableKey);
+								tables[operatorGameId] = new Tuple<string, string>(lobbyId, titleKey);
 							}
 						}
 					}
@@ -546,8 +540,7 @@ namespace Betting
 			try
 			{
 				using JsonDocument jd = JsonDocument.Parse(data);
-				JsonElement rootElement = jd.RootElement;
-				JsonElement game = rootElement.GetProperty("game");
+				JsonElement game = jd.RootElement.GetProperty("game");
 				foreach (JsonProperty jp in game.EnumerateObject())
 				{
 					gameNames[jp.Name] = jp.Value.GetString() ?? "";
@@ -561,12 +554,12 @@ namespace Betting
 		/// <summary>
 		/// -1 marks "not read", so only a parsed non-negative balance is reported.
 		/// </summary>
-		protected void ReportBalance(string data, bool rtn)
+		protected void ReportBalance(string data, bool isJson)
 		{
 			try
 			{
 				double balance = -1.0;
-				if (rtn)
+				if (isJson)
 				{
 					using JsonDocument jd = JsonDocument.Parse(data);
 					balance = BetModes.ReadNumber(jd.RootElement.GetProperty("balance"));
@@ -582,7 +575,7 @@ namespace Betting
 				if (balance >= 0.0)
 				{
 					// The cast drops the fraction, so 1234.56 is reported as 1234.
-					base.UpdateBalance((ulong)balance);
+					UpdateBalance((ulong)balance);
 				}
 			}
 			catch
@@ -598,8 +591,7 @@ namespace Betting
 			try
 			{
 				using JsonDocument jd = JsonDocument.Parse(frame.Text ?? "");
-				JsonElement root = jd.RootElement;
-				HandleMessage(root);
+				HandleMessage(jd.RootElement);
 			}
 			catch (Exception)
 			{
@@ -666,38 +658,34 @@ namespace Betting
 		/// A message with tableType is a full table snapshot. Otherwise it is an update that only
 		/// counts if its tableId is in the lobby lookup.
 		/// </summary>
-		private void HandleMessage(JsonElement child)
+		private void HandleMessage(JsonElement message)
 		{
-			JsonElement element;
-			JsonElement gameResult;
-			if (child.TryGetProperty("tableType", out element))
+			if (message.TryGetProperty("tableType", out _))
 			{
-				HandleTableInfo(child);
+				HandleTableInfo(message);
 				return;
 			}
-			element = child.GetProperty("tableId");
-			string tableId = element.GetString() ?? "";
+			string tableId = message.GetProperty("tableId").GetString() ?? "";
 			if (tableId == string.Empty || !TryGetTableCode(tableId, out var tableCode))
 			{
 				return;
 			}
 			// Results arrive as an array and are stored with the flag true. The flag false is used
 			// for snapshot and cleared histories.
-			if (child.TryGetProperty("gameResult", out gameResult))
+			if (message.TryGetProperty("gameResult", out JsonElement gameResult))
 			{
-				SetHistory(tableCode ?? "", ParseGameResults(gameResult), true);
+				SetHistory(tableCode, ParseGameResults(gameResult), true);
 			}
 			// statistics holds JSON encoded as a string, so it is parsed a second time. Only an
 			// empty array has an effect, clearing the history.
-			if (!child.TryGetProperty("statistics", out gameResult))
+			if (!message.TryGetProperty("statistics", out JsonElement statistics))
 			{
 				return;
 			}
-			using JsonDocument jd = JsonDocument.Parse(gameResult.GetString() ?? "");
-			element = jd.RootElement;
-			if (element.GetArrayLength() == 0)
+			using JsonDocument jd = JsonDocument.Parse(statistics.GetString() ?? "");
+			if (jd.RootElement.GetArrayLength() == 0)
 			{
-				SetHistory(tableCode ?? "", "", false);
+				SetHistory(tableCode, "", false);
 			}
 		}
 
@@ -705,26 +693,22 @@ namespace Betting
 		/// Registers only tables with type BACCARAT, subtype speedbaccarat and no tableVariant,
 		/// whose name does not contain "Korean" in any case.
 		/// </summary>
-		private void HandleTableInfo(JsonElement child)
+		private void HandleTableInfo(JsonElement message)
 		{
-			JsonElement property = child.GetProperty("tableType");
-			if (!(property.GetString() != "BACCARAT"))
+			if (message.GetProperty("tableType").GetString() == "BACCARAT")
 			{
-				property = child.GetProperty("tableSubtype");
-				if (!(property.GetString() != "speedbaccarat"))
+				if (message.GetProperty("tableSubtype").GetString() == "speedbaccarat")
 				{
-					if (child.TryGetProperty("tableVariant", out property))
+					if (message.TryGetProperty("tableVariant", out _))
 					{
 						return;
 					}
-					property = child.GetProperty("tableName");
-					string title = property.GetString() ?? "";
+					string title = message.GetProperty("tableName").GetString() ?? "";
 					if (title == string.Empty || title.Contains("Korean", StringComparison.OrdinalIgnoreCase))
 					{
 						return;
 					}
-					property = child.GetProperty("tableId");
-					string tableId = property.GetString() ?? "";
+					string tableId = message.GetProperty("tableId").GetString() ?? "";
 					if (tableId == string.Empty || !TryGetTableCode(tableId, out var tableCode))
 					{
 						return;
@@ -734,24 +718,22 @@ namespace Betting
 					{
 						gameName = title;
 					}
-					property = child.GetProperty("tableOpen");
-					bool isOpen = property.GetBoolean();
-					JsonElement tableLimits = child.GetProperty("tableLimits");
+					bool isOpen = message.GetProperty("tableOpen").GetBoolean();
+					JsonElement tableLimits = message.GetProperty("tableLimits");
 					double minBet = BetModes.ReadNumber(tableLimits.GetProperty("minBet"));
 					double maxBet = BetModes.ReadNumber(tableLimits.GetProperty("maxBet"));
-					string result = ParseGameResults(child.GetProperty("gameResult"));
+					string history = ParseGameResults(message.GetProperty("gameResult"));
 					// Every table is registered with GameType.Value1 and the limits truncated to
 					// whole units.
-					RegisterTable(tableCode ?? "", "", gameName ?? "", GameType.Value1, (uint)minBet, (uint)maxBet, false, isOpen, 0);
+					RegisterTable(tableCode, "", gameName, GameType.Value1, (uint)minBet, (uint)maxBet, false, isOpen, 0);
 					// Empty results, including the 20-or-more case from ParseGameResults, fall
 					// back to the road encoded in statistics.
-					if (result == string.Empty)
+					if (history == string.Empty)
 					{
-						property = child.GetProperty("statistics");
-						result = ParseRoad(property.GetString() ?? "");
+						history = ParseRoad(message.GetProperty("statistics").GetString() ?? "");
 					}
-					SetHistory(tableCode ?? "", result, false);
-					UpdateTableStatus(tableCode ?? "", isOpen ? TableStatus.Value1 : TableStatus.Value2, "");
+					SetHistory(tableCode, history, false);
+					UpdateTableStatus(tableCode, isOpen ? TableStatus.Value1 : TableStatus.Value2, "");
 				}
 			}
 		}
@@ -766,8 +748,7 @@ namespace Betting
 			{
 				return false;
 			}
-			string item = entry.Item1;
-			tableCode = item;
+			tableCode = entry.Item1;
 			return true;
 		}
 
@@ -795,42 +776,40 @@ namespace Betting
 		/// Returns an empty string for 20 or more entries, which sends HandleTableInfo to ParseRoad
 		/// instead.
 		/// </summary>
-		private static string ParseGameResults(JsonElement child)
+		private static string ParseGameResults(JsonElement results)
 		{
-			string value = "";
-			JsonElement.ArrayEnumerator eq = child.EnumerateArray();
-			if (Enumerable.Count(eq) >= 20)
+			string history = "";
+			if (results.GetArrayLength() >= 20)
 			{
-				return value;
+				return history;
 			}
-			eq = child.EnumerateArray();
-			foreach (JsonElement entry in eq)
+			foreach (JsonElement entry in results.EnumerateArray())
 			{
 				// Maps each winner to one letter, such as BANKER_WIN, TIE, PLAYER_WIN → "BTP",
 				// with X for unknown values. Reading stops at the first empty winner.
 				string winner = entry.GetProperty("winner").GetString() ?? "";
-				if (!(winner == string.Empty))
+				if (winner != string.Empty)
 				{
 					switch (winner)
 					{
 						case "PLAYER_WIN":
-							value += "P";
+							history += "P";
 							break;
 						case "BANKER_WIN":
-							value += "B";
+							history += "B";
 							break;
 						case "TIE":
-							value += "T";
+							history += "T";
 							break;
 						default:
-							value += "X";
+							history += "X";
 							break;
 					}
 					continue;
 				}
 				break;
 			}
-			return value;
+			return history;
 		}
 
 		/// <summary>
@@ -843,45 +822,42 @@ namespace Betting
 			// The string arrives with escaped quotes, which are unescaped before parsing.
 			using (JsonDocument jd = JsonDocument.Parse(data.Replace("\\\"", "\"")))
 			{
-				JsonElement rootElement = jd.RootElement;
-				JsonElement.ArrayEnumerator iter = rootElement.EnumerateArray();
-				foreach (JsonElement outer in iter)
+				foreach (JsonElement outer in jd.RootElement.EnumerateArray())
 				{
-					string[] cols = new string[6] { "", "", "", "", "", "" };
+					string[] cells = new string[6] { "", "", "", "", "", "" };
 					int k = 0;
-					JsonElement.ArrayEnumerator iter2 = outer.EnumerateArray();
-					foreach (JsonElement inner in iter2)
+					foreach (JsonElement inner in outer.EnumerateArray())
 					{
-						cols[k++] = inner.GetString() ?? "";
+						cells[k++] = inner.GetString() ?? "";
 						if (k >= 6)
 						{
 							break;
 						}
 					}
-					rows.Add(cols);
+					rows.Add(cells);
 				}
 			}
-			string value = "";
-			string gs = "PB";
+			string history = "";
+			string sides = "PB";
 			// Appends the cell's letter plus one T per tie, so "B02" adds "BTT". A non-digit third
 			// character adds no T.
-			Action<string> addFunc = delegate(string gg)
+			Action<string> appendCell = delegate(string cell)
 			{
-				value += gg[0].ToString();
-				int num = (int)char.GetNumericValue(gg[2]);
-				if (num > 0)
+				history += cell[0].ToString();
+				int ties = (int)char.GetNumericValue(cell[2]);
+				if (ties > 0)
 				{
-					value += new string('T', num);
+					history += new string('T', ties);
 				}
 			};
 			for (int i = 0; i < rows.Count; i++)
 			{
-				string[] ss = rows[i];
+				string[] row = rows[i];
 				for (int j = 0; j < 6; j++)
 				{
 					// Each row is read top-down and stops at the first cell that isn't a valid P/B
 					// cell.
-					if (ss[j].Length != 3 || !gs.Contains(ss[j][0]))
+					if (row[j].Length != 3 || !sides.Contains(row[j][0]))
 					{
 						break;
 					}
@@ -889,23 +865,24 @@ namespace Betting
 					// position in the following rows are appended as a continuation. For example,
 					// rows ["B00","B01","P00"…] and ["P00","B00"…] give "BB T" then "B" then "P",
 					// which is "BBTBP".
-					if (j > 0 && ss[0][0] != ss[j][0])
+					if (j > 0 && row[0][0] != row[j][0])
 					{
 						for (int k = i + 1; k < rows.Count; k++)
 						{
-							string[] vv = rows[k];
-							if (vv[j - 1].Length != 3 || !gs.Contains(vv[j - 1][0]) || ss[0][0] != vv[j - 1][0])
+							string[] nextRow = rows[k];
+							if (nextRow[j - 1].Length != 3 || !sides.Contains(nextRow[j - 1][0])
+								|| row[0][0] != nextRow[j - 1][0])
 							{
 								break;
 							}
-							addFunc(vv[j - 1]);
+							appendCell(nextRow[j - 1]);
 						}
 						break;
 					}
-					addFunc(ss[j]);
+					appendCell(row[j]);
 				}
 			}
-			return value;
+			return history;
 		}
 
 		private void OnSubscribe(XmlElement child)
@@ -920,10 +897,10 @@ namespace Betting
 		private void OnGame(XmlElement child)
 		{
 			string? id = child.Attributes["id"]?.Value;
-			string table = child.InnerText;
-			string? ipage = child.Attributes["table"]?.Value;
+			string gameNo = child.InnerText;
+			string? tableId = child.Attributes["table"]?.Value;
 			betTotals.Reset();
-			StartRound(ipage ?? "", id ?? "", table ?? "");
+			StartRound(tableId ?? "", id ?? "", gameNo);
 		}
 
 		/// <summary>
@@ -933,12 +910,13 @@ namespace Betting
 		private void OnTimer(XmlElement child)
 		{
 			string? id = child.Attributes["id"]?.Value;
-			string? ipage = child.Attributes["table"]?.Value;
-			if (!uint.TryParse(child?.InnerText, out var time))
+			string? tableId = child.Attributes["table"]?.Value;
+			if (!uint.TryParse(child.InnerText, out var time))
 			{
 				return;
 			}
-			UpdateRoundStatus(ipage ?? "", (time > 0) ? RoundState.Value5 : RoundState.Value6, id ?? "", "", time * 1000);
+			UpdateRoundStatus(tableId ?? "", (time > 0) ? RoundState.Value5 : RoundState.Value6, id ?? "", "",
+				time * 1000);
 		}
 
 		/// <summary>
@@ -947,14 +925,14 @@ namespace Betting
 		/// </summary>
 		private void OnBetStats(XmlElement child)
 		{
-			string? ipage = child.Attributes["table"]?.Value;
+			string? tableId = child.Attributes["table"]?.Value;
 			try
 			{
 				Snapshot stats = new Snapshot();
-				string[] pb = new string[3] { "player", "banker", "tie" };
-				for (int i = 0; i < pb.Length; i++)
+				string[] sides = new string[3] { "player", "banker", "tie" };
+				for (int i = 0; i < sides.Length; i++)
 				{
-					XmlNode? node = child.SelectSingleNode(pb[i]);
+					XmlNode? node = child.SelectSingleNode(sides[i]);
 					if (node != null)
 					{
 						stats.Readings[i].Value = double.Parse(node.Attributes?["total"]?.Value ?? "");
@@ -962,20 +940,10 @@ namespace Betting
 						stats.Readings[i].Upper = (uint)float.Parse(node.Attributes?["percentage"]?.Value ?? "");
 					}
 				}
-				XmlNode? node2 = child.SelectSingleNode("totalBets");
-				string? val;
-				if (node2 == null)
-				{
-					val = null;
-				}
-				else
-				{
-					val = node2.Attributes?["count"]?.Value;
-				}
 				// A missing totalBets node parses an empty string, which throws and skips the
 				// whole update.
-				stats.Low = uint.Parse(val ?? "");
-				UpdateBetStats(ipage ?? "", "", stats);
+				stats.Low = uint.Parse(child.SelectSingleNode("totalBets")?.Attributes?["count"]?.Value ?? "");
+				UpdateBetStats(tableId ?? "", "", stats);
 			}
 			catch (Exception)
 			{
@@ -990,39 +958,38 @@ namespace Betting
 		{
 			try
 			{
-				string? ipage = child.Attributes["table"]?.Value;
-				using JsonDocument jd = JsonDocument.Parse(child.InnerText ?? "");
-				JsonElement rootElement = jd.RootElement;
-				JsonElement beadPlate = rootElement.GetProperty("beadPlate");
-				string gpp = "";
-				foreach (JsonElement v1 in beadPlate.EnumerateArray())
+				string? tableId = child.Attributes["table"]?.Value;
+				using JsonDocument jd = JsonDocument.Parse(child.InnerText);
+				JsonElement beadPlate = jd.RootElement.GetProperty("beadPlate");
+				string history = "";
+				foreach (JsonElement column in beadPlate.EnumerateArray())
 				{
-					for (int x = 0; x < 6 && x < Enumerable.Count(v1.EnumerateArray()); x++)
+					for (int x = 0; x < 6 && x < column.GetArrayLength(); x++)
 					{
-						string? v2 = v1[x].GetString();
-						if (v2?.Length > 0)
+						string? cell = column[x].GetString();
+						if (cell?.Length > 0)
 						{
-							switch (v2[0])
+							switch (cell[0])
 							{
 								// '-' cells and empty cells are skipped. G becomes T, R becomes B
 								// and B becomes P, and any other first letter becomes X.
 								case '-':
 									continue;
 								case 'G':
-									gpp += "T";
+									history += "T";
 									continue;
 								case 'R':
-									gpp += "B";
+									history += "B";
 									continue;
 								case 'B':
-									gpp += "P";
+									history += "P";
 									continue;
 							}
-							gpp += "X";
+							history += "X";
 						}
 					}
 				}
-				base.UpdateBeadPlate(ipage ?? "", gpp);
+				UpdateBeadPlate(tableId ?? "", history);
 			}
 			catch (Exception)
 			{
@@ -1037,10 +1004,10 @@ namespace Betting
 		{
 			try
 			{
-				string? ipage = child.Attributes["table"]?.Value;
+				string? tableId = child.Attributes["table"]?.Value;
 				string? place = child.Attributes["place"]?.Value;
 				int card = ParseCard(child.Attributes["sc"]?.Value ?? "");
-				AddCard(ipage ?? "", "", place != "player", (uint)card);
+				AddCard(tableId ?? "", "", place != "player", (uint)card);
 			}
 			catch
 			{
@@ -1112,7 +1079,7 @@ namespace Betting
 		{
 			try
 			{
-				string? ipage = child.Attributes["table"]?.Value;
+				string? tableId = child.Attributes["table"]?.Value;
 				string? id = child.Attributes["id"]?.Value;
 				string? timestamp = child.Attributes["time"]?.Value;
 				uint result = 0u;
@@ -1138,7 +1105,7 @@ namespace Betting
 				{
 					result |= Session.BankerPairBit;
 				}
-				SetRoundResult(ipage ?? "", id ?? "", timestamp ?? "", result);
+				SetRoundResult(tableId ?? "", id ?? "", timestamp ?? "", result);
 			}
 			catch
 			{
@@ -1158,7 +1125,7 @@ namespace Betting
 		{
 			try
 			{
-				string? ipage = child.Attributes["table"]?.Value;
+				string? tableId = child.Attributes["table"]?.Value;
 				ulong[] betAmounts = new ulong[6];
 				ulong totalAmount = 0uL;
 				XmlNodeList? nodes = child.SelectNodes("bet");
@@ -1166,23 +1133,14 @@ namespace Betting
 				{
 					XmlNode? node = nodes![i];
 					int betCode = int.Parse(node?.Attributes?["betcode"]?.Value ?? "");
-					string? val;
-					if (node == null)
-					{
-						val = null;
-					}
-					else
-					{
-						val = node.Attributes?["amount"]?.Value;
-					}
-					ulong amount = ulong.Parse(val ?? "");
+					ulong amount = ulong.Parse(node?.Attributes?["amount"]?.Value ?? "");
 					if (betCode >= 0 && betCode < 6)
 					{
 						betAmounts[betCode] = amount;
 						totalAmount += amount;
 					}
 				}
-				UpdateBets(ipage ?? "", "", 0u, betAmounts, totalAmount);
+				UpdateBets(tableId ?? "", "", 0u, betAmounts, totalAmount);
 			}
 			catch
 			{
@@ -1197,7 +1155,7 @@ namespace Betting
 		{
 			try
 			{
-				string? ipage = child.Attributes["table"]?.Value;
+				string? tableId = child.Attributes["table"]?.Value;
 				RoundState status = RoundState.Value0;
 				switch (child.Name)
 				{
@@ -1213,7 +1171,7 @@ namespace Betting
 					default:
 						return;
 				}
-				UpdateRoundStatus(ipage ?? "", status, "", "", 0u);
+				UpdateRoundStatus(tableId ?? "", status, "", "", 0u);
 			}
 			catch
 			{
