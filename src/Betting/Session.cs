@@ -7,10 +7,10 @@ namespace Betting
     partial class Session
     {
         public string Title = "";
-        public string Subtitle = "";
-        public string Source = "";
-        public string Origin = "";
-        public string Target = "";
+        public string Dealer = "";
+        public string TableId = "";
+        public string GameId = "";
+        public string GameNo = "";
         public const int PlayerPairBit = 0x10000;
         public const int BankerPairBit = 0x20000;
         public uint[,] Grid = new uint[2, 3];
@@ -85,10 +85,10 @@ namespace Betting
         public void Reset()
         {
             Title = "";
-            Subtitle = "";
-            Source = "";
-            Origin = "";
-            Target = "";
+            Dealer = "";
+            TableId = "";
+            GameId = "";
+            GameNo = "";
             Content = "";
             phase = RoundState.Value0;
             ClearGrid();
@@ -126,13 +126,13 @@ namespace Betting
             }
         }
 
-        public void ApplyFull(object sender, string source, bool active, string subtitle, RoundState state, string origin, string target, List<uint>[] cards, uint result, uint duration)
+        public void ApplyFull(object sender, string tableId, bool active, string dealer, RoundState state, string gameId, string gameNo, List<uint>[] cards, uint result, uint duration)
         {
-            Source = source;
-            Subtitle = subtitle;
+            TableId = tableId;
+            Dealer = dealer;
             phase = state;
-            Origin = origin;
-            Target = target;
+            GameId = gameId;
+            GameNo = gameNo;
             Outcome = GetLowWord(result);
             for (int row = 0; row < Grid.GetLength(0); row++)
             {
@@ -151,14 +151,14 @@ namespace Betting
             RemainingTime = duration;
         }
 
-        public void StartRound(object sender, string source, string origin, string target)
+        public void StartRound(object sender, string tableId, string gameId, string gameNo)
         {
-            if (Source != source)
+            if (TableId != tableId)
             {
-                Source = source;
+                TableId = tableId;
             }
-            Origin = origin;
-            Target = target;
+            GameId = gameId;
+            GameNo = gameNo;
             phase = RoundState.Value4;
             ClearGrid();
             Snapshot.Clear();
@@ -166,24 +166,24 @@ namespace Betting
             EndOffset = DisplayText.Length + 1;
         }
 
-        public void ChangePhase(object sender, string source, RoundState slot, string origin, string target, uint duration)
+        public void ChangePhase(object sender, string tableId, RoundState state, string gameId, string gameNo, uint duration)
         {
-            phase = slot;
-            if (slot == RoundState.Value5)
+            phase = state;
+            if (state == RoundState.Value5)
             {
-                if (origin != string.Empty)
+                if (gameId != string.Empty)
                 {
-                    Origin = origin;
+                    GameId = gameId;
                 }
-                if (target != string.Empty)
+                if (gameNo != string.Empty)
                 {
-                    Target = target;
+                    GameNo = gameNo;
                 }
                 RemainingTime = duration;
             }
         }
 
-        public void SetText(object sender, string source, string content)
+        public void SetText(object sender, string tableId, string content)
         {
             Content = content;
             if (content == string.Empty)
@@ -192,13 +192,13 @@ namespace Betting
             }
         }
 
-        public void SetRoundResult(object sender, string source, string origin, string target, uint result)
+        public void SetRoundResult(object sender, string tableId, string gameId, string gameNo, uint result)
         {
             phase = RoundState.Value11;
             Outcome = GetLowWord(result);
         }
 
-        public void CopyValues(object sender, string source, string origin, Snapshot snapshot)
+        public void CopyValues(object sender, string tableId, string gameId, Snapshot snapshot)
         {
             Snapshot.Low = snapshot.Low;
             Snapshot.High = snapshot.High;
@@ -210,9 +210,9 @@ namespace Betting
             }
         }
 
-        public void SetSecondary(object sender, string source, string subtitle)
+        public void SetSecondary(object sender, string tableId, string dealer)
         {
-            Subtitle = subtitle;
+            Dealer = dealer;
         }
     }
 }

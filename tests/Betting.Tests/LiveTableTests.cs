@@ -117,7 +117,7 @@ public class LiveTableTests : IClassFixture<CasinoSiteFixture>
         };
         await Live.Until(() => results().Count >= 2, 30, "two round results");
         var (first, second) = (results()[0], results()[1]);
-        Assert.Equal(table, session.Source);
+        Assert.Equal(table, session.TableId);
         Assert.Equal(first.Content.Length + 1, second.Content.Length);
         foreach (var round in new[] { first, second })
         {

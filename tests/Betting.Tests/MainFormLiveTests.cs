@@ -66,7 +66,7 @@ public class MainFormLiveTests : IClassFixture<CasinoSiteFixture>
     {
         items().Single(i => ((TimedRecord)i.Tag).Key == table).Selected = true;
         Click(form, "TableListView_DoubleClick");
-        Assert.True(await UiThread.Until(() => Field<Session>(form, "session").Source == table, Wait), "table entered");
+        Assert.True(await UiThread.Until(() => Field<Session>(form, "session").TableId == table, Wait), "table entered");
     }
 
     [Fact]

@@ -114,11 +114,11 @@ public class ReaderTests
             {"tableId":"t1","active":true,"dealer":{"screenName":"Mina"},"currentGame":{"betting":"BetsClosed","dealing":"Finished","gameId":"g0","gameNumber":"6",
             "timeRemaining":0,"gameData":{"playerHand":{"cards":[25,3]},"bankerHand":{"cards":[40]},"result":{"winner":"Player","playerPair":false,"bankerPair":false}}}}
             """);
-        Assert.Equal(("t1", "Mina", RoundState.Value10, 80), (session.Source, session.Subtitle, session.phase, session.Outcome));
+        Assert.Equal(("t1", "Mina", RoundState.Value10, 80), (session.TableId, session.Dealer, session.phase, session.Outcome));
         Assert.Equal(new uint[,] { { 25, 3, 0 }, { 40, 0, 0 } }, session.Grid);
         reader.Game("baccarat.encodedShoeState", """{"tableId":"t1","history":"#$#>#J#>"}""");
         Round("baccarat.newGame");
-        Assert.Equal((RoundState.Value4, "g1", "21:04:05"), (session.phase, session.Origin, session.Target));
+        Assert.Equal((RoundState.Value4, "g1", "21:04:05"), (session.phase, session.GameId, session.GameNo));
         Round("baccarat.gameState", ""","betting":"BetsOpen","dealing":"Idle","timeRemaining":15000""");
         Assert.Equal(RoundState.Value5, session.phase);
         Assert.True(session.RemainingTime > 0);
@@ -156,7 +156,7 @@ public class ReaderTests
 
         reader.Game("""<statistic table="T2">{"beadPlate":[["B","R","-"],["G","R"]]}</statistic>""");
         reader.Game("""<game id="g2" table="T2">77</game>""");
-        Assert.Equal((RoundState.Value4, "g2", "77"), (session.phase, session.Origin, session.Target));
+        Assert.Equal((RoundState.Value4, "g2", "77"), (session.phase, session.GameId, session.GameNo));
         reader.Game("""<timer id="g2" table="T2">15</timer>""");
         Assert.Equal(RoundState.Value5, session.phase);
         Assert.True(session.RemainingTime > 0);
@@ -202,11 +202,11 @@ public class ReaderTests
         pragmatic.Game("""<bets table="T2"><bet betcode="1" amount="5000"/><bet betcode="2" amount="x"/></bets>""");
 
         Assert.Empty(tables.records);
-        Assert.Equal((RoundState.Value0, "", 0), (session.phase, session.Origin, session.Outcome));
+        Assert.Equal((RoundState.Value0, "", 0), (session.phase, session.GameId, session.Outcome));
         Assert.Null(bets);
 
         evolution.Game("baccarat.newGame", """{"tableId":"t1","gameId":"g1","gameNumber":"1"}""");
-        Assert.Equal("g1", session.Origin);
+        Assert.Equal("g1", session.GameId);
         pragmatic.Game("""<bets table="T2"><bet betcode="1" amount="5000"/></bets>""");
         Assert.Equal(5000ul, bets[1]);
     }

@@ -289,7 +289,7 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
         if (reader == null || TableListView.SelectedItems.Count <= 0)
             return;
         var record = (TimedRecord)TableListView.SelectedItems[0].Tag;
-        if (await reader.ClickTableAsync(page, record.Key, record.Title, record.Kind) && record.Key != session.Source)
+        if (await reader.ClickTableAsync(page, record.Key, record.Title, record.Kind) && record.Key != session.TableId)
             betSession.OnRoundClosed(betGameId);
     }
 
@@ -378,10 +378,10 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
         if (sender != reader)
             return;
         UpdateStatus();
-        if (state != RoundState.Value5 || !config.BettingEnable || table != session.Source)
+        if (state != RoundState.Value5 || !config.BettingEnable || table != session.TableId)
             return;
         if (gameId == string.Empty)
-            gameId = session.Origin;
+            gameId = session.GameId;
         if (gameId == betGameId || betSession.Evaluator == null || ledger == null)
             return;
         betGameId = gameId;
@@ -483,8 +483,8 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
 
     private void UpdateStatus()
     {
-        tables.records.TryGetValue(session.Source, out TimedRecord? record);
-        TableLabel.Text = $"테이블: {record?.Title ?? session.Source}  딜러: {record?.Dealer ?? session.Subtitle}  회차: {session.Target}  상태: {(session.phase == RoundState.Value5 ? "배팅중" : "마감")}  남은시간: {session.RemainingTime / 1000}초";
+        tables.records.TryGetValue(session.TableId, out TimedRecord? record);
+        TableLabel.Text = $"테이블: {record?.Title ?? session.TableId}  딜러: {record?.Dealer ?? session.Dealer}  회차: {session.GameNo}  상태: {(session.phase == RoundState.Value5 ? "배팅중" : "마감")}  남은시간: {session.RemainingTime / 1000}초";
         HistoryLabel.Text = $"기록: {session.Content}";
         BalanceLabel.Text = $"잔액: {balance:n0}";
         var bet = betSession.Payout;
