@@ -1,9 +1,9 @@
 /*
  * Base of the two table readers. AttachPage hands every WebSocket the provider's page opens to the
  * reader's lobby or game socket handler, and the protected raisers turn what the readers parse into
- * events, which Session, RecordTable and the main window subscribe to through A and B. The static
- * helpers read side-bet targets and JSON amounts for the readers and PayoutTracker. Events come on
- * Playwright's threads.
+ * events, which Session, RecordTable and the main window subscribe to through Subscribe and
+ * SubscribeSecondaryText. The static helpers read side-bet targets and JSON amounts for the readers
+ * and PayoutTracker. Events come on Playwright's threads.
  */
 using System.Globalization;
 using System.Text.Json;
@@ -106,23 +106,23 @@ internal abstract class BetModes
     /// <summary>
     /// Each overload subscribes the handler to the event whose arguments it takes.
     /// </summary>
-    public void A(Action<object, ulong> handler) => BalanceUpdated += handler;
-    public void A(Action<object, string, string, string, GameType, uint, uint, bool, bool, int> handler) => TableRegistered += handler;
-    public void A(Action<object, string, string, bool> handler) => HistorySet += handler;
-    public void A(Action<object, string, TableStatus, string> handler) => TableStatusUpdated += handler;
-    public void A(Action<object, string, bool, string, RoundState, string, string, List<uint>[], uint, uint> handler) => TableStateSet += handler;
-    public void A(Action<object, string, string, string> handler) => RoundStarted += handler;
-    public void A(Action<object, string, RoundState, string, string, uint> handler) => RoundStatusUpdated += handler;
-    public void A(Action<object, string, string> handler) => BeadPlateUpdated += handler;
-    public void A(Action<object, string, string, bool, uint> handler) => CardAdded += handler;
-    public void A(Action<object, string, string, string, uint> handler) => RoundResultSet += handler;
-    public void A(Action<object, string, string, uint, ulong[], ulong> handler) => BetsUpdated += handler;
-    public void A(Action<object, string, string, Snapshot> handler) => BetStatsUpdated += handler;
+    public void Subscribe(Action<object, ulong> handler) => BalanceUpdated += handler;
+    public void Subscribe(Action<object, string, string, string, GameType, uint, uint, bool, bool, int> handler) => TableRegistered += handler;
+    public void Subscribe(Action<object, string, string, bool> handler) => HistorySet += handler;
+    public void Subscribe(Action<object, string, TableStatus, string> handler) => TableStatusUpdated += handler;
+    public void Subscribe(Action<object, string, bool, string, RoundState, string, string, List<uint>[], uint, uint> handler) => TableStateSet += handler;
+    public void Subscribe(Action<object, string, string, string> handler) => RoundStarted += handler;
+    public void Subscribe(Action<object, string, RoundState, string, string, uint> handler) => RoundStatusUpdated += handler;
+    public void Subscribe(Action<object, string, string> handler) => BeadPlateUpdated += handler;
+    public void Subscribe(Action<object, string, string, bool, uint> handler) => CardAdded += handler;
+    public void Subscribe(Action<object, string, string, string, uint> handler) => RoundResultSet += handler;
+    public void Subscribe(Action<object, string, string, uint, ulong[], ulong> handler) => BetsUpdated += handler;
+    public void Subscribe(Action<object, string, string, Snapshot> handler) => BetStatsUpdated += handler;
 
     /// <summary>
     /// The second (table, text) event, which takes the same arguments as the bead plate.
     /// </summary>
-    public void B(Action<object, string, string> handler) => SecondaryTextSet += handler;
+    public void SubscribeSecondaryText(Action<object, string, string> handler) => SecondaryTextSet += handler;
 
     protected void UpdateBalance(ulong balance) => BalanceUpdated?.Invoke(this, balance);
     protected void RegisterTable(string tableId, string seats, string title, GameType type, uint min, uint max, bool first, bool open, int position) =>

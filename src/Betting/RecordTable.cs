@@ -15,9 +15,9 @@ namespace Betting
                 return;
             }
 
-            modes.A(AddRecord);
-            modes.A(SetHistory);
-            modes.A(SetStatus);
+            modes.Subscribe(AddRecord);
+            modes.Subscribe(SetHistory);
+            modes.Subscribe(SetStatus);
         }
 
         public void ClearRecords() => records.Clear();

@@ -104,14 +104,14 @@ namespace Betting
                 return;
             }
 
-            modes.A(ApplyFull);
-            modes.A(StartRound);
-            modes.A(ChangePhase);
-            modes.A(SetText);
-            modes.A(SetRoundResult);
-            modes.A(AddCard);
-            modes.A(CopyValues);
-            modes.B(SetSecondary);
+            modes.Subscribe(ApplyFull);
+            modes.Subscribe(StartRound);
+            modes.Subscribe(ChangePhase);
+            modes.Subscribe(SetText);
+            modes.Subscribe(SetRoundResult);
+            modes.Subscribe(AddCard);
+            modes.Subscribe(CopyValues);
+            modes.SubscribeSecondaryText(SetSecondary);
         }
 
         void ClearGrid()

@@ -60,23 +60,23 @@ public class LiveTableTests : IClassFixture<CasinoSiteFixture>
         var rounds = new List<(string Content, int Result, RoundState Phase, bool Cards)>();
         var open = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
         var accepted = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
-        reader.A((object s, ulong amount) => { lock (gate) balances.Add(amount); });
+        reader.Subscribe((object s, ulong amount) => { lock (gate) balances.Add(amount); });
         // A betting window seen from its start (the table seen closed first), so the stake goes in before it shuts.
         bool closed = false;
-        reader.A((object s, string t, RoundState state, string gameId, string gameNo, uint time) =>
+        reader.Subscribe((object s, string t, RoundState state, string gameId, string gameNo, uint time) =>
         {
             if (t == table && state != RoundState.Value5)
                 closed = true;
             else if (t == table && closed)
                 open.TrySetResult(true);
         });
-        reader.A((object s, string t, string gameId, uint error, ulong[] bets, ulong total) =>
+        reader.Subscribe((object s, string t, string gameId, uint error, ulong[] bets, ulong total) =>
         {
             if (error == 0 && total == stake && bets[0] == stake) // all on Player
                 accepted.TrySetResult(true);
         });
         // Runs after the Session's own handler for the same history event.
-        reader.A((object s, string t, string history) =>
+        reader.Subscribe((object s, string t, string history) =>
         {
             lock (gate)
                 rounds.Add((session.Content, session.Outcome, session.phase, session.Grid[0, 0] != 0 && session.Grid[1, 0] != 0));

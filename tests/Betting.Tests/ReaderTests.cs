@@ -104,9 +104,9 @@ public class ReaderTests
         ulong balance = 0, total = 0;
         ulong[] bets = null;
         uint result = 0;
-        reader.A((object _, ulong amount) => balance = amount);
-        reader.A((object _, string _, string _, uint _, ulong[] amounts, ulong sum) => (bets, total) = (amounts, sum));
-        reader.A((object _, string _, string _, string _, uint code) => result = code);
+        reader.Subscribe((object _, ulong amount) => balance = amount);
+        reader.Subscribe((object _, string _, string _, uint _, ulong[] amounts, ulong sum) => (bets, total) = (amounts, sum));
+        reader.Subscribe((object _, string _, string _, string _, uint code) => result = code);
         void Round(string type, string more = "") =>
             reader.Game(type, """{"tableId":"t1","gameId":"g1","gameNumber":"21:04:05" """ + more + "}");
 
@@ -150,9 +150,9 @@ public class ReaderTests
         ulong balance = 0, total = 0;
         ulong[] bets = null;
         uint result = 0;
-        reader.A((object _, ulong amount) => balance = amount);
-        reader.A((object _, string _, string _, uint _, ulong[] amounts, ulong sum) => (bets, total) = (amounts, sum));
-        reader.A((object _, string _, string _, string _, uint code) => result = code);
+        reader.Subscribe((object _, ulong amount) => balance = amount);
+        reader.Subscribe((object _, string _, string _, uint _, ulong[] amounts, ulong sum) => (bets, total) = (amounts, sum));
+        reader.Subscribe((object _, string _, string _, string _, uint code) => result = code);
 
         reader.Game("""<statistic table="T2">{"beadPlate":[["B","R","-"],["G","R"]]}</statistic>""");
         reader.Game("""<game id="g2" table="T2">77</game>""");
@@ -191,7 +191,7 @@ public class ReaderTests
         var tables = new RecordTable();
         tables.Bind(evolution);
         ulong[] bets = null;
-        pragmatic.A((object _, string _, string _, uint _, ulong[] amounts, ulong _) => bets = amounts);
+        pragmatic.Subscribe((object _, string _, string _, uint _, ulong[] amounts, ulong _) => bets = amounts);
 
         evolution.Lobby("not json");
         evolution.Lobby("""{"type":"lobby.configs","args":{"configs":{"t1":{"gp":"evolution"}}}}""");

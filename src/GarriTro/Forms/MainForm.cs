@@ -235,14 +235,14 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
         tables = new RecordTable();
         session.Bind(modes);
         tables.Bind(modes);
-        modes.A((object sender, string table, string title, string name, GameType kind, uint min, uint max, bool first, bool open, int position) => OnUiThread(() => ForReader(sender, RefreshTables)));
-        modes.A((object sender, string table, string history, bool append) => OnUiThread(() => ForReader(sender, RefreshTables)));
-        modes.A((object sender, string table, TableStatus status, string dealer) => OnUiThread(() => ForReader(sender, RefreshTables)));
-        modes.A((object sender, string table, RoundState state, string gameId, string gameNo, uint time) => OnUiThread(() => OnRoundStatus(sender, table, state, gameId)));
-        modes.A((object sender, string table, string history) => OnUiThread(() => OnHistory(sender, history)));
-        modes.A((object sender, string table, string gameId, string gameNo, uint result) => OnUiThread(() => OnRoundResult(sender, gameId, result)));
-        modes.A((object sender, string table, string gameId, uint error, ulong[] bets, ulong total) => OnUiThread(() => OnBets(sender, gameId, error, total)));
-        modes.A((object sender, ulong amount) => OnUiThread(() => ForReader(sender, () => balance = amount)));
+        modes.Subscribe((object sender, string table, string title, string name, GameType kind, uint min, uint max, bool first, bool open, int position) => OnUiThread(() => ForReader(sender, RefreshTables)));
+        modes.Subscribe((object sender, string table, string history, bool append) => OnUiThread(() => ForReader(sender, RefreshTables)));
+        modes.Subscribe((object sender, string table, TableStatus status, string dealer) => OnUiThread(() => ForReader(sender, RefreshTables)));
+        modes.Subscribe((object sender, string table, RoundState state, string gameId, string gameNo, uint time) => OnUiThread(() => OnRoundStatus(sender, table, state, gameId)));
+        modes.Subscribe((object sender, string table, string history) => OnUiThread(() => OnHistory(sender, history)));
+        modes.Subscribe((object sender, string table, string gameId, string gameNo, uint result) => OnUiThread(() => OnRoundResult(sender, gameId, result)));
+        modes.Subscribe((object sender, string table, string gameId, uint error, ulong[] bets, ulong total) => OnUiThread(() => OnBets(sender, gameId, error, total)));
+        modes.Subscribe((object sender, ulong amount) => OnUiThread(() => ForReader(sender, () => balance = amount)));
         OnUiThread(() =>
         {
             StatusLabel.Text = modes.ProviderName;
