@@ -1,5 +1,5 @@
 /*
- * Reading and betting on each provider's live page (issue 6), in headless Chromium against the
+ * Reading and betting on each provider's live page, in headless Chromium against the
  * CasinoSite stand-in: the popup opened from the site page gets its reader the way MainForm picks
  * it; its tables reach the RecordTable, two dealt rounds reach the Session with result and history,
  * and a stake laid with PlaceStakeAsync while betting is open is accepted and taken off the balance.

@@ -1,5 +1,5 @@
 /*
- * The main window behind the login on the CasinoSite stand-in (issues 6, 9 and 11): given the site
+ * The main window behind the login on the CasinoSite stand-in: given the site
  * address it opens the browser, picks up the popup's reader, lists its tables, enters one, bets
  * there for real and follows the round; a side bet's profit moves as the page's balance does, and
  * back in the lobby the list follows its tables again.

@@ -1,9 +1,9 @@
 /*
- * The main window behind the login (issue 5), made without its Load: the rule type shows its
+ * The main window behind the login, made without its Load: the rule type shows its
  * editor, Start needs a money file, and a round fed through a reader's frames is bet on the
  * ledger's stake, settled into the progression and stopped by the loss limit; a real side bet is
- * priced per spot (issue 9); a vertical sheet follows the bet round's position (issue 10); the
- * stop message closes only what opened while it was shown (issue 11).
+ * priced per spot; a vertical sheet follows the bet round's position; the
+ * stop message closes only what opened while it was shown.
  */
 using System.Reflection;
 using GarriTro;

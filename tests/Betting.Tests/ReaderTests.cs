@@ -1,7 +1,7 @@
 /*
- * The two table readers (issue 3): socket frames handed to each reader's lobby and game handlers,
+ * The two table readers: socket frames handed to each reader's lobby and game handlers,
  * as AttachPage would hand them on, reaching a RecordTable and a Session bound to the reader and
- * handlers subscribed with A; malformed frames dropped; stakes split into chips; PayoutTracker
+ * handlers subscribed with Subscribe; malformed frames dropped; stakes split into chips; PayoutTracker
  * pricing main, tie and side bets.
  */
 using System.Text;

@@ -1,5 +1,5 @@
 /*
- * The rules (issue 4): each rule type's evaluator, made by BetSession.SetRule through
+ * The rules: each rule type's evaluator, made by BetSession.SetRule through
  * RuleEvaluator.CreateFor, picking the bet a history calls for, with notes handed on as
  * BetSession.OnNoteAdded does; then the branches that decide a bet: longest pattern, impulse cap
  * and won group, a tie at the vertical-sheet base, the minimum percentage, the sheet win rate and

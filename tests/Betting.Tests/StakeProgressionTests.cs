@@ -1,5 +1,5 @@
 /*
- * Stake progression (issue 4): BetSession moving its level and pattern step over a run of wins and
+ * Stake progression: BetSession moving its level and pattern step over a run of wins and
  * losses for each money type on a small ledger, each bet going OnBetPlaced, OnBetStateChanged
  * (Value3) and ApplyResult; results that are neither win nor loss; the manual moves refusing at
  * their ends.
