@@ -2,8 +2,8 @@
  * The main window behind the login, made without its Load: the rule type shows its
  * editor, Start needs a money file, and a round fed through a reader's frames is bet on the
  * ledger's stake, settled into the progression and stopped by the loss limit; a real side bet is
- * priced per spot; a vertical sheet follows the bet round's position; the
- * stop message closes only what opened while it was shown.
+ * priced per spot; a vertical sheet follows the bet round's position; the stop message closes
+ * only what opened while it was shown.
  */
 using System.Reflection;
 using GarriTro;

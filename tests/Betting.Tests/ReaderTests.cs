@@ -1,8 +1,8 @@
 /*
  * The two table readers: socket frames handed to each reader's lobby and game handlers,
  * as AttachPage would hand them on, reaching a RecordTable and a Session bound to the reader and
- * handlers subscribed with Subscribe; malformed frames dropped; stakes split into chips; PayoutTracker
- * pricing main, tie and side bets.
+ * handlers subscribed with Subscribe; malformed frames dropped; stakes split into chips;
+ * PayoutTracker pricing main, tie and side bets.
  */
 using System.Text;
 using Microsoft.Playwright;

@@ -421,9 +421,9 @@ public class MainForm : MaterialSkin.Controls.MaterialForm
             return;
         if (gameId != string.Empty && gameId != betGameId)
             return;
-        int mode = betSession.Payout.Target;
-        if (BetModes.IsSideBet(mode))
-            total /= (ulong)Math.Max(1, (BetModes.IsTie(mode) ? 1 : 0) + (BetModes.IsPlayerPair(mode) ? 1 : 0) + (BetModes.IsBankerPair(mode) ? 1 : 0));
+        int target = betSession.Payout.Target;
+        if (BetModes.IsSideBet(target))
+            total /= (ulong)Math.Max(1, (BetModes.IsTie(target) ? 1 : 0) + (BetModes.IsPlayerPair(target) ? 1 : 0) + (BetModes.IsBankerPair(target) ? 1 : 0));
         betSession.OnBetStateChanged(betGameId, error == 0 ? BetState.Value3 : BetState.Value6, total);
         UpdateStatus();
     }
